@@ -121,7 +121,7 @@ namespace OKSTRAPlugin
 				double anzeigeschritt = 0.0;
 				if (progress != null)
 				{
-					progress.Melde(0, eFortTyp.fortschritt);
+					progress.Melde(0, eFortTyp.FORTSCHRITT);
 				}
 				bool abbruch = false;
 				// When every type is admitted, nothing is logged to file and nothing is deleted.
@@ -191,7 +191,7 @@ namespace OKSTRAPlugin
 				}
 				if (progress != null)
 				{
-					progress.Melde(0, eFortTyp.ende);
+					progress.Melde(0, eFortTyp.ENDE);
 				}
 				Umgebung.Melde(-1, "", eMeldTyp.status, eProtokollTyp.nachricht);
 			}
@@ -213,7 +213,7 @@ namespace OKSTRAPlugin
 			double anzeigeschritt = 0.0;
 			if (progress != null)
 			{
-				progress.Melde(0, eFortTyp.fortschritt);
+				progress.Melde(0, eFortTyp.FORTSCHRITT);
 			}
 			bool abbruch = false;
 			Umgebung.Melde(-1, System.DateTime.Now.ToString() + " Beginne Löschung der Fachobjekte", eMeldTyp.status, eProtokollTyp.datei);
@@ -235,7 +235,7 @@ namespace OKSTRAPlugin
 			}
 			if (progress != null)
 			{
-				progress.Melde(0, eFortTyp.ende);
+				progress.Melde(0, eFortTyp.ENDE);
 			}
 			if (abbruch)
 			{
@@ -335,7 +335,7 @@ namespace OKSTRAPlugin
 				}
 				else
 				{
-					Umgebung.Registriere(null);
+					Umgebung.Registriere((Protokollant)null);
 				}
 				base.Vernichte();
 			}

@@ -1254,7 +1254,7 @@ namespace OKSTRAPlugin
 									if (!bOrdr)
                     differt = true;
 								}
-								else if (t1 == eTyp.REAL)
+								else if (t1 == eTyp.Real)
 								{
 									// REAL values are read as float; e.g. with tolerance 0.001,
 									// 1.0 and 1.0005 are equal while 1.0 and 1.002 differ.

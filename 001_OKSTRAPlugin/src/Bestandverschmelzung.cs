@@ -292,7 +292,7 @@ namespace OKSTRAPlugin
                     // error log entry and for the warning dialog. The early return still passes
                     // through the outer finally.
                     string msg = Ausnahme.GibAusnahmeText(ex);
-                    Umgebung.Melde(-1, System.DateTime.Now.ToString() + " Verschmelzung beendet mit Fehler: " + msg, eMeldTyp.FEHLER, eProtokollTyp.INFO);
+                    Umgebung.Melde(-1, System.DateTime.Now.ToString() + " Verschmelzung beendet mit Fehler: " + msg, eMeldTyp.Fehler, eProtokollTyp.INFO);
                     OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow("Es gab einen Fehler bei der Verschmelzung der Datenbestände:\n   " + msg, "Warnung", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning, System.Windows.Forms.DialogResult.No);
                     return resultListe;
                 }

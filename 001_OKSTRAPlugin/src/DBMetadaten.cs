@@ -634,7 +634,7 @@ namespace OKSTRAPlugin
          }
          catch (Exception exc)
          {
-            Umgebung.Melde(-1, exc.Message, eMeldTyp.Ereignis);
+            Umgebung.Melde(-1, exc.Message, eMeldTyp.EREIGNIS);
          }
          finally
          {
@@ -700,7 +700,7 @@ namespace OKSTRAPlugin
          }
          catch (Exception exc)
          {
-            Umgebung.Melde(-1, exc.Message, eMeldTyp.Ereignis);
+            Umgebung.Melde(-1, exc.Message, eMeldTyp.EREIGNIS);
          }
          finally
          {

@@ -549,7 +549,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            Umgebung.Melde(-1, fehler, eMeldTyp.FehlerDialog, eProtokollTyp.Info);
+            Umgebung.Melde(-1, fehler, eMeldTyp.FehlerDialog, eProtokollTyp.INFO);
             return false;
         }
 
@@ -563,7 +563,7 @@ namespace OKSTRAPlugin
             SchließePGDatenLeser();
             if (pg_transaktionAktiv)
             {
-                Umgebung.Melde(-1, "DBVerbindung: die Transaktion muss mit Commit oder Rollback beendet werden bevor eine neue begonnen wird!", eMeldTyp.Sonstiges, eProtokollTyp.Info);
+                Umgebung.Melde(-1, "DBVerbindung: die Transaktion muss mit Commit oder Rollback beendet werden bevor eine neue begonnen wird!", eMeldTyp.Sonstiges, eProtokollTyp.INFO);
                 return;
             }
             Protokolliere("Begin;");
@@ -897,7 +897,7 @@ namespace OKSTRAPlugin
                 // with the stored parameters, and a failed reopen throws.
                 if (pgVerbindung == null)
                 {
-                    Umgebung.Melde(-1, "Die DB-Verbindung muss vor der Benutzung explizit geöffnet werden!", eMeldTyp.Sonstiges, eProtokollTyp.Info);
+                    Umgebung.Melde(-1, "Die DB-Verbindung muss vor der Benutzung explizit geöffnet werden!", eMeldTyp.Sonstiges, eProtokollTyp.INFO);
                     return pgVerbindung;
                 }
                 if (pgVerbindung.State == ConnectionState.Broken || pgVerbindung.State == ConnectionState.Closed)
@@ -954,7 +954,7 @@ namespace OKSTRAPlugin
                 }
                 if (bVerbose)
                 {
-                    Umgebung.Melde(-1, "Verbunden mit " + pgVerbindung.Database + " auf " + pg_server + " (Version " + pgVerbindung.ServerVersion + ") ", eMeldTyp.Hinweis);
+                    Umgebung.Melde(-1, "Verbunden mit " + pgVerbindung.Database + " auf " + pg_server + " (Version " + pgVerbindung.ServerVersion + ") ", eMeldTyp.hinweis);
                 }
                 pg_fehlermeldung = "";
             }

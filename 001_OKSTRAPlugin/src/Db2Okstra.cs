@@ -659,7 +659,7 @@ namespace OKSTRAPlugin
                 // entry; finally still cleans up.
                 var msg = "Fehler beim Laden von Daten aus der Datenbank. Die Meldung lautet:\n" + Oklabi_NET.Ausnahme.GibAusnahmeText(e);
                 OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow(msg, "Fehler", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                Umgebung.Melde(-1, msg, eMeldTyp.FEHLER);
+                Umgebung.Melde(-1, msg, eMeldTyp.Fehler);
             }
             finally
             {
@@ -805,7 +805,7 @@ namespace OKSTRAPlugin
                         {
                             msg += "\" Letze SQL-Abfrage: \"" + info.Statement + (info.Verbindung != null ? "\" mit Timeout: " + info.Verbindung.Timeout.ToString() : "\"");
                         }
-                        Umgebung.Melde(-1, msg, eMeldTyp.FEHLER);
+                        Umgebung.Melde(-1, msg, eMeldTyp.Fehler);
                         this._ressourceGuard.WaitOne();
                         this.m_bSuccess = false;
                         this._ressourceGuard.ReleaseMutex();
@@ -1089,7 +1089,7 @@ namespace OKSTRAPlugin
             catch (Oklabi_NET.Ausnahme ex)
             {
                 // Only Oklabi exceptions are caught here; other exceptions go up to FuehreAus.
-                Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(ex), eMeldTyp.FEHLER);
+                Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(ex), eMeldTyp.Fehler);
             }
             finally
             {
@@ -1116,7 +1116,7 @@ namespace OKSTRAPlugin
                 }
                 catch (Oklabi_NET.Ausnahme ex)
                 {
-                    Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(ex), eMeldTyp.FEHLER);
+                    Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(ex), eMeldTyp.Fehler);
                 }
             }
 
@@ -1306,7 +1306,7 @@ namespace OKSTRAPlugin
                 {
                     msg += "\" Letze SQL-Abfrage: \"" + statement + (verb2 != null ? "\" mit Timeout: " + verb2.Timeout.ToString() : "\"");
                 }
-                Umgebung.Melde(-1, msg, eMeldTyp.FEHLER);                
+                Umgebung.Melde(-1, msg, eMeldTyp.Fehler);                
             }
             finally
             {
@@ -1613,7 +1613,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            else if (et == eTyp.TEXT)
+            else if (et == eTyp.Text)
             {
                 // Zuweisung
                 if(!ValueIsNull(val))
@@ -1646,7 +1646,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            else if (et == eTyp.GANZZAHL)
+            else if (et == eTyp.Ganzzahl)
             {
                 // Zuweisung
                 if(!ValueIsNull(val))
@@ -1677,7 +1677,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            else if (et == eTyp.REELL)
+            else if (et == eTyp.Reell)
             {
                 // Zuweisung
                 if(!ValueIsNull(val))
@@ -1862,7 +1862,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            else if (et == eTyp.KOMMAZAHL)
+            else if (et == eTyp.Kommazahl)
             {
                 // Zuweisung
                 if(!ValueIsNull(val))
@@ -2067,7 +2067,7 @@ namespace OKSTRAPlugin
             catch (Exception e)
             {                
                 status = false;
-                Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(e), eMeldTyp.FEHLER);
+                Umgebung.Melde(-1, Oklabi_NET.Ausnahme.GibAusnahmeText(e), eMeldTyp.Fehler);
             }
             finally
             {
@@ -2089,7 +2089,7 @@ namespace OKSTRAPlugin
                 if (!propertyOk) { msg += ", falsche Eigenschaftsnamen: " + schemaMark; }
                 if (attTypeIssueOk) { msg += ", falsche Zielobjektart(en): " + targetError; }
 
-                Umgebung.Melde(-1, msg, eMeldTyp.FEHLER);
+                Umgebung.Melde(-1, msg, eMeldTyp.Fehler);
                 status = false;
             }
             return (status);

@@ -179,7 +179,7 @@ namespace OKSTRAPlugin
             }catch(System.Exception e){
                 // Any failure from import or linking is logged, and the foreign data set is
                 // released and set to null, so the tool later receives null.
-                Oklabi_NET.Umgebung.Melde(-1,e.Message,eMeldTyp.Fehler,eProtokollTyp.keiner);
+                Oklabi_NET.Umgebung.Melde(-1,e.Message,eMeldTyp.Fehler,eProtokollTyp.Keiner);
                 if (naDaten!=null){naDaten.Vernichte();naDaten=null;}
             }finally{
                 // Runs on every path, including the error path above.

@@ -264,7 +264,7 @@ namespace OKSTRAPlugin {
 				}
 
 				switch (typ) {
-					case eTyp.GANZZAHL:
+					case eTyp.Ganzzahl:
 					case eTyp.FLIESSKOMMAZAHL:
 					case eTyp.REELLZAHL:
 					case eTyp.BOOLEAN:
@@ -1643,7 +1643,7 @@ namespace OKSTRAPlugin {
 						_threadGuard.ReleaseMutex();
 					} catch (Exception aw) {
 						string msg = "Fehler bei Übertragung eines Fachobjekts der Objektart " + info.OA.GibName() + ", Meldung: \"" + Ausnahme.GibAusnahmeText(aw);
-						Umgebung.Melde(-1, msg, eMeldTyp.FEHLER, eProtokollTyp.SCHWERWIEGEND);
+						Umgebung.Melde(-1, msg, eMeldTyp.Fehler, eProtokollTyp.SCHWERWIEGEND);
 						if (_threadGuard != null)
 							_threadGuard.WaitOne();
 						m_bSuccess = false;
@@ -1767,7 +1767,7 @@ namespace OKSTRAPlugin {
 					if (NavigatorObjekt.PrüfeTyp(e,typeof(Ausnahme))) {
 						msg += ((Ausnahme)e).GibMeldungstext();
 						eMeldTyp schwe = ((Ausnahme) e).GibSchwere();
-						if (schwe.Equals(eMeldTyp.KEINE) || schwe.Equals(eMeldTyp.FEHLER))
+						if (schwe.Equals(eMeldTyp.KEINE) || schwe.Equals(eMeldTyp.Fehler))
 							stackTrace = ((Ausnahme)e).GibStackTrace();
 					} else {
 						msg += e.Message;
@@ -1883,7 +1883,7 @@ namespace OKSTRAPlugin {
 					AnyType zeug = fObj.Gib(keyspalten[0].GibName());
 					if (!zeug.IstUnbelegt()) {
 						eTyp et = zeug.GibTyp();
-						if (et == eTyp.GANZZAHL) {
+						if (et == eTyp.Ganzzahl) {
 							oid  += zeug.Gib<int>().ToString() + "_";
 						} else 	if (et == eTyp.ZEICHENKETTE) {
 							oid  += zeug.Gib<string>() + "_";
@@ -1951,7 +1951,7 @@ namespace OKSTRAPlugin {
 						skip = true;
 						if (use_para) {
 							switch (prop.GibTyp()) {
-							case eTyp.GANZZAHL:
+							case eTyp.Ganzzahl:
 								ndbt = NpgsqlDbType.Integer;
 								break;
 							case eTyp.REELLZAHL:
@@ -2047,7 +2047,7 @@ namespace OKSTRAPlugin {
 						skip = true;
 						if (use_para) {
 							switch (prop.GibTyp()) {
-							case eTyp.GANZZAHL:
+							case eTyp.Ganzzahl:
 								ndbt = NpgsqlDbType.Integer;
 								break;
 							case eTyp.REELLZAHL:
@@ -2186,7 +2186,7 @@ namespace OKSTRAPlugin {
 								break;
 								}
 
-							case eTyp.GANZZAHL:
+							case eTyp.Ganzzahl:
 							case eTyp.FLIESSKOMMAZAHL:
 							case eTyp.REELLZAHL:
 							case eTyp.ZEICHENKETTE:
@@ -2353,7 +2353,7 @@ namespace OKSTRAPlugin {
 												((BitString[])objekte)[index++] = ppval;
 										}
 										break;
-									case eTyp.GANZZAHL:
+									case eTyp.Ganzzahl:
 										if (objekte == null) {
 											int[] ia = new int[obj.GibAnzahl()];
 											ia[index++] = e.GibObjekt<int>();
@@ -2446,7 +2446,7 @@ namespace OKSTRAPlugin {
 										continue;
 									((NpgsqlParameter) parameters[prefix]).Value = ppval;
 									continue;
-								case eTyp.GANZZAHL:
+								case eTyp.Ganzzahl:
 									((NpgsqlParameter) parameters[prefix]).Value = obj.Gib<int>();
 									continue;
 								case eTyp.FLIESSKOMMAZAHL:
@@ -2788,7 +2788,7 @@ namespace OKSTRAPlugin {
 					string val = "";
 					
 					switch (zeug.GibTyp()) {
-						case eTyp.GANZZAHL:
+						case eTyp.Ganzzahl:
 							val = zeug.Gib<int>().ToString();
 							break;
 						case eTyp.ZEICHENKETTE:
@@ -3479,7 +3479,7 @@ for each row execute procedure {0}{4}trigger();",
 							}
 						}
 					}
-				} else if (et == eTyp.BLOB) {
+				} else if (et == eTyp.Blob) {
 					tmp = " bytea" + ((cardinalMany | cardinalOrder) ? "[]" : "");
 				} else if (et == eTyp.BOOLEAN) {
 					tmp = " boolean" + ((cardinalMany | cardinalOrder) ? "[]" : "");
@@ -3495,7 +3495,7 @@ for each row execute procedure {0}{4}trigger();",
 							tabname.ToLower(), GibSRS(iGeoSys), "POINT",
 							metadata.Dimension,
 							"\n", metadata.DbSchema.Length > 0 ? "'" + metadata.DbSchemaUnescaped + "', " : "");
-				} else if (et == eTyp.GANZZAHL) {
+				} else if (et == eTyp.Ganzzahl) {
 					tmp = " int" + ((cardinalMany | cardinalOrder) ? "[]" : "");
 				} else if (et == eTyp.GEOMETRIE) {
 					eEinheitTyp eEinh = eig.GibEinheit();
@@ -3529,7 +3529,7 @@ for each row execute procedure {0}{4}trigger();",
 					tabdef += String.Format(",{0}", "\n");
 					tabdef = tabdef + "    " + ncol + tmp + (opt ? STRICT ? " NOT" : " /*NOT*/" : "") + " NULL";
 					if (eig.IstLangtext()) {
-						tabdef = tabdef + " DEFAULT " + (et == eTyp.GANZZAHL ? "0" : "''");
+						tabdef = tabdef + " DEFAULT " + (et == eTyp.Ganzzahl ? "0" : "''");
 					}
 				}
 			}
@@ -3568,7 +3568,7 @@ for each row execute procedure {0}{4}trigger();",
 				        while (!e.IstBeendet()) {
 				            AnyType zwi = e.GibObjekt<Fachobjekt>().Gib(pname);
 				            eTyp ztyp = zwi.GibTyp();
-				            if (ztyp.Equals(eTyp.ZEICHENKETTE) || ztyp.Equals(eTyp.GANZZAHL)) {
+				            if (ztyp.Equals(eTyp.ZEICHENKETTE) || ztyp.Equals(eTyp.Ganzzahl)) {
 								String ze = ztyp.Equals(eTyp.ZEICHENKETTE) ? zwi.Gib<string>() : zwi.GibText();
 								if (nliste == null)
 								    nliste = AnyType.Erzeuge(ze, true);
@@ -3593,7 +3593,7 @@ for each row execute procedure {0}{4}trigger();",
 				    		zeile++;
 				    		string val = "???";
 				    		bool write = true;
-				    		if (lt == eTyp.GANZZAHL) {
+				    		if (lt == eTyp.Ganzzahl) {
 				    		    int eref = e.GibObjekt<int>();
 				    		    if (ipc == 1) {
 	 				    			val = "'" + oaname + "." + eref.ToString() + "'";

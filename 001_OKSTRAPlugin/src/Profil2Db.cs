@@ -407,7 +407,7 @@ namespace OKSTRAPlugin
                     {
                         z = "Das Anlegen der Datenbanktabellen wurde abgebrochen.";
                         OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow(z, "Warnung", MessageBoxButtons.OK, MessageBoxIcon.Warning, DialogResult.No);
-                        Umgebung.Melde(-1, z, eMeldTyp.Warnung, eProtokollTyp.ausnahme);
+                        Umgebung.Melde(-1, z, eMeldTyp.WARNUNG, eProtokollTyp.ausnahme);
                     }
 
                     Umgebung.Melde(-1, "Beende Erzeugung der Datenbanktabellen für Profil \"" + profilname + "\" (Datei " + profildateiname + ")", eMeldTyp.ZeigeStatus, eProtokollTyp.ausnahme);
@@ -456,7 +456,7 @@ namespace OKSTRAPlugin
                     {   // Abbruch
                         String z = "Die Überprüfung der Datenbanktabellen wurde abgebrochen.";
                         OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow(z, "Warnung", MessageBoxButtons.OK, MessageBoxIcon.Warning, DialogResult.No);
-                        Umgebung.Melde(-1, z, eMeldTyp.Warnung, eProtokollTyp.ausnahme);
+                        Umgebung.Melde(-1, z, eMeldTyp.WARNUNG, eProtokollTyp.ausnahme);
                     }
                     else
                     {

@@ -445,7 +445,7 @@ namespace OKSTRAPlugin
                         }
                     }
                     if(hasdiffer) {
-                        Umgebung.Melde(-1, "Langtexte bei Eigenschaft " + pname + " sind nicht plausibel. Anzahlen sind verschieden.", eMeldTyp.Warnung);
+                        Umgebung.Melde(-1, "Langtexte bei Eigenschaft " + pname + " sind nicht plausibel. Anzahlen sind verschieden.", eMeldTyp.WARNUNG);
                     }
                 }
                 // Values are written only when the lead list has entries and holds text.

@@ -155,7 +155,7 @@ namespace OKSTRAPlugin
 								AnyType atStation = foSP.Gib( "Station" );
 								// wir brauchen rein fachlich die alte Station
 								if( !atStation.IstUnbelegt() && !atStation.IstMehrwertig() &&
-									(atStation.GibTyp() == eTyp.Double) )
+									(atStation.GibTyp() == eTyp.DOUBLE) )
 								{
 									nCounterStat++;
 
@@ -254,7 +254,7 @@ namespace OKSTRAPlugin
 
 										// wir brauchen rein fachlich die alte Station
 										if( !atStation.IstUnbelegt() && !atStation.IstMehrwertig() &&
-											(atStation.GibTyp() == eTyp.Double) )
+											(atStation.GibTyp() == eTyp.DOUBLE) )
 										{
 											nCounterStat++;
 

@@ -380,7 +380,7 @@ namespace OKSTRAWerkzeug
 										string nodeName = alternativ.GibObjektartname() + ".";
 										if (wert.IstUnbelegt() || wert.GibTyp() != editiertesAttribut.GibTyp())
 											keyOk = false;
-										else if (editiertesAttribut.GibTyp() == eTyp.Zeichenkette)
+										else if (editiertesAttribut.GibTyp() == eTyp.ZEICHENKETTE)
 										{
 											isKeyDescription = true;
 											nodeName += wert.Gib<String>();
@@ -475,7 +475,7 @@ namespace OKSTRAWerkzeug
                                     break;
                                 case eTyp.Zahl : editierteSetzung.Setting = wert.Gib<double>();
                                     break;
-                                case eTyp.Zeichenkette : editierteSetzung.Setting = wert.Gib<string>();
+                                case eTyp.ZEICHENKETTE : editierteSetzung.Setting = wert.Gib<string>();
                                     break;
                                 // Setting types other than the four listed are not stored and
                                 // trigger no event.
@@ -628,7 +628,7 @@ namespace OKSTRAWerkzeug
                                         eTyp typ = attr != null ? attr.GibTyp() : eTyp.Unbekannt;
                                         accepted = false;
 
-                                        if (typ == eTyp.Zeichenkette)
+                                        if (typ == eTyp.ZEICHENKETTE)
                                         {
                                             int laengeK = attr.GibLaenge();
                                             int laengeN = attr.GibLaengeMin();
@@ -687,7 +687,7 @@ namespace OKSTRAWerkzeug
                                         eTyp typ = attr != null ? attr.GibTyp() : eTyp.Unbekannt;
                                         accepted = false;
 
-                                        if (typ == eTyp.Zeichenkette)
+                                        if (typ == eTyp.ZEICHENKETTE)
                                         {
                                             int laengeK = attr.GibLaenge();
                                             int laengeN = attr.GibLaengeMin();
@@ -739,7 +739,7 @@ namespace OKSTRAWerkzeug
                                 // sent.
                                 case EigenschaftProperty.Muster:
                                     wert = WandleWert(neuerWert, false, false, false, ref valid, ref wrapString);
-                                    if (wert.GibTyp() == eTyp.Zeichenkette)
+                                    if (wert.GibTyp() == eTyp.ZEICHENKETTE)
                                     {
                                         Navigator.SendeProfilEreignis(editierterEintrag, null, wert.Gib<string>());
                                     }
@@ -751,7 +751,7 @@ namespace OKSTRAWerkzeug
 
                                 case EigenschaftProperty.fachid:
                                     wert = WandleWert(neuerWert, false, false, false, ref valid, ref wrapString);
-                                    if (wert.GibTyp() == eTyp.Zeichenkette)
+                                    if (wert.GibTyp() == eTyp.ZEICHENKETTE)
                                     {
                                         string verweis = wert.Gib<string>();
                                         Verweistyp dt = Verweistyp.Unbekannt;
@@ -1038,7 +1038,7 @@ namespace OKSTRAWerkzeug
                     // branch never reports invalid input.
                     return AnyType.Erzeuge(wert.ToLower() == "ja" ? true : false);
 
-                case eTyp.Datum:
+                case eTyp.DATUM:
                     try
                     {
                         // Parsed with the current culture. Only year, month and day are kept, so
@@ -1104,7 +1104,7 @@ namespace OKSTRAWerkzeug
                     catch (Exception e) { string syserr = e.Message; }
                     break;
 
-                case eTyp.Zeichenkette:
+                case eTyp.ZEICHENKETTE:
                     try
                     {
                         // Surrounding quotes are stripped and no wrapping is requested. Example:
@@ -1165,7 +1165,7 @@ namespace OKSTRAWerkzeug
             string mld = (ausgabe as TextpufferAusgabe).GibPuffer();
 
             if (mld.Length > 0 && std != null)
-                std.Melde(-1, mld, eMeldTyp.Warnung);
+                std.Melde(-1, mld, eMeldTyp.WARNUNG);
             std = Oklabi_NET.Umgebung.Registriere(std);
 
             if (mld.Length > 0)

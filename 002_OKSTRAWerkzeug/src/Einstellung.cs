@@ -108,7 +108,7 @@ namespace OKSTRAWerkzeug
                     break;
                 case eEinstellung.Vergleichsgenauigkeit:
                 case eEinstellung.Koordinatengenauigkeit:
-                    m_eTyp = eTyp.Fließkommazahl;
+                    m_eTyp = eTyp.FLIESSKOMMAZAHL;
                     break;
                 case eEinstellung.Schlüsseltabelleneinbettung:
                 case eEinstellung.Symbole_verschmelzen:
@@ -577,7 +577,7 @@ namespace OKSTRAWerkzeug
                         case eTyp.Binäreingabe:
                             Umgebung.SetzeEinstellung<bool>(m_eEinstellung, (bool)m_Wert);
                             break;
-                        case eTyp.Fließkommazahl:
+                        case eTyp.FLIESSKOMMAZAHL:
                             Umgebung.SetzeEinstellung<double>(m_eEinstellung, (double)m_Wert);
                             break;
                         case eTyp.Texteingabe:
@@ -608,7 +608,7 @@ namespace OKSTRAWerkzeug
                 case eTyp.Ganzzahl:
                     m_Wert = Umgebung.GibEinstellung<int>(m_eEinstellung);
                     break;
-                case eTyp.Fließkommazahl:
+                case eTyp.FLIESSKOMMAZAHL:
                     m_Wert = Umgebung.GibEinstellung<double>(m_eEinstellung);
                     break;
                 case eTyp.Binäreingabe:

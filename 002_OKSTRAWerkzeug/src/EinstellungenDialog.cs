@@ -270,7 +270,7 @@ namespace OKSTRAWerkzeug {
                 break;
               case Oklabi_NET.eTyp.INTEGER:
               case Oklabi_NET.eTyp.FLIESSKOMMAZAHL:
-              case Oklabi_NET.eTyp.TEXT:
+              case Oklabi_NET.eTyp.Text:
               case Oklabi_NET.eTyp.DATEI: editBox = new Textfeld();
                 break;
               default: Fehlermeldung.Information("Wert kann nicht editiert werden.");

@@ -39,7 +39,7 @@ namespace OKSTRAWerkzeug
 				File.Delete(name);
 				toShow = SchreibeDatei(fi);
 				Text = "OKSTRA-Geometrieanzeige "+fi.Name;
-				Umgebung.Melde(-1,"Öffne Browser für: "+toShow,eMeldTyp.info,eProtokollTyp.nichts);
+				Umgebung.Melde(-1,"Öffne Browser für: "+toShow,eMeldTyp.INFO,eProtokollTyp.nichts);
 				leerzeigen = false;
 			}
 			if (leerzeigen) toShow = "about:blank";
@@ -59,7 +59,7 @@ namespace OKSTRAWerkzeug
 				toShow = SchreibeDatei(fi);
 				leerzeigen = false;
 				Text = "OKSTRA-Geometrieanzeige "+fi.Name;
-				Umgebung.Melde(-1,"Öffne Browser für: "+toShow,eMeldTyp.info,eProtokollTyp.nichts);
+				Umgebung.Melde(-1,"Öffne Browser für: "+toShow,eMeldTyp.INFO,eProtokollTyp.nichts);
 			}
 			if (leerzeigen) toShow = "about:blank";
 		}
@@ -147,7 +147,7 @@ namespace OKSTRAWerkzeug
 				string msg = ex.Message;
 				// Any failure while listing or deleting is reported as a missing directory, and
 				// the remaining deletions are skipped.
-				Umgebung.Melde(-1,"Verzeichnis \""+Anker+"\" wurde nicht gefunden.",eMeldTyp.fehler,eProtokollTyp.nichts);
+				Umgebung.Melde(-1,"Verzeichnis \""+Anker+"\" wurde nicht gefunden.",eMeldTyp.Fehler,eProtokollTyp.nichts);
 			}
 			toShow = "about:blank";		
 		}
@@ -192,7 +192,7 @@ namespace OKSTRAWerkzeug
 				catch (Exception ex)
 				{
 					string x = ex.Message;
-					Umgebung.Melde(-1,"Verzeichnis zu \""+msg+"\" wurde nicht gefunden.",eMeldTyp.fehler,eProtokollTyp.nichts);
+					Umgebung.Melde(-1,"Verzeichnis zu \""+msg+"\" wurde nicht gefunden.",eMeldTyp.Fehler,eProtokollTyp.nichts);
 				}
 				return (Application.StartupPath+"\\svg\\");
 			}

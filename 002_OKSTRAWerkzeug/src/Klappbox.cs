@@ -71,9 +71,9 @@ namespace OKSTRAWerkzeug
 					}
 					cb.SelectedItem = editiertesFeld.SubItems[editiertePosition].Text;
 				}
-				else if ((aSchema != null && (eintragDatentyp == eTyp.Boolean || aSchema.GibTyp() == eTyp.Boolean)) ||
+				else if ((aSchema != null && (eintragDatentyp == eTyp.BOOLEAN || aSchema.GibTyp() == eTyp.BOOLEAN)) ||
 					    werteliste != null || 
-					    (setting != null && (setting.Typ == eTyp.Boolean || setting.Werte != null)))
+					    (setting != null && (setting.Typ == eTyp.BOOLEAN || setting.Werte != null)))
 				{
 					cb.DropDownStyle = ComboBoxStyle.DropDownList;
 					cb.Items.Clear();

@@ -58,7 +58,7 @@ namespace OKSTRAWerkzeug
 			if (kanal2 != null)
 				Umgebung.Registriere(kanal2,eProtokollTyp.nichts);
 			else
-				Umgebung.Registriere(null);
+				Umgebung.Registriere((Protokollant)null);
 			if (kanal1 != null) kanal1.Vernichte();
 			if (ausgabe != null)
 			{
@@ -72,7 +72,7 @@ namespace OKSTRAWerkzeug
         {
             if (kanal1 == null)
             {
-                if (typ == eMeldTyp.hinweis || typ == eMeldTyp.protokoll)
+                if (typ == eMeldTyp.hinweis || typ == eMeldTyp.Protokoll)
                 {
                     if (msgListErr != null)
                     {
@@ -82,7 +82,7 @@ namespace OKSTRAWerkzeug
 						else if (msgListErr.Count == anzahlErr) msgListErr.Add("... weitere Meldungen folgen");
                     }
                 }
-                else if (typ == eMeldTyp.fehler)
+                else if (typ == eMeldTyp.Fehler)
                 {
                     if (msgListWarn != null)
                     {
@@ -121,12 +121,12 @@ namespace OKSTRAWerkzeug
 		/// </summary>
 		public int GibFehlerzahl (eMeldTyp typ)
 		{
-			if (typ == eMeldTyp.hinweis || typ == eMeldTyp.protokoll)
+			if (typ == eMeldTyp.hinweis || typ == eMeldTyp.Protokoll)
 			{
 				if (msgListErr == null) return 0;
 				return msgListErr.Count;
 			}
-			if (typ == eMeldTyp.fehler)
+			if (typ == eMeldTyp.Fehler)
 			{
 				if (msgListWarn == null) return 0;
 				return msgListWarn.Count;
@@ -139,11 +139,11 @@ namespace OKSTRAWerkzeug
 		/// </summary>
 		public List<string> GibFehlerliste (eMeldTyp typ)
 		{
-			if (typ == eMeldTyp.hinweis || typ == eMeldTyp.protokoll)
+			if (typ == eMeldTyp.hinweis || typ == eMeldTyp.Protokoll)
 			{
 				if (msgListErr != null) return msgListErr;
 			}
-			if (typ == eMeldTyp.fehler)
+			if (typ == eMeldTyp.Fehler)
 			{
 				if (msgListWarn != null) return msgListWarn;
 			}

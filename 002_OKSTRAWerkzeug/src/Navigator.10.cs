@@ -17,8 +17,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using Oklabi_NET;
-using OklabiNET_Forms;
-using OklabiPruef_NET;
+using Oklabi_NET_Forms;
+using OklabiPruefNET;
 using SHDocVw;
 
 
@@ -250,7 +250,7 @@ namespace OKSTRAWerkzeug
 			rekurs.Add(key, 0);
 			export.Verschiebe(fObj);
 			// die verwendeten Setzungen
-            Oklabi_NET.Eigenschaft[] eigs = oa.GibEigenschaften(true);
+            Oklabi_NET.Eigenschaft[] eigs = (Oklabi_NET.Eigenschaft[])oa.GibEigenschaften(true).ToArray(typeof(Oklabi_NET.Eigenschaft));
             // Artificial properties are followed only when a tool exists and its ZeigeImplizit
             // option is on (see the test below), or when the property is special.
             bool showImpl = tool == null || !tool.ZeigeImplizit;
@@ -317,7 +317,7 @@ namespace OKSTRAWerkzeug
                     // An association counts as required when it is not optional or its minimum
                     // cardinality (index 0) is above zero; required associations are always
                     // followed.
-                    bool bIsAssozList = (eigTyp == Oklabi_NET.eTyp.Assoziation && (!eig.IstOptional() || eig.GibKardinalitaet()[0] > 0));
+                    bool bIsAssozList = (eigTyp == Oklabi_NET.eTyp.Assoziation && (!eig.IstOptional() || (int)eig.GibKardinalitaet()[0] > 0));
                     if (eigTyp == Oklabi_NET.eTyp.Assoziation && val.GibTyp() == Oklabi_NET.eTyp.Assoziation)
                     {
                         // Any other association is followed only from levels 0 and 1, and only

@@ -25,6 +25,7 @@ namespace OKSTRAWerkzeug
 		private enum ObjektartBezug
 		{
 			Ohne,
+			Keiner = Ohne,
 			Herkunft,
 			Verweis,
 			Definition
@@ -331,7 +332,7 @@ namespace OKSTRAWerkzeug
 				{
 					Oklabi_NET.Eigenschaft en = entry.Eintrag as Oklabi_NET.Eigenschaft;
 					// Only relation properties are examined in the property branch.
-					if(en.GibTyp() == eTyp.Relation)
+					if(en.GibTyp() == eTyp.RELATION)
 					{
 						// Untersuche Relationen (Mindestkardinalität 1, Partnerobjektart nicht erlaubt)
 						Oklabi_NET.Objektart oa = en.GibObjektart();
@@ -551,7 +552,7 @@ namespace OKSTRAWerkzeug
 					if(ke.Typ == EintragArt.Eigenschaft)
 					{
 						Oklabi_NET.Eigenschaft eig = ke.Eintrag as Oklabi_NET.Eigenschaft;
-						if(eig.GibTyp() == eTyp.Relation && eig.GibAssoziation().IstKonzeptionell())
+						if(eig.GibTyp() == eTyp.RELATION && eig.GibAssoziation().IstKonzeptionell())
 						{
 							foreach(TreeNode kk in k.Nodes)
 							{

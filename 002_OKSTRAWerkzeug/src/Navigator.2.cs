@@ -16,7 +16,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Oklabi.NET.GUIElemente.WinForms;
 
 using Oklabi_NET;
 
@@ -140,7 +139,7 @@ namespace OKSTRAWerkzeug
                                 // both minimums to 1, and any other max with an owner minimum of 1
                                 // lowers both back to 0. Example: max set to 0 with owner min 0
                                 // gives min 1; max later set to 8 with owner min 1 gives min 0.
-                                if (!(profilEintrag.Eintrag as Eigenschaft).GibTyp().Equals(eTyp.Zeichenkette)) // Stringlänge verändern Minlänge!
+                                if (!(profilEintrag.Eintrag as Eigenschaft).GibTyp().Equals(eTyp.ZEICHENKETTE)) // Stringlänge verändern Minlänge!
                                 {
                                     if (profilEintrag.MaxLaenge == 0)
                                     {
@@ -632,7 +631,7 @@ namespace OKSTRAWerkzeug
                                                 if (profEintrag.MinLaenge == 0 && profEintrag.MaxLaenge == 0)
                                                     profEintrag.MaxLaenge = int.MaxValue;
                                                 break;
-                                            case eTyp.Zeichenkette:
+                                            case eTyp.ZEICHENKETTE:
                                                 profEintrag.Muster = isInEnumerator ? profil.GibMuster(enumer) : profil.GibMuster(eig);
                                                 profEintrag.MinLaenge = isInEnumerator ? profil.GibLaengeMin(enumer) : profil.GibLaengeMin(eig);
                                                 profEintrag.MaxLaenge = isInEnumerator ? profil.GibLaenge(enumer) : profil.GibLaenge(eig);
@@ -708,7 +707,7 @@ namespace OKSTRAWerkzeug
                             // just the object's id in Tag and a grey background, which ends the
                             // branch.
                             bool suchRekursiv = bZeigeRekursive || !FindeRekursion(knoten, foSub);
-                            tnNeu = ErzeugeUnterKnoten(knoten, suchRekursiv ? foSub : null, GibKnotenName(foSub), flagge, true);
+                            tnNeu = ErzeugeUnterKnoten(knoten, suchRekursiv ? foSub : null, GibKnotenName(foSub), flagge, true, false);
                             if (suchRekursiv)
                             {
                                 ErstelleNächsteEbene(tiefe + 1, tnNeu);
@@ -734,7 +733,7 @@ namespace OKSTRAWerkzeug
                             }
                         }
                     }
-                    else if (typ == eTyp.Koordinate)
+                    else if (typ == eTyp.KOORDINATE)
                     {
                         bool flagge = (bZeigeFehler ? aktObjName.Length > 0 : false);
                         // Only single coordinates get a child node; multivalued coordinates are
@@ -742,7 +741,7 @@ namespace OKSTRAWerkzeug
                         if (!value.IstMehrwertig())
                         {
                             Koordinate foKoord = value.Gib<Koordinate>();
-                            tnNeu = ErzeugeUnterKnoten(knoten, foKoord, "Koordinate", flagge, true);
+                            tnNeu = ErzeugeUnterKnoten(knoten, foKoord, "Koordinate", flagge, true, false);
                             ErstelleNächsteEbene(tiefe + 1, tnNeu);
                         }
                     }
@@ -767,7 +766,7 @@ namespace OKSTRAWerkzeug
                             {
                                 try
                                 {
-                                    tnNeu = EnumeriereTabelle(knoten, tiefe, tnNeu, eig: eig, enumer: enumer, prof: profil, eigList: eigList);
+                                    tnNeu = EnumeriereTabelle(knoten, tiefe, tnNeu, oa: null, asso: eig, eigEnumer: enumer, prof: profil, eigList: eigList);
                                 }
                                 catch (Exception) { } // Schlüsseltabelle nicht gefunden o.ä.
                             }

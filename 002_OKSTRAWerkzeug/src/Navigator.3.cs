@@ -43,7 +43,7 @@ namespace OKSTRAWerkzeug
                 zielObjektart = asso.GibAssoziation();
                 if (zielObjektart.IstErweiterbar())
                 {
-                    TreeNode[] erweiterungsKnoten = GibObjektartKnoten(zielObjektart, true, false, null, false);
+                    ArrayList erweiterungsKnoten = GibObjektartKnoten(zielObjektart, true, false, null, false);
                     foreach (TreeNode erweiterungsKnoten2 in erweiterungsKnoten)
                     {
                         object tag = erweiterungsKnoten2.Tag;
@@ -185,7 +185,7 @@ namespace OKSTRAWerkzeug
             {
                 string key = null;
                 bool bAllowed = true, bOwned = false, bExists = false;
-                if (typ == eTyp.Integer)
+                if (typ == eTyp.INTEGER)
                 {
                     int ival = enumer.GibObjekt<int>();
                     key = ival.ToString();
@@ -269,7 +269,7 @@ namespace OKSTRAWerkzeug
                             // key "7".
                             int ival = int.MinValue;
                             string strKey = null;
-                            if (typ == eTyp.Integer) {
+                            if (typ == eTyp.INTEGER) {
                                 ival = pEnum.GibObjekt<int>();
                                 strKey = ival.ToString();
                             }

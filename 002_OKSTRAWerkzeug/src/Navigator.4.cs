@@ -416,7 +416,7 @@ namespace OKSTRAWerkzeug
               {
                 // basic
                 attr = Umgebung.GibTextZuWert(eAufzaehlungen.oklabi, (int)value);
-                if (value == eTyp.zeichenkette)
+                if (value == eTyp.ZEICHENKETTE)
                 {
                   int attrLen = eig.GibLaenge();
                   // A MaxLaenge or MinLaenge of -1 means the profile sets no value, so the model's
@@ -434,7 +434,7 @@ namespace OKSTRAWerkzeug
                   withLength = true;
                   withMinLength = true;
                 }
-                else if (value == eTyp.ganzzahl || value == eTyp.dezimalzahl)
+                else if (value == eTyp.Ganzzahl || value == eTyp.dezimalzahl)
                 {
                   withBounds = true;
                   withLength = true;
@@ -525,7 +525,7 @@ namespace OKSTRAWerkzeug
                     "Verweistyp", attr, false, false, bModified, bObjektart);
                 }
               }
-              if (value.Equals(eTyp.zeichenkette))
+              if (value.Equals(eTyp.ZEICHENKETTE))
               {
                 attr = knEinTag.Muster;
                 // object.Equals also handles a null pattern on either side.

@@ -845,7 +845,7 @@ namespace OKSTRAWerkzeug
                 {
                     // Each element of the ArrayList is cast to eKoordRefSys and shown as its text
                     // from the KOORDREFSYS enumeration.
-                    sw.WriteLine(str + Umgebung.GibTextZuWert(eAufzaehlungen.KOORDREFSYS, (int)ekrs));
+                    sw.WriteLine(str + Umgebung.GibTextZuWert(eAufzaehlungen.KoordRefSys, (int)ekrs));
                     str = "                              ";
                 }
             }

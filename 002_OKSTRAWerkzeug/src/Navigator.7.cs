@@ -16,6 +16,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Oklabi_NET;
+using Version = Oklabi_NET.Version;
 
 namespace OKSTRAWerkzeug
 {
@@ -55,7 +56,7 @@ namespace OKSTRAWerkzeug
         // DATUM_ZEIT and LZAHL also pass through here. The switch in VerarbeiteBasisdatentyp
         // writes them with only cardinality and data type.
         if (typ == eTyp.DATUM_ZEIT_INTERVALL || typ == eTyp.DATUM_ZEIT || typ == eTyp.STRING ||
-            typ == eTyp.REAL || typ == eTyp.LZAHL || typ == eTyp.DOUBLE || typ == eTyp.INTEGER64)
+            typ == eTyp.Real || typ == eTyp.LZAHL || typ == eTyp.DOUBLE || typ == eTyp.INTEGER64)
         {
           result = VerarbeiteBasisdatentyp(profil, oArt, prop, typ, eigList, bKompakt, bVerbose, sw, indent, indent2);
         }
@@ -423,7 +424,7 @@ namespace OKSTRAWerkzeug
             zeile += " Bereich: " + von + werte[0] + " : " + werte[1] + bis;
           }
           goto case eTyp.DATUM_ZEIT;
-        case eTyp.REAL:
+        case eTyp.Real:
           ArrayList vonBisPlusGrenzeTypReal = (bIsInEnum ? profil.GibUntergrenze(rootPropEnum) : profil.GibUntergrenze(prop));
           ArrayList bisPlusGrenzeTypReal = (bIsInEnum ? profil.GibObergrenze(rootPropEnum) : profil.GibObergrenze(prop));
           int iLaengeReal = (bIsInEnum ? profil.GibLaenge(rootPropEnum) : profil.GibLaenge(prop));

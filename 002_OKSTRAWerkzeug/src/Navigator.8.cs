@@ -728,7 +728,7 @@ namespace OKSTRAWerkzeug
                     {
                         switch (ei.GibTyp())
                         {
-                            case eTyp.GANZZAHL:
+                            case eTyp.Ganzzahl:
                                 // Integer keys take the first free number from 42 upward, tested
                                 // as node text under tnSchema. Example: type X with nodes X.42 and
                                 // X.43 → key 44, sid X.44. idn is not reset between key
@@ -738,7 +738,7 @@ namespace OKSTRAWerkzeug
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge(42 + idn));
                                 sid = sid + (42 + idn);
                                 break;
-                            case eTyp.TEXT:
+                            case eTyp.Text:
                                 // Text keys use undef_ plus the counter. Example: after the
                                 // integer key above, a second text key is tested as X.44undef_2,
                                 // because sid and idn carry over.
@@ -755,10 +755,10 @@ namespace OKSTRAWerkzeug
                         {
                             // Long-text properties get placeholder values: 0 for integers,
                             // <undefiniert> for texts.
-                            case eTyp.GANZZAHL:
+                            case eTyp.Ganzzahl:
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge(0));
                                 break;
-                            case eTyp.TEXT:
+                            case eTyp.Text:
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge("<undefiniert>"));
                                 break;
                             default: break;

@@ -291,12 +291,15 @@ namespace OKSTRAWerkzeug
         /// Both events are static, so a subscribed instance method stays referenced until
         /// SchließeNavigator removes it; the constructor subscribes RegistriereÄnderung to both.
         /// </summary>
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public delegate void AttributGeändert(object sender, AttributGeändertEventArgs e);
+#endif
         public static event AttributGeändert OnAttributGeändert;
         /// <summary>
         /// Carries the changed attribute schema and its new value; the sender of the event is the
         /// data object that owns the attribute.
         /// </summary>
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public class AttributGeändertEventArgs : EventArgs
         {
             public AttributGeändertEventArgs(Eigenschaft att, AnyType wert)
@@ -321,6 +324,7 @@ namespace OKSTRAWerkzeug
                 }
             }
         }
+#endif
         /// <summary>
         ///   Gibt das editieren von Objekt-Attributen in den Navigator rein
         /// </summary>
@@ -336,13 +340,16 @@ namespace OKSTRAWerkzeug
                 OnAttributGeändert(obj, new AttributGeändertEventArgs(att, wert));
             }
         }
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public delegate void WertGeändert(object sender, WertGeändertEventArgs e);
+#endif
         public static event WertGeändert OnWertGeändert;
         /// <summary>
         /// Carries a new value, an old value and the role of the changed profile entry; the
         /// one-argument and role constructors set the old value to an empty string, and the
         /// two-value constructor leaves the role at Unbekannt.
         /// </summary>
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public class WertGeändertEventArgs : EventArgs
         {
             public WertGeändertEventArgs(Object wert, Object alt)
@@ -387,6 +394,7 @@ namespace OKSTRAWerkzeug
                 }
             }
         }
+#endif
         /// <summary>
         ///   Gibt das editieren von Profil-Daten in den Navigator rein
         /// </summary>
@@ -839,7 +847,7 @@ namespace OKSTRAWerkzeug
                         // attribute schema whose own type applies.
                         if (NavigatorObjekt.PrüfeTyp(entry, typeof(Oklabi_NET.Profil)))
                         {
-                            genTyp = eTyp.Zeichenkette;
+                            genTyp = eTyp.ZEICHENKETTE;
                             editBox = new Textfeld();
                             bReadOnly = !bAllowProfileEdit;
                         }
@@ -871,12 +879,12 @@ namespace OKSTRAWerkzeug
                                 if (attSchema.IstKennung())
                                 {
                                     bIsKey = true;
-                                    genTyp = eTyp.Aufzaehlung;
+                                    genTyp = eTyp.AUFZAEHLUNG;
                                 }
                                 else if (attSchema.IstLangtext())
                                 {
                                     bIsLangText = true;
-                                    genTyp = eTyp.Aufzaehlung;
+                                    genTyp = eTyp.AUFZAEHLUNG;
                                 }
                                 if (aktProfil != null)
                                 {
@@ -888,16 +896,16 @@ namespace OKSTRAWerkzeug
                             // editor opens.
                             switch (genTyp)
                             {
-                                case eTyp.Aufzaehlung:
+                                case eTyp.AUFZAEHLUNG:
                                     editBox = new Klappbox();
                                     break;
                                 case eTyp.Ganzzahl:
                                 case eTyp.Real:
-                                case eTyp.Zeichenkette:
+                                case eTyp.ZEICHENKETTE:
                                 case eTyp.Langtext:
                                     editBox = new Textfeld();
                                     break;
-                                case eTyp.Zeit:
+                                case eTyp.ZEIT:
                                     editBox = new Datumfeld();
                                     break;
                                 default:
@@ -914,7 +922,7 @@ namespace OKSTRAWerkzeug
                                 prEintragKnoten = null;
                             switch (genTyp)
                             {
-                                case eTyp.Zeichenkette:
+                                case eTyp.ZEICHENKETTE:
                                     // The row caption selects the facet: the minimum and maximum
                                     // length are edited as integers and are read-only for
                                     // attributes without variable length, and the pattern row is
@@ -943,7 +951,7 @@ namespace OKSTRAWerkzeug
                                     if (tvItem.Text.IndexOf("grenze ausgeschlossen") > 0)
                                     {
                                         editBox = new Klappbox();
-                                        genTyp = eTyp.Aufzaehlung;
+                                        genTyp = eTyp.AUFZAEHLUNG;
                                     }
                                     else if (tvItem.Text.StartsWith("Wert "))
                                     {

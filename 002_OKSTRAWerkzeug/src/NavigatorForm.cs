@@ -571,6 +571,16 @@ namespace OKSTRAWerkzeug
       }
     }
 
+    /// <summary>
+    /// Zeigt das Hilfedokument des Programms (im Profileditor dessen eigenes) über das Werkzeug an.
+    /// </summary>
+    protected void StarteHilfe(Form form, Control control)
+    {
+      OKSTRAWerkzeug tool = form as OKSTRAWerkzeug ?? Navigator.GibNavigator.Tool;
+      if (tool != null)
+        tool.Öffne_Hilfe(control ?? (object)form, EventArgs.Empty, tool.IstProfilEditor ? "Profileditor.htm" : "OKSTRAWerkzeug.htm");
+    }
+
     private static void OnIEQuit()
     {
       // Den Arbeitsbereich freigeben

@@ -10,7 +10,6 @@
  */
 using Microsoft.Win32;
 using OKSTRAPlugin;
-using OKSTRAWerkzeug.Forms;
 using Oklabi_NET;
 using System;
 using System.Collections;

@@ -166,9 +166,9 @@ namespace OKSTRAWerkzeug
 					// the protokollant.
 					return;
 				}
-				if (protokollant.GibFehlerzahl(eMeldTyp.Warnung) > 0) {
+				if (protokollant.GibFehlerzahl(eMeldTyp.WARNUNG) > 0) {
 					string strWarnungen = "";
-					foreach (string strZeile in protokollant.GibFehlerliste(eMeldTyp.Warnung))
+					foreach (string strZeile in protokollant.GibFehlerliste(eMeldTyp.WARNUNG))
 						strWarnungen += strZeile + "\n";
 					MessageBoxShow(strWarnungen + "Beim Lesen der Profile sind Warnungen ausgegeben worden. Bitte prüfen Sie auch das Protokoll."
 						,"Warnung", MessageBoxButtons.OK, MessageBoxIcon.Warning, DialogResult.No);

@@ -730,7 +730,7 @@ namespace OKSTRAWerkzeug
 			}
 		}
 
-		public void Entlade_Bestand(object sender, EventArgs e, Datenbestand export, ProgressBar fortschr)
+		public void Entlade_Bestand(object sender, EventArgs e, Datenbestand export, System.Windows.Forms.ProgressBar fortschr)
 		{
 			// When the navigator is open, it is moved out of the way during the export: it is no
 			// longer topmost if it was, and minimized otherwise. The finally block restores
@@ -795,7 +795,7 @@ namespace OKSTRAWerkzeug
 			}
 		}
 
-		private void Entladen_Click(object sender, EventArgs e, Datenbestand daten, Profil profil, ProgressBar fortschr, string exportFileName)
+		private void Entladen_Click(object sender, EventArgs e, Datenbestand daten, Profil profil, System.Windows.Forms.ProgressBar fortschr, string exportFileName)
 		{
 			// Callers without a dimension pass −1 on to the full overload.
 			Entladen_Click(sender, e, daten, profil, fortschr, exportFileName, -1);

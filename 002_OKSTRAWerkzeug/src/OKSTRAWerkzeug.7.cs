@@ -21,7 +21,7 @@ namespace OKSTRAWerkzeug
     /// <summary>
     /// Einstiegsklasse für das Prüfwerkzeug.
     /// </summary>
-    public partial class OKSTRAWerkzeug : Oklabi_NET_Forms.NavigatorForm
+    public partial class OKSTRAWerkzeug : NavigatorForm
     {
         /// <summary>
         /// Die vom Nutzer auszuwählende Fachbedeutungsliste.
@@ -172,7 +172,7 @@ namespace OKSTRAWerkzeug
                         // Shows a progress message while loading; the finally block clears it
                         // whether loading succeeds or fails.
                         Umgebung.Melde(-1, "Lade Fachbedeutungsliste... " + fblVersion.GibText(),
-                                            eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                                            eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                         // Replaces the version in Tag with the loaded list, which is the same
                         // cache the GewählteFBListe getter uses.
                         item.Tag = Fachbedeutungsliste.Erzeuge(fblVersion);
@@ -189,7 +189,7 @@ namespace OKSTRAWerkzeug
                     finally
                     {
                         Umgebung.Melde(-1, "",
-                                        eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                                        eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                     }
                 }
                 // The choice goes through the GewählteFBListe setter, which sets the check marks
@@ -779,7 +779,7 @@ namespace OKSTRAWerkzeug
                 fortschritt = new Oklabi_NET.ProgressBar(this.progressBar1, this.labelProgress);
                 Oklabi_NET.Umgebung.Registriere(this.fortschritt);
                 Umgebung.Melde(-1, "Bereite Geometriedarstellung vor...",
-                            eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                            eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                 // The list overload is used when several datasets were chosen. Both calls read
                 // GewählteFBListe, which may trigger its lazy load.
                 if (bestände != null)
@@ -787,7 +787,7 @@ namespace OKSTRAWerkzeug
                 else
                     OklabiPruefNET.OklabiPruef.ErzeugeSVG(bestandAnzeigen, this.GewählteFBListe, dateiname, this.proto, this.fortschritt, bTopologienAlsOverlays, protokolldatei);
                 Umgebung.Melde(-1, "",
-                        eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                        eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                 // Browser viewers get DateiHalten set before the URL is handed on; the in-tool
                 // view calls Zeige instead.
                 Geometrieanzeige g = new Geometrieanzeige(dateiname);
@@ -818,7 +818,7 @@ namespace OKSTRAWerkzeug
                     this.fortschritt = null;
                     Oklabi_NET.Umgebung.Registriere((Oklabi_NET.Fortschrittswaechter)null);
                     Umgebung.Melde(-1, "",
-                                    eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                                    eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                 }
                 // The log writer gets Vernichte in every case, before the log is opened below.
                 if (protokoll != null)
@@ -969,7 +969,7 @@ namespace OKSTRAWerkzeug
             // is cleared on failure or after the result is taken over.
             if (migrierend)
             {
-                this.MessageBoxShow("Es läuft gerade eine Migration. Bitte warten Sie auf die Fertigstellung."
+                MessageBoxShow("Es läuft gerade eine Migration. Bitte warten Sie auf die Fertigstellung."
                     , "Meldung", MessageBoxButtons.OK, MessageBoxIcon.Information, DialogResult.No);
                 return;
             }
@@ -994,7 +994,7 @@ namespace OKSTRAWerkzeug
                 return;
             }
             // Only interactive runs ask for confirmation; batch runs go straight on.
-            if (!IstBatch && this.MessageBoxShow("Die Migration eines Datenbestandes kann länger dauern. Wollen Sie die Migration durchführen?"
+            if (!IstBatch && MessageBoxShow("Die Migration eines Datenbestandes kann länger dauern. Wollen Sie die Migration durchführen?"
                             , "Migration bestätigen", MessageBoxButtons.YesNo, MessageBoxIcon.Question, DialogResult.Yes) == DialogResult.No)
                 return;
             // An open navigator is closed before migrating, in interactive mode only.
@@ -1045,10 +1045,10 @@ namespace OKSTRAWerkzeug
                 {
                     // The object count in the message is read before Vernichte.
                     Umgebung.Melde(-1, "Bereinige Datenbestand mit " + bestand2.GibAnzahl().ToString() + " Objekten...",
-                                                        eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                                                        eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                     bestand2.Vernichte();
                     Umgebung.Melde(-1, "",
-                                    eMeldTyp.Information, eProtokollTyp.Fortschritt);
+                                    eMeldTyp.Information, eProtokollTyp.FORTSCHRITT);
                 }
                 finally
                 {

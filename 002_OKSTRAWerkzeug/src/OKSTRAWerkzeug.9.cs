@@ -127,7 +127,7 @@ namespace OKSTRAWerkzeug
             if (kanal != null)
                 kanal.Invoke(message);
             else
-                Umgebung.Melde(-1, message, eMeldTyp.Status);
+                Umgebung.Melde(-1, message, eMeldTyp.status);
             return DialogResult.OK;
         }
 
@@ -145,10 +145,16 @@ namespace OKSTRAWerkzeug
             if (kanal != null)
                 kanal.Invoke(caption + ": " + message);
             else
-                Umgebung.Melde(-1, caption + ": " + message, eMeldTyp.Status);
+                Umgebung.Melde(-1, caption + ": " + message, eMeldTyp.status);
             if (buttons == MessageBoxButtons.OK)
                 return DialogResult.OK;
             return res;
+        }
+
+        public static DialogResult MessageBoxShow(string message, string caption,
+                                                  MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            return MessageBoxShow(message, caption, buttons, icon, DialogResult.OK);
         }
 
         public static DialogResult MessageBoxShow(string message, string caption,
@@ -163,7 +169,7 @@ namespace OKSTRAWerkzeug
             if (kanal != null)
                 kanal.Invoke(caption + ": " + message);
             else
-                Umgebung.Melde(-1, caption + ": " + message, eMeldTyp.Status);
+                Umgebung.Melde(-1, caption + ": " + message, eMeldTyp.status);
             // The default button chooses the batch answer: Button1 on YesNo or YesNoCancel gives
             // Yes, Button2 gives No, Button3 on YesNoCancel gives Cancel, and every other pairing,
             // for example OKCancel, falls back to res.
@@ -183,6 +189,9 @@ namespace OKSTRAWerkzeug
         /// overloads.
         /// </summary>
         public Melder Meldekanal { get { return kanal; } set { kanal = value; } }
+
+        /// <summary>Empfänger der Meldungen im Batch-Betrieb (siehe MessageBoxShow).</summary>
+        public delegate void Melder(string text);
 
         /// <summary>
         /// Toggles the list: a visible list is hidden; otherwise the panel is resized first and the
@@ -222,17 +231,17 @@ namespace OKSTRAWerkzeug
 
                     if (dq.Bestand != null)
                     {
-                        Umgebung.Melde(-1, "Bestimme Koordinatensystem...", eMeldTyp.Status, eProtokollTyp.Prozessdebugausgabe);
+                        Umgebung.Melde(-1, "Bestimme Koordinatensystem...", eMeldTyp.status, eProtokollTyp.Prozessdebugausgabe);
                         eKoordRefSys ls = dq.Bestand.GibKoordRefSys();
-                        lagesys = Umgebung.GibTextZuWert(eAufzaehlungen.EKoordRefSys, (int)ls);
-                        Umgebung.Melde(-1, "Bestimme Koordinatensystem...", eMeldTyp.Status, eProtokollTyp.Prozessdebugausgabe);
+                        lagesys = Umgebung.GibTextZuWert(eAufzaehlungen.eKoordRefSys, (int)ls);
+                        Umgebung.Melde(-1, "Bestimme Koordinatensystem...", eMeldTyp.status, eProtokollTyp.Prozessdebugausgabe);
                         eKoordRefSys hs = dq.Bestand.GibHoehensystem();
                         // If the height system is unbekannt or im_Lagesystem, hoehensys keeps the
                         // text it already holds: "unbekannt" for the first source, otherwise the
                         // previous source's value.
-                        if (hs != eKoordRefSys.unbekannt && hs != eKoordRefSys.im_Lagesystem)
-                            hoehensys = Umgebung.GibTextZuWert(eAufzaehlungen.EKoordRefSys, (int)hs);
-                        Umgebung.Melde(-1, "", eMeldTyp.Status, eProtokollTyp.Prozessdebugausgabe);
+                        if (hs != eKoordRefSys.Unbekannt && hs != eKoordRefSys.im_Lagesystem)
+                            hoehensys = Umgebung.GibTextZuWert(eAufzaehlungen.eKoordRefSys, (int)hs);
+                        Umgebung.Melde(-1, "", eMeldTyp.status, eProtokollTyp.Prozessdebugausgabe);
                     }
 
                     bool back = si % 2 == 0;

@@ -1,6 +1,6 @@
 namespace OKSTRAWerkzeug
 {
-    public partial class OKSTRAWerkzeug : OKSTRA.NavigatorForm
+    public partial class OKSTRAWerkzeug : NavigatorForm
     {
         private void InitializeComponent()
         {

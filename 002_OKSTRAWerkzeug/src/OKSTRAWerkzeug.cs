@@ -832,7 +832,8 @@ namespace OKSTRAWerkzeug
 			/// <summary>
 			/// es werden alle Meldungen auf die Konsole ausgegeben (Handle 1 KONOUT$)
 			/// </summary>
-			DebugKonsole = 10
+			DebugKonsole = 10,
+			NurDatei = Fehler
 		}
 		/// <summary>
 		/// Datei für der Protokoll

@@ -217,7 +217,7 @@ namespace OKSTRAWerkzeug
                                 // messages are forwarded to it, so they now go to the file as
                                 // well.
                                 batchProt = new BatchProtokollant(logfile, eProtokollTyp.STANDARD, null);
-                                Melde("Protokoll: " + str, eMeldTyp.MELDUNG);
+                                Melde("Protokoll: " + str, eMeldTyp.Meldung);
                             }
                             else
                             {
@@ -697,7 +697,7 @@ namespace OKSTRAWerkzeug
                                 else if (oper.Daten == Datenart.Datenbank
                                     || (oper.Daten == Datenart.Datei && oper.Format == Datenformat.SQLite))
                                 {
-                                    if (oper.Srs != eKoordRefSys.UNBEKANNT)
+                                    if (oper.Srs != eKoordRefSys.Unbekannt)
                                         Melde("Koordinatenreferenzsystem mehrfach angegeben, ignoriere " + oper.Srs.ToString(), eMeldTyp.DBG);
                                 }
                                 else
@@ -999,7 +999,7 @@ namespace OKSTRAWerkzeug
                     // counts, including -p.
                     foreach (String arg in args)
                     {
-                        Melde("    " + (bPass ? "****" : arg), eMeldTyp.MELDUNG);
+                        Melde("    " + (bPass ? "****" : arg), eMeldTyp.Meldung);
                         bPass = arg.StartsWith("-") && arg.Length > 1 && "passwort".StartsWith(arg.Substring(1).ToLower());
                     }
                     return;
@@ -1091,7 +1091,7 @@ namespace OKSTRAWerkzeug
                     // on the console and in the protocol, before it starts.
                     strText = DateTime.Now.ToString() + " " + op.Exekutor.Beschreibe(op);
                     MeldeKonsole(strText);
-                    Melde(strText, eMeldTyp.MELDUNG);
+                    Melde(strText, eMeldTyp.Meldung);
                     op.Fortschritt = batchProgress;
                     // A job with its own log file gets a separate STANDARD receiver for that job.
                     // The LADE_FEHLER receiver has no file; it forwards messages, feeds the
@@ -1157,7 +1157,7 @@ namespace OKSTRAWerkzeug
                     MeldeKonsole("");
                     strText = DateTime.Now.ToString() + "   ---> Operation durchgeführt";
                     MeldeKonsole(strText);
-                    Melde(strText, eMeldTyp.MELDUNG);
+                    Melde(strText, eMeldTyp.Meldung);
                 }
                 catch (Exception exa)
                 {
@@ -1169,7 +1169,7 @@ namespace OKSTRAWerkzeug
                     Melde(strText, eMeldTyp.ERROR);
                     strText = Ausnahme.GibAusnahmeText(exa);
                     MeldeKonsole(strText);
-                    Melde(strText, eMeldTyp.MELDUNG);
+                    Melde(strText, eMeldTyp.Meldung);
                     return;
                 }
                 finally
@@ -1496,7 +1496,7 @@ namespace OKSTRAWerkzeug
             /// </summary>
             public override void Melde(Int32 nr, String text, eMeldTyp typ)
             {
-                if (typ != eMeldTyp.MELDUNG)
+                if (typ != eMeldTyp.Meldung)
                 {
                     String strText;
                     eMeldTyp prefix = typ;
@@ -1648,7 +1648,7 @@ namespace OKSTRAWerkzeug
             {
                 if (kanal2 != null)
                     kanal2.Melde(npercent, mode);
-                if (mode == eFortTyp.PROZENT)
+                if (mode == eFortTyp.Prozent)
                 {
                     m_p = npercent;
                     m_c = 2;

@@ -1,0 +1,9 @@
+namespace OKSTRAWerkzeug
+{
+    public partial class Navigator
+    {
+        private void InitializeComponent()
+        {
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for the outside class library Oklabi_NET: the input and output converters of data
+// sets. Each converter keeps the options that the callers set; the formats follow in their own
+// files.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Oklabi_NET
+{
+    /// <summary>Reads a data set from a source.</summary>
+    public abstract class EingabeKonverter : OklabiObjekt
+    {
+        protected bool Profilerkennung;
+
+        public abstract Version GibVersion();
+        public virtual FblVersion GibFblVersion() { return null; }
+        public void SetzeProfilerkennung(bool ein) { Profilerkennung = ein; }
+
+        /// <summary>Loads the objects of the types the filter lets pass (all without filter).</summary>
+        public abstract Datenbestand Lade(Datenbestand ziel, Objektartfilter filter);
+
+        /// <summary>Object-type names of the source with their counts, without loading it into a data set.</summary>
+        protected abstract IDictionary<string, int> Zaehle();
+
+        public IEnumerable GibObjektarten() { return new ArrayList(new List<string>(Zaehle().Keys)); }
+        public int GibAnzahlObjekte(string objektart) { return Zaehle().TryGetValue(objektart, out int n) ? n : 0; }
+    }
+
+    /// <summary>Writes a data set to a destination.</summary>
+    public abstract class AusgabeKonverter : OklabiObjekt
+    {
+        protected bool Komprimiert, Profilerkennung;
+        protected int Dimension = 2;
+        protected FblVersion Fbl;
+        protected eSort Sortierung = eSort.NachSA2012;
+        protected readonly Dictionary<eMetadaten, string> Metadaten = new Dictionary<eMetadaten, string>();
+
+        public void Komprimiere(bool ein) { Komprimiert = ein; }
+        public void SetzeDimension(int dimension) { Dimension = dimension; }
+        public void SetzeFblVersion(FblVersion fbl) { Fbl = fbl; }
+        public void SetzeMetadaten(eMetadaten art, string wert) { Metadaten[art] = wert; }
+        public void SetzeProfilerkennung(bool ein) { Profilerkennung = ein; }
+        public void SetzeSortierung(eSort sortierung) { Sortierung = sortierung; }
+
+        /// <summary>A concordance file that lists for each written object its type and identifiers.</summary>
+        public void SetzeKonkordanz(DateiAusgabe datei, string kopf1, string kopf2, string kopf3)
+        {
+            throw new NotImplementedException("stand-in: SetzeKonkordanz");
+        }
+
+        public abstract void Entlade(Datenbestand bestand);
+    }
+}
