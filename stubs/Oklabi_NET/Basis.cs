@@ -8,7 +8,7 @@ using System.Globalization;
 namespace Oklabi_NET
 {
     /// <summary>Base of the library's objects; Vernichte releases what the object holds.</summary>
-    public class OklabiObjekt
+    public partial class OklabiObjekt
     {
         public virtual void Vernichte() { }
 
@@ -31,7 +31,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>The library's exception: a message with a severity.</summary>
-    public class Ausnahme : Exception
+    public partial class Ausnahme : Exception
     {
         private readonly eMeldTyp schwere;
 
@@ -54,13 +54,13 @@ namespace Oklabi_NET
     }
 
     /// <summary>Thrown when a value that may only be read is to be changed.</summary>
-    public class NurLesen : Ausnahme
+    public partial class NurLesen : Ausnahme
     {
         public NurLesen(string text) : base(text, eMeldTyp.WARNUNG) { }
     }
 
     /// <summary>Thrown when a profile file or a profile entry cannot be read.</summary>
-    public class ProfilFehler : Ausnahme
+    public partial class ProfilFehler : Ausnahme
     {
         public ProfilFehler(string text, Exception innen = null) : base(text, eMeldTyp.Fehler, innen) { }
     }
@@ -69,7 +69,7 @@ namespace Oklabi_NET
     /// Walks a list. It serves both styles the callers use: MoveNext/Current (starts before the
     /// first element) and IstBeendet/GibObjekt/Weiter (starts on the first element).
     /// </summary>
-    public class Enumerator : IEnumerator, IEnumerable
+    public partial class Enumerator : IEnumerator, IEnumerable
     {
         private readonly IList liste;
         private int index = -1;
@@ -103,7 +103,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A set of object types; an object passes when its type or one of its base types is in it.</summary>
-    public class Objektartfilter : OklabiObjekt
+    public partial class Objektartfilter : OklabiObjekt
     {
         private readonly List<object> arten = new List<object>();
         private bool invertiert;
@@ -131,7 +131,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A date with time.</summary>
-    public class Datum : OklabiObjekt
+    public partial class Datum : OklabiObjekt
     {
         internal DateTime Wert;
 
@@ -168,7 +168,7 @@ namespace Oklabi_NET
 namespace Oklabi_NET_Forms
 {
     /// <summary>Helpers for texts of the data model.</summary>
-    public static class OklabiManaged
+    public static partial class OklabiManaged
     {
         /// <summary>Turns the escapes \n, \t, \\ and \uXXXX into their characters.</summary>
         public static string Unescape(string text)

@@ -9,7 +9,7 @@ using System.Linq;
 namespace Oklabi_NET
 {
     /// <summary>One or more typed values: text, numbers, dates, booleans, geometries, objects.</summary>
-    public class AnyType : OklabiObjekt
+    public partial class AnyType : OklabiObjekt
     {
         internal readonly List<object> Werte = new List<object>();
         private bool geordnet;
@@ -156,7 +156,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>An object of a data set: its type, identifiers and the values of its properties.</summary>
-    public class Fachobjekt : OklabiObjekt, IComparable
+    public partial class Fachobjekt : OklabiObjekt, IComparable
     {
         private static long naechsteNummer;
         private readonly Objektart objektart;
@@ -165,6 +165,7 @@ namespace Oklabi_NET
         private ulong identifizierer;
         private int internId;
         private int benutzerattribut;
+        internal string Quellkennung;
         internal readonly List<Fremdobjekt> Fremde = new List<Fremdobjekt>();
 
         internal Fachobjekt(Objektart objektart, Datenbestand bestand)
@@ -208,10 +209,13 @@ namespace Oklabi_NET
         /// <summary>True when the type has a property of that name.</summary>
         public bool HatEigenschaft(string name) { return objektart.Eigenschaft(name) != null; }
 
-        /// <summary>The value of a property (unset: an empty value); InternId and Oklabinummer are the object's numbers.</summary>
+        /// <summary>
+        /// The value of a property (unset: an empty value). InternId is the object's key in its
+        /// source (its identifier when it has none), Oklabinummer its identifier.
+        /// </summary>
         public AnyType Gib(string name)
         {
-            if (name == "InternId") return AnyType.Erzeuge(internId);
+            if (name == "InternId") return AnyType.Erzeuge((object)(Quellkennung ?? identifizierer.ToString()));
             if (name == "Oklabinummer") return AnyType.Erzeuge((int)identifizierer);
             return Werte.TryGetValue(name, out AnyType a) ? a : AnyType.Erzeuge((object)null);
         }
@@ -309,7 +313,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A data set of one version with its objects, profile and coordinate system.</summary>
-    public class Datenbestand : OklabiObjekt, IComparable
+    public partial class Datenbestand : OklabiObjekt, IComparable
     {
         private static readonly Dictionary<Version, Datenbestand> standard = new Dictionary<Version, Datenbestand>();
         private Version version;

@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 namespace Oklabi_NET
 {
     /// <summary>A coordinate: position, optional height, coordinate and height system.</summary>
-    public class Koordinate : OklabiObjekt
+    public partial class Koordinate : OklabiObjekt
     {
         internal double x, y, z = double.NaN;
         internal eKoordRefSys krs, hs;
@@ -42,7 +42,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A geometry of one type (point, line, polygon, ...) in one coordinate system.</summary>
-    public class Geometrie : OklabiObjekt
+    public partial class Geometrie : OklabiObjekt
     {
         internal eGeoTyp Typ;
         internal eKoordRefSys Krs;
@@ -88,7 +88,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A point geometry.</summary>
-    public class GeoPunkt : Geometrie
+    public partial class GeoPunkt : Geometrie
     {
         public static Geometrie Erzeuge(Koordinate k)
         {
@@ -102,13 +102,13 @@ namespace Oklabi_NET
     }
 
     /// <summary>Transforms coordinates between the coordinate systems it supports.</summary>
-    public class Transformierer : OklabiObjekt
+    public partial class Transformierer : OklabiObjekt
     {
         public bool IstUnterstuetzt(eKoordRefSys krs) { return false; }
     }
 
     /// <summary>A transformer for single coordinates; the coordinate is changed in place.</summary>
-    public class ProjTransformierer : Transformierer
+    public partial class ProjTransformierer : Transformierer
     {
         public void Transformiere(Koordinate k, eKoordRefSys ziel, bool mitGitter) { throw new NotImplementedException("stand-in: ProjTransformierer"); }
     }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace Oklabi_NET
 {
     /// <summary>Reads a data set from a source.</summary>
-    public abstract class EingabeKonverter : OklabiObjekt
+    public abstract partial class EingabeKonverter : OklabiObjekt
     {
         protected bool Profilerkennung;
 
@@ -27,7 +27,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Writes a data set to a destination.</summary>
-    public abstract class AusgabeKonverter : OklabiObjekt
+    public abstract partial class AusgabeKonverter : OklabiObjekt
     {
         protected bool Komprimiert, Profilerkennung;
         protected int Dimension = 2;
@@ -42,10 +42,19 @@ namespace Oklabi_NET
         public void SetzeProfilerkennung(bool ein) { Profilerkennung = ein; }
         public void SetzeSortierung(eSort sortierung) { Sortierung = sortierung; }
 
-        /// <summary>A concordance file that lists for each written object its type and identifiers.</summary>
-        public void SetzeKonkordanz(DateiAusgabe datei, string kopf1, string kopf2, string kopf3)
+        internal DateiAusgabe Konkordanz;
+        internal string Trenner = ";", Quote = "\"";
+
+        /// <summary>
+        /// A concordance file that lists for each written object its type, its key in the file and
+        /// its identifier, with the given field separator, quote and comment character.
+        /// </summary>
+        public void SetzeKonkordanz(DateiAusgabe datei, string trenner, string quote, string kommentar)
         {
-            throw new NotImplementedException("stand-in: SetzeKonkordanz");
+            Konkordanz = datei;
+            Trenner = trenner;
+            Quote = quote;
+            datei.SchreibeZeile(kommentar + "Objektart" + trenner + "Kennung" + trenner + "Identifizierer");
         }
 
         public abstract void Entlade(Datenbestand bestand);

@@ -13,7 +13,7 @@ using Oklabi_NET_Forms;
 namespace Oklabi_NET
 {
     /// <summary>A data model such as OKSTRA or IDMVU.</summary>
-    public class Fachmodell : OklabiObjekt
+    public partial class Fachmodell : OklabiObjekt
     {
         private static readonly Dictionary<string, Fachmodell> modelle = new Dictionary<string, Fachmodell>();
         private readonly string name;
@@ -41,7 +41,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A version of a data model with its object types.</summary>
-    public class Version : OklabiObjekt
+    public partial class Version : OklabiObjekt
     {
         private static List<Version> alle;
         private readonly Fachmodell modell;
@@ -158,14 +158,14 @@ namespace Oklabi_NET
     }
 
     /// <summary>The target side of a relation; every object type is one.</summary>
-    public class Assoziation : OklabiObjekt
+    public partial class Assoziation : OklabiObjekt
     {
         protected string name;
         public string GibName() { return name; }
     }
 
     /// <summary>An object type of a version, read from its schema file.</summary>
-    public class Objektart : Assoziation, IComparable<Objektart>
+    public partial class Objektart : Assoziation, IComparable<Objektart>
     {
         private readonly Version version;
         private readonly string schema;
@@ -307,7 +307,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A property of an object type.</summary>
-    public class Eigenschaft : OklabiObjekt
+    public partial class Eigenschaft : OklabiObjekt
     {
         private readonly Objektart objektart;
         private readonly XElement def;

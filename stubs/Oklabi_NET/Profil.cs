@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Oklabi_NET
 {
-    public class Profil : OklabiObjekt
+    public partial class Profil : OklabiObjekt
     {
         private static readonly Dictionary<Version, Profil> standard = new Dictionary<Version, Profil>();
         private static readonly List<string> profildateien = new List<string>();

@@ -6,7 +6,7 @@ using System.Collections;
 namespace Oklabi_NET
 {
     /// <summary>Fetches a document over HTTP (GET or POST) into a local file.</summary>
-    public class HttpEingabe : OklabiObjekt
+    public partial class HttpEingabe : OklabiObjekt
     {
         private string url, request, payload, user, passwort, pfad, fehler = "";
         private bool post;
@@ -23,26 +23,26 @@ namespace Oklabi_NET
     }
 
     /// <summary>An object of a foreign data set.</summary>
-    public class Fremdobjekt : OklabiObjekt
+    public partial class Fremdobjekt : OklabiObjekt
     {
         public void Verknuepfe(Fachobjekt fo) { throw new NotImplementedException("stand-in: Fremdobjekt"); }
     }
 
     /// <summary>A data set of a neighbouring standard, searchable by key.</summary>
-    public class Fremddatenbestand : OklabiObjekt
+    public partial class Fremddatenbestand : OklabiObjekt
     {
         public int GibAnzahl() { throw new NotImplementedException("stand-in: Fremddatenbestand"); }
         public Fremdobjekt Suche(string kennung) { throw new NotImplementedException("stand-in: Fremddatenbestand"); }
     }
 
     /// <summary>Reads ISYBAU XML files.</summary>
-    public static class IsybauObjekt
+    public static partial class IsybauObjekt
     {
         public static Fremddatenbestand Importiere(DateiEingabe eingabe) { throw new NotImplementedException("stand-in: IsybauObjekt"); }
     }
 
     /// <summary>Builds objects of a data set from database rows and links them afterwards.</summary>
-    public class DBImporteur : OklabiObjekt
+    public partial class DBImporteur : OklabiObjekt
     {
         public static DBImporteur Erzeuge(Datenbestand bestand) { throw new NotImplementedException("stand-in: DBImporteur"); }
         public void Uebernimm(string objektart, AnyType id, string eigenschaft, string spalte, AnyType wert, bool mehrwertig, bool geordnet) { }
@@ -56,7 +56,7 @@ namespace OklabiPruefNET
     using Oklabi_NET;
 
     /// <summary>Checks data sets and draws them as SVG.</summary>
-    public static class OklabiPruef
+    public static partial class OklabiPruef
     {
         public static void Pruefe(Datenbestand bestand, Fachbedeutungsliste fbl, DateiProtokollant protokoll, Fortschrittswaechter fortschritt, bool mitProfil, bool mitFbl, string protokolldatei)
         {

@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Oklabi_NET
 {
-    public static class Umgebung
+    public static partial class Umgebung
     {
         private static readonly object sperre = new object();
         private static Dictionary<eEinstellung, string> werte;
@@ -18,10 +18,10 @@ namespace Oklabi_NET
         private static Abbruchsignal abbruch;
         private static Transformierer transformierer;
 
-        /// <summary>The folder of the programs (where Oklabi_NET.dll lies).</summary>
+        /// <summary>The folder of the programs (where Oklabi_NET.dll lies, also when it runs from a shadow copy).</summary>
         internal static string GibProgrammverzeichnis()
         {
-            return Path.GetDirectoryName(typeof(Umgebung).Assembly.Location);
+            return Path.GetDirectoryName(new Uri(typeof(Umgebung).Assembly.CodeBase).LocalPath);
         }
 
         /// <summary>The stand-in's data folder: schemas, subject codes, profiles.</summary>
@@ -68,6 +68,7 @@ namespace Oklabi_NET
                 { eEinstellung.Gitterdateienordner, Path.Combine(daten, "gitter") },
                 { eEinstellung.Ort_XML_Schema, Path.Combine(daten, "schema") },
                 { eEinstellung.Protokollpfad, GibProgrammverzeichnis() },
+                { eEinstellung.AusgabeDatei, Path.Combine(GibProgrammverzeichnis(), "OKSTRA-Werkzeug.log") },
             };
         }
 
@@ -246,7 +247,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Receives messages; derived classes write them somewhere.</summary>
-    public class Protokollant : OklabiObjekt
+    public partial class Protokollant : OklabiObjekt
     {
         public Protokollant() { }
         public virtual void Melde(int nr, string text, eMeldTyp typ) { }
@@ -254,7 +255,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Writes each message as a line "Typ: text" to an output file.</summary>
-    public class DateiProtokollant : Protokollant
+    public partial class DateiProtokollant : Protokollant
     {
         private DateiAusgabe ausgabe;
 
@@ -270,7 +271,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Collects messages in a text buffer.</summary>
-    public class TextpufferProtokollant : Protokollant
+    public partial class TextpufferProtokollant : Protokollant
     {
         private TextpufferAusgabe ausgabe;
 
@@ -283,20 +284,20 @@ namespace Oklabi_NET
     }
 
     /// <summary>Receives progress reports.</summary>
-    public class Fortschrittswaechter : OklabiObjekt
+    public partial class Fortschrittswaechter : OklabiObjekt
     {
         public virtual void Melde(int wert, eFortTyp typ) { }
     }
 
     /// <summary>A cancel signal; Empfange tells whether it has fired.</summary>
-    public class Abbruchsignal : OklabiObjekt
+    public partial class Abbruchsignal : OklabiObjekt
     {
         protected volatile bool ausgeloest;
         public virtual bool Empfange() { return ausgeloest; }
     }
 
     /// <summary>A version of a subject-code list: main and sub version and the Land.</summary>
-    public class FblVersion : OklabiObjekt
+    public partial class FblVersion : OklabiObjekt
     {
         private int haupt, unter;
         private string land = "";
@@ -324,7 +325,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>A subject-code list read from the files fb-&lt;Land&gt;-&lt;nr&gt;.csv (lines "code;text").</summary>
-    public class Fachbedeutungsliste : OklabiObjekt
+    public partial class Fachbedeutungsliste : OklabiObjekt
     {
         private FblVersion version;
         internal readonly Dictionary<string, string> Eintraege = new Dictionary<string, string>();
@@ -337,10 +338,10 @@ namespace Oklabi_NET
             return Directory.GetFiles(ordner, muster);
         }
 
+        /// <summary>The list of a version from its files; without a file the list is empty.</summary>
         public static Fachbedeutungsliste Erzeuge(FblVersion v)
         {
             string[] dateien = Dateien(v);
-            if (dateien.Length == 0) throw new Ausnahme("Keine Fachbedeutungsliste zur Version " + v);
             Fachbedeutungsliste fbl = new Fachbedeutungsliste { version = v };
             foreach (string datei in dateien)
                 foreach (string zeile in File.ReadAllLines(datei))

@@ -18,7 +18,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Shows progress reports on a progress bar and its label.</summary>
-    public class ProgressBar : Fortschrittswaechter
+    public partial class ProgressBar : Fortschrittswaechter
     {
         private readonly Label label;
         private int schritte;
@@ -50,7 +50,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>The cancel signal of a stop button: Klick fires it.</summary>
-    public class CancelButton : Abbruchsignal
+    public partial class CancelButton : Abbruchsignal
     {
         private readonly Button knopf;
 
@@ -66,7 +66,7 @@ namespace Oklabi_NET
     }
 
     /// <summary>Writes messages into a message box and the last status into a status box.</summary>
-    public class StatusText : Protokollant
+    public partial class StatusText : Protokollant
     {
         private readonly TextBox meldungen, status;
 
