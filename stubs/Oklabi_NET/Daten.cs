@@ -249,8 +249,12 @@ namespace Oklabi_NET
             Eigenschaft e = Pruefe(name);
             if (!Werte.TryGetValue(name, out AnyType a)) Werte[name] = a = AnyType.Erzeuge((object)null);
             if (wert == null) return;
-            a.Werte.AddRange(wert.Werte);
-            foreach (object neu in wert.Werte) InversSetzen(e, neu);
+            foreach (object neu in wert.Werte)
+            {
+                if (neu is Fachobjekt && a.Werte.Contains(neu)) continue;
+                a.Werte.Add(neu);
+                InversSetzen(e, neu);
+            }
         }
 
         public void Loesche(string name)

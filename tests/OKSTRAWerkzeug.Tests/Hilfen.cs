@@ -21,8 +21,14 @@ namespace OKSTRAWerkzeug.Tests
 
         internal static string Testdatei(string name) { return Path.Combine(Programmverzeichnis, "testdaten", name); }
 
-        /// <summary>The main window of the tool, created as Tools.Main does.</summary>
-        internal static OKSTRAWerkzeug Werkzeug() { return new OKSTRAWerkzeug(false); }
+        /// <summary>The main window of the tool, created and shown as Tools.Main does.</summary>
+        internal static OKSTRAWerkzeug Werkzeug()
+        {
+            OKSTRAWerkzeug w = new OKSTRAWerkzeug(false);
+            w.Show();
+            Application.DoEvents();
+            return w;
+        }
 
         /// <summary>A menu entry reached through its captions, e.g. "Bearbeiten", "Migrieren...".</summary>
         internal static ToolStripMenuItem Menue(Form form, params string[] pfad)
