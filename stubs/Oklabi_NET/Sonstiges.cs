@@ -1,27 +1,10 @@
-// Stand-in for the outside class library Oklabi_NET: HTTP input, foreign data sets (ISYBAU), the
-// database importer and the checker (OklabiPruefNET).
+// Stand-in for the outside class library Oklabi_NET: foreign data sets (ISYBAU), the database
+// importer and the checker (OklabiPruefNET).
 using System;
 using System.Collections;
 
 namespace Oklabi_NET
 {
-    /// <summary>Fetches a document over HTTP (GET or POST) into a local file.</summary>
-    public partial class HttpEingabe : OklabiObjekt
-    {
-        private string url, request, payload, user, passwort, pfad, fehler = "";
-        private bool post;
-
-        public static HttpEingabe Erzeuge() { return new HttpEingabe(); }
-        public void SetzeURL(string url) { this.url = url; }
-        public void SetzeRequest(string request) { this.request = request; }
-        public void SetzePayload(string payload) { this.payload = payload; }
-        public void SetzePostRequest(bool post) { this.post = post; }
-        public void SetzeUser(string user) { this.user = user; }
-        public void SetzePassword(string passwort) { this.passwort = passwort; }
-        public string GibFehlermeldung() { return fehler; }
-        public string GibPfadname() { throw new NotImplementedException("stand-in: HttpEingabe"); }
-    }
-
     /// <summary>An object of a foreign data set.</summary>
     public partial class Fremdobjekt : OklabiObjekt
     {
