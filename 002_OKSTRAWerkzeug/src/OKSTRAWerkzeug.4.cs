@@ -698,6 +698,10 @@ namespace OKSTRAWerkzeug
 		{
 			ToolStripMenuItem menuEntry;
 
+			// Komprimiere reads the check marks, as the menu handlers set them.
+			komprimierenXMLToolStripMenuItem.Checked = bKomp && bXML && !bSqlite;
+			komprimierenCTEToolStripMenuItem.Checked = bKomp && !bXML && !bSqlite;
+
 			if (bSqlite)
 			{
 				menuEntry = unloadSpatiaLiteDB;

@@ -686,13 +686,13 @@ namespace OKSTRAWerkzeug
                 // dialog instead.
                 try
                 {
+                    fLesen = (string)sender;
                     if (bSqlite)
                     {
                         asSqlite = true;
                     }
                     else
                     {
-                        fLesen = (string)sender;
                         if (fLesen.ToLower().EndsWith(".db") || fLesen.ToLower().EndsWith(".sqlite"))
                         {
                             asSqlite = true;

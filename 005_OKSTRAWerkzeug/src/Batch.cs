@@ -54,14 +54,15 @@ namespace OKSTRAWerkzeug
                 {
                     // A 160x50 window over a 300x600 buffer gives room for long progress lines and
                     // for scrollback. If the screen cannot take these sizes, the
-                    // ArgumentOutOfRangeException is caught and only the notice survives. The
+                    // exception (ArgumentOutOfRangeException, or NotSupportedException where the
+                    // console cannot be sized at all) is caught and only the notice survives. The
                     // steps that ran before the failing setter keep their effect.
                     Console.WindowWidth = 160;
                     Console.WindowHeight = 50;
                     Console.BufferHeight = 600;
                     Console.BufferWidth = 300;
                 }
-                catch (System.ArgumentOutOfRangeException aex)
+                catch (System.Exception aex)
                 {
                     String strMeldSys = aex.Message;
                     strMeldSysF = "Die Fenstergröße kann nicht angepasst werden.";
@@ -1798,7 +1799,7 @@ namespace OKSTRAWerkzeug
 
             internal static bool IsOutputRedirected
             {
-                get { return FileType.Char != GetFileType(GetStdHandle(StdHandle.StdOut)); }
+                get { return Console.IsOutputRedirected; }
             }
 
             /// <summary>

@@ -306,10 +306,10 @@ namespace Oklabi_NET
         public static FblVersion Erzeuge(int haupt, int unter) { return Erzeuge(haupt, unter, "alle"); }
         public static FblVersion Erzeuge(int haupt, int unter, string land) { return new FblVersion { haupt = haupt, unter = unter, land = land ?? "" }; }
 
-        /// <summary>Reads "1.6" or "1.6 Bayern"; a text that is not a version gives one whose text holds "?".</summary>
+        /// <summary>Reads "1.6" or "1.6 Bayern", also after the word "Fachbedeutungen"; a text that is not a version gives one whose text holds "?".</summary>
         public static FblVersion Erzeuge(string text)
         {
-            string[] teile = (text ?? "").Trim().Split(new[] { ' ' }, 2);
+            string[] teile = (text ?? "").Trim().Replace("Fachbedeutungen ", "").Trim().Split(new[] { ' ' }, 2);
             string[] nr = teile[0].Split('.');
             if (nr.Length == 2 && int.TryParse(nr[0], out int h) && int.TryParse(nr[1], out int u))
                 return Erzeuge(h, u, teile.Length > 1 ? teile[1] : "alle");
