@@ -45,6 +45,19 @@ namespace OKSTRAPlugin
 		private Button buttonAbbrechen;
 		private CheckBox checkBoxGeoReduz;
 
+		public DBAuswahl(string datenbank, bool reset, OKSTRAWerkzeug.OKSTRAWerkzeug tool)
+		{
+			InitializeComponent();
+			this.tool = tool;
+			this.labelDatenbank.Text += datenbank;
+			this.checkBoxReset.Checked = reset;
+			// Tag arrays aligned with the items of the designer code
+			this.comboBoxSRS.Tag = new eKoordRefSys[] { eKoordRefSys.DHDN_GK2, eKoordRefSys.DHDN_GK3, eKoordRefSys.DHDN_GK4, eKoordRefSys.DHDN_GK5,
+				eKoordRefSys.ETRS89_UTM32, eKoordRefSys.ETRS89_UTM33, eKoordRefSys.GK3, eKoordRefSys.GK4, eKoordRefSys.GK5,
+				eKoordRefSys.WGS84_LATLON, eKoordRefSys.ETRS89_LATLON, eKoordRefSys.Unbekannt };
+			this.comboBoxKodierung.Tag = new String[] { "UTF8", "LATIN1" };
+		}
+
 		/// <summary>
 		/// A missing or empty setting list leaves that control as it is. SetzeVersionen also sets
 		/// checkBoxExpress, so calling it after this method replaces the stored express value.
@@ -242,7 +255,7 @@ namespace OKSTRAPlugin
 			}
 		}
 		/// <summary>
-		/// checkBoxReset starts checked and disabled, and nothing in this class changes it.
+		/// checkBoxReset is disabled; the constructor's reset argument checks or clears it.
 		/// </summary>
 		public bool Überschreiben
 		{

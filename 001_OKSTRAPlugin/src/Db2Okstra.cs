@@ -1766,8 +1766,8 @@ namespace OKSTRAPlugin
                         }
                         else
                         {
-                            // Values that are not DateTime are cast to NpgsqlTimeStamp.
-                            NpgsqlTimeStamp dt = (NpgsqlTimeStamp)(val);
+                            // Values that are not DateTime are cast to NpgsqlDateTime.
+                            NpgsqlDateTime dt = (NpgsqlDateTime)(val);
                             if (e.GibEinheit() == eEinheitTyp.E120)
                             {
                                 jahr = dt.Year;
@@ -1777,7 +1777,7 @@ namespace OKSTRAPlugin
                             else if (e.GibEinheit() == eEinheitTyp.E137)
                             {
                                 stunde = dt.Time.Hours;
-                                minute = dt.Minutes;
+                                minute = dt.Minute;
                                 sekunde = dt.Time.Seconds;
                             }
                         }
@@ -1785,7 +1785,7 @@ namespace OKSTRAPlugin
                     }
                     else
                     {
-                        NpgsqlTimeStamp[] dtArr = null;
+                        NpgsqlDateTime[] dtArr = null;
                         DateTime[]? dtArr2=null;
                         int len = 0;
                         if (val != null)
@@ -1797,7 +1797,7 @@ namespace OKSTRAPlugin
                             }
                             else 
                             {
-                                dtArr = (NpgsqlTimeStamp[])(val);
+                                dtArr = (NpgsqlDateTime[])(val);
                                 len = dtArr.Length;
                             }
                         }
@@ -1834,7 +1834,7 @@ namespace OKSTRAPlugin
                                 }
                                 else
                                 {
-                                    NpgsqlTimeStamp dt = (NpgsqlTimeStamp)dtArr[ii++];
+                                    NpgsqlDateTime dt = (NpgsqlDateTime)dtArr[ii++];
                                     if (e.GibEinheit() == eEinheitTyp.E120)
                                     {
                                         jahr = dt.Year;
@@ -1844,7 +1844,7 @@ namespace OKSTRAPlugin
                                     else if (e.GibEinheit() == eEinheitTyp.E137)
                                     {
                                         stunde = dt.Time.Hours;
-                                        minute = dt.Minutes;
+                                        minute = dt.Minute;
                                         sekunde = dt.Time.Seconds;
                                     }
                                 }

@@ -384,7 +384,7 @@ namespace OKSTRAPlugin {
 				} else {
 					// Default unbelegtes Datum
 					NpgsqlDate date = new NpgsqlDate(1,1,1);
-					NpgsqlTime time = new NpgsqlTime(wert.Stunde(),wert.Minute(),wert.Sekunde());
+					TimeSpan time = new TimeSpan(wert.Stunde(),wert.Minute(),wert.Sekunde());
 					return "'" + date.ToString() + " " + time.ToString() + "'";
 				}
 			}
@@ -2112,7 +2112,7 @@ namespace OKSTRAPlugin {
 					AnyType obj = ign ? null : fObj.Gib(n);
 					string val = "";
 					string idval = "";
-					BitString ppval = BitString.Empty;
+					System.Collections.BitArray ppval = new System.Collections.BitArray(0);
 					bool zuweisung = true;
 					
 					if (obj == null || obj.IstUnbelegt()) {
@@ -2202,8 +2202,8 @@ namespace OKSTRAPlugin {
 											val = "";
 											Enumerator e = obj.GibEnumerator();
 											while (!e.IstBeendet()) {
-												string wert = e.GibObjekt<string>();
-												val += term2 + "'" + wert.Replace("'","''") + "'";
+												string wert1 = e.GibObjekt<string>();
+												val += term2 + "'" + wert1.Replace("'","''") + "'";
 												term2 = ",";
 												e.Weiter();
 											}
@@ -2315,7 +2315,7 @@ namespace OKSTRAPlugin {
 								} else {
 									// Default unbelegtes Datum
 									NpgsqlDate date = new NpgsqlDate(1,1,1);
-									NpgsqlTime time = new NpgsqlTime(wert.Stunde(),wert.Minute(),wert.Sekunde());
+									TimeSpan time = new TimeSpan(wert.Stunde(),wert.Minute(),wert.Sekunde());
 									val = "'" + date.ToString() + " " + time.ToString() + "'";
 								}
 								break;
@@ -2346,11 +2346,11 @@ namespace OKSTRAPlugin {
 									case eTyp.GEOMETRIE:
 										if (parameters.ContainsKey(prefix)) {
 											if (objekte == null) {
-												BitString[] bsa = new BitString[obj.GibAnzahl()];
+												System.Collections.BitArray[] bsa = new System.Collections.BitArray[obj.GibAnzahl()];
 												bsa[index++] = ppval;
 												((NpgsqlParameter) parameters[prefix]).Value = bsa;
 											} else
-												((BitString[])objekte)[index++] = ppval;
+												((System.Collections.BitArray[])objekte)[index++] = ppval;
 										}
 										break;
 									case eTyp.Ganzzahl:
@@ -2417,15 +2417,15 @@ namespace OKSTRAPlugin {
 												na[index++] = new NpgsqlDate(wert2.Jahr(), wert2.Monat(), wert2.Tag());
 												((NpgsqlParameter) parameters[prefix]).Value = na;
 											} else {
-												NpgsqlTime[] na = new NpgsqlTime[obj.GibAnzahl()];
-												na[index++] = new NpgsqlTime(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
+												TimeSpan[] na = new TimeSpan[obj.GibAnzahl()];
+												na[index++] = new TimeSpan(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
 												((NpgsqlParameter) parameters[prefix]).Value = na;
 											}
 										} else {
 											if (prop.GibEinheit() == eEinheitTyp.ZEIT_JAHR_TAG)
 												((NpgsqlDate[])objekte)[index++] = new NpgsqlDate(wert2.Jahr(), wert2.Monat(), wert2.Tag());
 											else
-												((NpgsqlTime[])objekte)[index++] = new NpgsqlTime(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
+												((TimeSpan[])objekte)[index++] = new TimeSpan(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
 										}
 										break;
 									default:
@@ -2472,7 +2472,7 @@ namespace OKSTRAPlugin {
 									if (prop.GibEinheit() == eEinheitTyp.ZEIT_JAHR_TAG)
 										((NpgsqlParameter) parameters[prefix]).Value = new NpgsqlDate(wert2.Jahr(), wert2.Monat(), wert2.Tag());
 									else
-										((NpgsqlParameter) parameters[prefix]).Value = new NpgsqlTime(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
+										((NpgsqlParameter) parameters[prefix]).Value = new TimeSpan(wert2.Stunde(),wert2.Minute(),wert2.Sekunde());
 									continue;
 								default:
 									((NpgsqlParameter) parameters[prefix]).Value = null;
@@ -3056,12 +3056,12 @@ namespace OKSTRAPlugin {
 			return ret;
 		}
 		
-		private BitString GibGeometrie(DBVerbindung verb, string sqlstmt) {
+		private System.Collections.BitArray GibGeometrie(DBVerbindung verb, string sqlstmt) {
 			Npgsql.NpgsqlDataReader pgdr = verb.PGDatenLesen(sqlstmt, null);
 			if (pgdr.HasRows) {
 				while (pgdr.Read()) {
 					try {
-						return pgdr.GetBitString(0);
+						return pgdr.GetFieldValue<System.Collections.BitArray>(0);
 					} catch (Exception pass) {
 						string msg = pass.Message;
 					}
@@ -3069,7 +3069,7 @@ namespace OKSTRAPlugin {
 				}
 			}
 			pgdr.Close();
-			return BitString.Empty;
+			return new System.Collections.BitArray(0);
 		}
 		
 		private bool IstVorhanden(DBVerbindung verb, Fachobjekt fObj, Objektart oa, string objId)  {

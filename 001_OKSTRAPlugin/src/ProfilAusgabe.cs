@@ -1099,7 +1099,7 @@ namespace OKSTRAPlugin
             Eigenschaft metaProp = null;
             // Navigator builds an enumerator for the current property path. When prop lies on it,
             // permission checks use the path; otherwise they use the single property.
-            Enumerator iter = Navigator.GibEigenschaftsEnumerator(eigList, profil, ref metaProp);
+            Enumerator iter = Navigator.GibEigenschaftsEnumerator(eigList, profil, out metaProp);
 
             // returns true, if the property is in the metaProperty path
             bool hasIter = Navigator.IstInEnumerator(iter, prop, eigList);

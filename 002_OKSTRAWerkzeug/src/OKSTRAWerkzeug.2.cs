@@ -389,7 +389,7 @@ namespace OKSTRAWerkzeug
 
             // Start der Ermittlung und des Ladens der Plugins
 
-            string pluginPath = Application.StartupPath + "\\plugins";
+            string pluginPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins");
 
             // Collects the loaded assemblies. A DLL that fails to load is reported as a warning
             // and skipped, so one broken plug-in does not stop the others.
