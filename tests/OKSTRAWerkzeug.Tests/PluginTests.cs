@@ -15,8 +15,24 @@ namespace OKSTRAWerkzeug.Tests
         /// <summary>Bearbeiten > Plugins... > Gruppe > Beschreibung [> Untergruppe].</summary>
         private static void Plugin(OKSTRAWerkzeug w, Dialoge d, params string[] pfad)
         {
-            Hilfen.Menue(w, new[] { "Bearbeiten", "Plugins..." }.Concat(pfad).ToArray()).PerformClick();
+            Eintrag(w, new[] { "Bearbeiten", "Plugins..." }.Concat(pfad).ToArray()).PerformClick();
             Assert.True(d.AlleBeantwortet, "Dialoge offen; Meldungen: " + string.Join(" | ", d.Meldungen));
+            File.AppendAllText("/tmp/pl/meldungen.txt", string.Join(" > ", pfad) + ": " + string.Join(" | ", d.Meldungen) + "\n");
+        }
+
+        /// <summary>A menu entry by its captions; as Hilfen.Menue, but a hidden entry (a plug-in that is not shown) is reached without opening it.</summary>
+        private static ToolStripMenuItem Eintrag(Form form, params string[] pfad)
+        {
+            ToolStripItemCollection items = form.MainMenuStrip.Items;
+            ToolStripMenuItem m = null;
+            foreach (string text in pfad)
+            {
+                m = items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text.Replace("&", "") == text);
+                Assert.True(m != null, "Menüeintrag fehlt: " + text + " in " + string.Join(" > ", pfad));
+                if (m.Available) { m.ShowDropDown(); m.HideDropDown(); }
+                items = m.DropDownItems;
+            }
+            return m;
         }
 
         private static List<string> Plugin(OKSTRAWerkzeug w, params string[] pfad)
@@ -56,6 +72,119 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Same(Objekt(w.Bestand, "S1"), block.Gib("auf_Strasse").Gib<Fachobjekt>());
                 Assert.All(Objekte(w.Bestand, "Betriebskilometer"), k => Assert.Same(block, k.Gib("in_Block").Gib<Fachobjekt>()));
             }
+        }
+
+        [Fact]
+        public void IDKorrekturUebernimmtDieInternIdBeiIdmvuDaten()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("idmvu-1.000.xml")))
+            {
+                List<string> meldungen = Plugin(w, "Korrekturen", "Kennung korrigieren", "ID erzeugen (nur für IDMVU-Daten)");
+                Assert.Contains("Korrektur der ID für 3 (von 5) ausgeführt", meldungen);
+                Assert.Equal("MS-100", Objekt(w.Bestand, "MS-100").Gib("ID").Gib<string>());
+                Assert.Equal("MW-1", Objekt(w.Bestand, "MW-1").Gib("ID").Gib<string>());
+                Assert.Equal("M3", Objekt(w.Bestand, "MS-300").Gib("ID").Gib<string>());
+            }
+        }
+
+        /// <summary>The objects (InternId) that the plug-in handed to the Navigator; the Navigator is closed again.</summary>
+        private static string[] ImNavigator()
+        {
+            string[] ids = Navigator.EditierteObjekte.Cast<Fachobjekt>().Select(f => f.Gib("InternId").Gib<string>()).OrderBy(x => x).ToArray();
+            foreach (Navigator n in Application.OpenForms.OfType<Navigator>().ToList()) n.Close();
+            return ids;
+        }
+
+        [Theory]
+        [InlineData("Korrekt verortet", "O1")]
+        [InlineData("nur bei Nullpunkt", "O3")]
+        [InlineData("nicht verortet", "O4")]
+        [InlineData("ohne Nullpunkt", "O5")]
+        [InlineData("alle", "O1 O2 O3 O4 O5")]
+        public void NullpunktorteNachVerortung(string untergruppe, string erwartet)
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Assert.Empty(Plugin(w, "Suche", "Nullpunktorte finden", untergruppe));
+                Assert.Equal(erwartet.Split(' '), ImNavigator());
+            }
+        }
+
+        [Fact]
+        public void ObjektsuchePositivUndNegativMitDemMusterDerSuchbox()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Muster(w, "^SH-08");
+                Assert.Empty(Plugin(w, "Suche", "Objekt per Kennung finden", "positiv"));
+                Assert.Equal(new[] { "G1", "G2" }, ImNavigator());
+                Assert.Empty(Plugin(w, "Suche", "Objekt per Kennung finden", "negativ"));
+                Assert.Equal(new[] { "G3" }, ImNavigator());
+                Muster(w, "[");
+                Assert.Contains(Plugin(w, "Suche", "Objekt per Kennung finden", "positiv"), m => m.StartsWith("Fehler bei Suche mit Muster ["));
+            }
+        }
+
+        [Fact]
+        public void IsybauNachbarVerknuepftObjekteUeberDenInformationstext()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                using (Dialoge d = new Dialoge().Datei(Hilfen.Testdatei("ISYBAU-netz.xml")))
+                    Plugin(w, d, "Nachbarstandards", "ISYBAU", "laden");
+                Assert.Equal(3, w.Fremdbestand.GibAnzahl());
+                Assert.Equal(new[] { "G1" }, Verknuepft(w.Fremdbestand.Suche("SCH_0815")));
+                Assert.Equal(new[] { "G2" }, Verknuepft(w.Fremdbestand.Suche("HAL_0815_0816")));
+                Assert.Empty(Verknuepft(w.Fremdbestand.Suche("SCH_0816")));
+                using (Dialoge d = new Dialoge().Datei(Hilfen.Testdatei("fehlt-ISYBAU.xml")))
+                {
+                    Plugin(w, d, "Nachbarstandards", "ISYBAU", "laden");
+                    Assert.Contains(d.Meldungen, m => m.Contains("fehlt-ISYBAU.xml ist nicht verfügbar"));
+                }
+            }
+        }
+
+        /// <summary>The objects (InternId) linked with a foreign object.</summary>
+        private static IEnumerable<string> Verknuepft(Fremdobjekt fo)
+        {
+            IEnumerable liste = (IEnumerable)typeof(Fremdobjekt).GetField("Verknuepft", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(fo);
+            return liste.Cast<Fachobjekt>().Select(f => f.Gib("InternId").Gib<string>()).OrderBy(s => s);
+        }
+
+        [Fact]
+        public void OkstraIdSetzenUndLoeschen()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                string s1 = Objekt(w.Bestand, "S1").Gib("OKSTRA_ID").Gib<string>();
+                Assert.Contains("OKSTRA_ID für 17 Fachobjekte (von 18) gesetzt", Plugin(w, "Korrekturen", "OKSTRA_ID", "setzen"));
+                Assert.Equal(s1, Objekt(w.Bestand, "S1").Gib("OKSTRA_ID").Gib<string>());
+                Assert.Equal(18, w.Bestand.GibEnumerator().Cast<Fachobjekt>().Select(fo => fo.Gib("OKSTRA_ID").Gib<string>()).Distinct().Count());
+                Assert.Contains("OKSTRA_ID für 18 Fachobjekte (von 18) gelöscht", Plugin(w, "Korrekturen", "OKSTRA_ID", "löschen"));
+                Assert.All(w.Bestand.GibEnumerator().Cast<Fachobjekt>(), fo => Assert.True(fo.Gib("OKSTRA_ID").IstUnbelegt()));
+            }
+        }
+
+        [Fact]
+        public void StationkorrekturMInKmKmInMUndFaktor()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Func<double[]> stationen = () => new[] { "P1", "P2", "P3" }.Select(id => Objekt(w.Bestand, id).Gib("Station").Gib<double>()).ToArray();
+                Assert.Contains(Plugin(w, "Korrekturen", "Stationierung korrigieren", "m -> km"), m => m.Contains(" für 3 (von 3) ausgeführt"));
+                Assert.Equal(new[] { 0, 0.85025, 0.12 }, stationen(), new Naehe());
+                Plugin(w, "Korrekturen", "Stationierung korrigieren", "km -> m");
+                Assert.Equal(new[] { 0, 850.25, 120 }, stationen(), new Naehe());
+                Muster(w, "2,5");
+                Plugin(w, "Korrekturen", "Stationierung korrigieren", "Faktor");
+                Assert.Equal(new[] { 0, 2125.625, 300 }, stationen(), new Naehe());
+            }
+        }
+
+        private class Naehe : IEqualityComparer<double>
+        {
+            public bool Equals(double a, double b) { return Math.Abs(a - b) < 1e-9; }
+            public int GetHashCode(double d) { return 0; }
         }
     }
 }
