@@ -695,12 +695,12 @@ namespace OKSTRAPlugin
                 //Liste bisher vorhandener Gitterdateien entfernen
                 Oklabi_NET.Umgebung.SetzeEinstellung<string>(Oklabi_NET.eEinstellung.Gitterdateien, "");
                 // Each key is split back into its two texts and turned into enum numbers through
-                // mapSrs, giving entries "sourceNumber@targetNumber@file" joined by commas; a pair
-                // with a text missing from mapSrs gives an empty string.
+                // mapSrs, giving entries "sourceNumber@targetNumber@files" joined by "&", as
+                // InitExisting reads them; a pair with a text missing from mapSrs is left out.
+                string seps = "";
+                string sep = "";
                 foreach (KeyValuePair<string,string> pair in mapGrid)
                 {
-                    string seps = "";
-                    string sep = "";
                     string sName = pair.Key;
                     string sGrid = pair.Value;
                     int i = sName.IndexOf(pattern);
@@ -710,15 +710,12 @@ namespace OKSTRAPlugin
                         string sZiel = sName.Substring(i + pattern.Length);
                         if (mapSrs.ContainsKey(sQuelle) && mapSrs.ContainsKey(sZiel))
                         {
-                            foreach (string s in sGrid.Split(",".ToCharArray()))
-                            {
-                                seps = seps + sep + ((int)mapSrs[sQuelle]).ToString() + "@" + ((int)mapSrs[sZiel]).ToString() + "@" + s;
-                                sep = ",";
-                            }
+                            seps = seps + sep + ((int)mapSrs[sQuelle]).ToString() + "@" + ((int)mapSrs[sZiel]).ToString() + "@" + sGrid;
+                            sep = "&";
                         }
                     }
-                    Oklabi_NET.Umgebung.SetzeEinstellung<string>(Oklabi_NET.eEinstellung.Gitterdateien, seps);
                 }
+                Oklabi_NET.Umgebung.SetzeEinstellung<string>(Oklabi_NET.eEinstellung.Gitterdateien, seps);
 
             }
             // The base save runs whether or not the grid setting was written.

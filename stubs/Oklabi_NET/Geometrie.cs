@@ -104,7 +104,7 @@ namespace Oklabi_NET
     /// <summary>Transforms coordinates between the coordinate systems it supports.</summary>
     public partial class Transformierer : OklabiObjekt
     {
-        public bool IstUnterstuetzt(eKoordRefSys krs) { return false; }
+        public bool IstUnterstuetzt(eKoordRefSys krs) { return IstKoordRefSys(krs); }
     }
 
     /// <summary>A transformer for single coordinates; the coordinate is changed in place.</summary>

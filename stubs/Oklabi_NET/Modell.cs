@@ -352,13 +352,22 @@ namespace Oklabi_NET
         public int GibLaenge() { return Zahl("laenge", 0); }
         public int GibLaengeMin() { return Zahl("laengeMin", 0); }
         public string GibMuster() { return (string)def.Attribute("muster") ?? ""; }
-        public ArrayList GibUntergrenze() { return Grenze("untergrenze"); }
-        public ArrayList GibObergrenze() { return Grenze("obergrenze"); }
+        public ArrayList GibUntergrenze() { return Grenze("untergrenze", false); }
+        public ArrayList GibObergrenze() { return Grenze("obergrenze", true); }
 
-        private ArrayList Grenze(string attr)
+        /// <summary>A bound as the pair [value, excluded]; without a bound the value is the extreme of the type.</summary>
+        private ArrayList Grenze(string attr, bool oben)
         {
             string s = (string)def.Attribute(attr);
-            return s == null ? new ArrayList() : new ArrayList { double.Parse(s, CultureInfo.InvariantCulture) };
+            CultureInfo ci = CultureInfo.InvariantCulture;
+            object wert;
+            switch (typ)
+            {
+                case eTyp.Ganzzahl: wert = s != null ? int.Parse(s, ci) : oben ? int.MaxValue : int.MinValue; break;
+                case eTyp.Kommazahl: wert = s != null ? float.Parse(s, ci) : oben ? float.MaxValue : float.MinValue; break;
+                default: wert = s != null ? double.Parse(s, ci) : oben ? double.MaxValue : double.MinValue; break;
+            }
+            return new ArrayList { wert, false };
         }
 
         /// <summary>Values allowed for a long text, from the Wert elements of the schema.</summary>

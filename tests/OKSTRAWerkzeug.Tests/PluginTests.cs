@@ -17,7 +17,6 @@ namespace OKSTRAWerkzeug.Tests
         {
             Eintrag(w, new[] { "Bearbeiten", "Plugins..." }.Concat(pfad).ToArray()).PerformClick();
             Assert.True(d.AlleBeantwortet, "Dialoge offen; Meldungen: " + string.Join(" | ", d.Meldungen));
-            File.AppendAllText("/tmp/pl/meldungen.txt", string.Join(" > ", pfad) + ": " + string.Join(" | ", d.Meldungen) + "\n");
         }
 
         /// <summary>A menu entry by its captions; as Hilfen.Menue, but a hidden entry (a plug-in that is not shown) is reached without opening it.</summary>
@@ -185,6 +184,150 @@ namespace OKSTRAWerkzeug.Tests
         {
             public bool Equals(double a, double b) { return Math.Abs(a - b) < 1e-9; }
             public int GetHashCode(double d) { return 0; }
+        }
+
+        /// <summary>The data-set choice: every data set checked, then Weiter.</summary>
+        private static Dialoge AlleBestaende(Dialoge d)
+        {
+            return d.Formular<Bestandauswahl>(f =>
+            {
+                foreach (ListViewItem i in f.Controls.Find("listViewBestände", true).OfType<ListView>().Single().Items) i.Checked = true;
+                f.Controls.Find("buttonWeiter", true).OfType<Button>().Single().PerformClick();
+            });
+        }
+
+        [Fact]
+        public void BestandverschmelzungVereinigtZweiGeladeneBestaende()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Datenbestand erster = w.Bestand;
+                using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("plugins-2.017-b.xml"))))
+                    Plugin(w, d, "Verschmelzung", "Datenbestände verschmelzen");
+                Assert.Equal(2, w.BestandListe.Count);
+                Assert.Equal(23, erster.GibAnzahl());
+                Assert.Equal(2, Objekte(erster, "Strasse").Count());
+            }
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("okstra-1.015.cte"))))
+            {
+                Plugin(w, d, "Verschmelzung", "Datenbestände verschmelzen");
+                Assert.Contains(d.Meldungen, m => m.StartsWith("Die gewählten Datenbestände besitzen verschiedene Versionen"));
+            }
+        }
+
+        [Fact]
+        public void BestandvergleichZeigtGleicheUndVerschiedeneObjekte()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("plugins-2.017-b.xml")))
+                    .Formular<Objektartliste>(f => f.Controls.Find("buttonWeiter", true).OfType<Button>().Single().PerformClick())
+                    .Antwort(DialogResult.Yes))
+                    Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
+                Form resultat = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "Vergleichsresultat");
+                List<string> zeilen = resultat.Controls.Find("listViewVergleich", true).OfType<ListView>().Single().Items.Cast<ListViewItem>()
+                    .Select(i => string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToList();
+                resultat.Close();
+                Assert.Equal(new[] { "Objektart Abschnitt;;;", "712300100;1;1;(verschieden)" }, zeilen.Take(2));
+                Assert.Contains(zeilen, z => z.Contains("|SH-0815|") && z.EndsWith(";1;1;(gleich)"));
+                Assert.Contains(zeilen, z => z.Contains("|SH-0999|") && z.EndsWith(";0;1;"));
+            }
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("okstra-1.015.cte"))))
+            {
+                Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
+                Assert.Contains(d.Meldungen, m => m.StartsWith("Die gewählten Datenbestände besitzen verschiedene Versionen"));
+            }
+        }
+
+        /// <summary>Einstellungen > Profile... > Standardprofil > version.</summary>
+        private static void Standardprofil(OKSTRAWerkzeug w, string version)
+        {
+            Hilfen.Menue(w, "Einstellungen", "Profile...", "Standardprofil", version).PerformClick();
+        }
+
+        [Fact]
+        public void BestandreduzierungPrueftProfilUndVersion()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Assert.Contains("Kein Profil gewählt. Der Vorgang wird abgebrochen.", Plugin(w, "Korrekturen", "Datenbestand", "mit Profil reduzieren"));
+                Standardprofil(w, "OKSTRA-1.015");
+                Assert.Contains(Plugin(w, "Korrekturen", "Datenbestand", "mit Profil reduzieren"), m => m.StartsWith("Datenbestand und Profil besitzen verschiedene Versionen"));
+                Standardprofil(w, "OKSTRA-2.017");
+                Assert.Empty(Plugin(w, "Korrekturen", "Datenbestand", "mit Profil reduzieren"));
+                Assert.Equal(18, w.Bestand.GibAnzahl());
+            }
+        }
+
+        [Fact]
+        public void ProfilAusgabeSchreibtDasProfilAlsText()
+        {
+            string datei = Path.Combine(Path.GetTempPath(), "okstra-test-" + Guid.NewGuid().ToString("N") + ".txt");
+            using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
+            {
+                Standardprofil(w, "OKSTRA-2.017");
+                using (Dialoge d = new Dialoge().Datei(datei))
+                    Plugin(w, d, "Ausgabe", "Profil ausgeben", "Text (Text)");
+            }
+            string text = File.ReadAllText(datei);
+            Assert.StartsWith("Profil: Standardprofil OKSTRA-2.017 Version: OKSTRA-2.017", text.TrimStart('\uFEFF'));
+            Assert.Contains("Objektart:     Betriebskilometer", text);
+            Assert.Contains("Schlüsseltabelle: Strassenklasse", text);
+        }
+
+        /// <summary>The grid-file dialog: the given pair of systems, a file added through "Datei wählen...", then Schließen.</summary>
+        private static void Gitterdatei(OKSTRAWerkzeug w, string quelle, string ziel, string datei, List<string> vorhanden)
+        {
+            using (Dialoge d = new Dialoge().Formular<NavigatorForm>(f =>
+            {
+                vorhanden.AddRange(f.Controls.Find("comboBoxExisting", true).OfType<ComboBox>().Single().Items.Cast<string>());
+                f.Controls.Find("comboBoxQuelle", true).OfType<ComboBox>().Single().SelectedItem = quelle;
+                f.Controls.Find("comboBoxZiel", true).OfType<ComboBox>().Single().SelectedItem = ziel;
+                // the file dialog opens inside the click: answered after this handler has returned
+                f.BeginInvoke(new Action(() =>
+                {
+                    f.Controls.Find("buttonWahl", true).OfType<Button>().Single().PerformClick();
+                    f.Controls.Find("buttonSchließen", true).OfType<Button>().Single().PerformClick();
+                }));
+            }).Datei(datei))
+            {
+                Hilfen.Menue(w, "Einstellungen", "Koordinatensystem", "Gitterdatei...").PerformClick();
+                Assert.True(d.AlleBeantwortet, "Dialoge offen; Meldungen: " + string.Join(" | ", d.Meldungen));
+            }
+        }
+
+        [Fact]
+        public void GitterdateienWerdenGespeichertUndWiederGelesen()
+        {
+            string ordner = Path.Combine(Path.GetTempPath(), "okstra-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(ordner);
+            string[] gitter = { Path.Combine(ordner, "BETA2007.gsb"), Path.Combine(ordner, "BWTA2017.gsb") };
+            foreach (string g in gitter) File.WriteAllText(g, "");
+            string gk = Umgebung.GibTextZuWert(eAufzaehlungen.eKoordRefSys, (int)eKoordRefSys.DHDN_GK3);
+            string utm = Umgebung.GibTextZuWert(eAufzaehlungen.eKoordRefSys, (int)eKoordRefSys.ETRS89_UTM32);
+            List<string> vorhanden = new List<string>();
+            try
+            {
+                using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
+                {
+                    Gitterdatei(w, gk, utm, gitter[0], vorhanden);
+                    Gitterdatei(w, gk, utm, gitter[1], vorhanden);
+                    Gitterdatei(w, utm, gk, gitter[0], vorhanden);
+                }
+                Assert.Equal(new[] { " ", " ", gk + " : " + utm }, vorhanden.Take(3));
+                Assert.Equal("31467@25832@" + gitter[0] + "," + gitter[1] + "&25832@31467@" + gitter[0], Umgebung.GibEinstellung<string>(eEinstellung.Gitterdateien));
+            }
+            finally
+            {
+                Umgebung.SetzeEinstellung(eEinstellung.Gitterdateien, "");
+            }
+        }
+
+        private static IEnumerable<Control> Alle(Control c)
+        {
+            return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Alle));
         }
     }
 }
