@@ -329,5 +329,32 @@ namespace OKSTRAWerkzeug.Tests
         {
             return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(Alle));
         }
+
+        /// <summary>Wrong input that a plug-in checks for is reported in a message (antwort: "Nein" for the question to load more, or the file to choose).</summary>
+        [Theory]
+        [InlineData("", "Korrekturen>Datenbestand>mit Profil reduzieren", "", "", "Kein Bestand geladen.")]
+        [InlineData("", "Vergleiche>Datenbestände vergleichen", "", "Nein", "Keine zwei Datenbestände zum Vergleich vorhanden.")]
+        [InlineData("", "Verschmelzung>Datenbestände verschmelzen", "", "Nein", "Keine zwei Datenbestände für Verschmelzung vorhanden.")]
+        [InlineData("", "Nachbarstandards>ISYBAU>laden", "", "", "Kein Datenbestand zur Verknüpfung mit Nachbarschema-Daten vorhanden.")]
+        [InlineData("plugins-2.017.xml", "Nachbarstandards>ISYBAU>laden", "", "okstra-1.015.cte", "Fehler beim Laden der Daten.")]
+        [InlineData("plugins-2.017.xml", "Korrekturen>Stationierung korrigieren>Faktor", "abc", "", "Fehler bei Faktorumwandlung abc")]
+        [InlineData("plugins-2.017.xml", "Korrekturen>Stationierung korrigieren>Faktor", "-2", "", "Faktor -2 kann nicht verarbeitet werden")]
+        [InlineData("idmvu-1.000.xml", "Korrekturen>OKSTRA_ID>setzen", "", "", "Plugin kann nur mit OKSTRA-Daten benutzt werden")]
+        [InlineData("plugins-2.017.xml", "Korrekturen>Kennung korrigieren>ID erzeugen (nur für IDMVU-Daten)", "", "", "Die Korrektur der ID ist für OKSTRA-Daten nicht vorgesehen")]
+        public void FalscheEingabeWirdGemeldet(string datei, string pfad, string muster, string antwort, string meldung)
+        {
+            using (OKSTRAWerkzeug w = datei.Length > 0 ? DateiTests.Geladen(Hilfen.Testdatei(datei)) : Hilfen.Werkzeug())
+            {
+                int anzahl = w.Bestand == null ? 0 : w.Bestand.GibAnzahl();
+                Muster(w, muster);
+                Dialoge d = new Dialoge();
+                if (antwort == "Nein") d.Antwort(DialogResult.No);
+                else if (antwort.Length > 0) d.Datei(Hilfen.Testdatei(antwort));
+                using (d)
+                    Plugin(w, d, pfad.Split('>'));
+                Assert.Contains(d.Meldungen, m => m.StartsWith(meldung));
+                Assert.Equal(anzahl, w.Bestand == null ? 0 : w.Bestand.GibAnzahl());
+            }
+        }
     }
 }
