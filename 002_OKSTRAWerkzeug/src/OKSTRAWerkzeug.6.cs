@@ -264,7 +264,7 @@ namespace OKSTRAWerkzeug
 										"Information",MessageBoxButtons.OK,MessageBoxIcon.Information
 										, DialogResult.No);
 								}
-								else if (fblvt.Length > 0)
+								else if (fblvt.Length > 0 && FBVersionAusDatei)
 								{
 									// eine FBL-Datei oder -URL wurde angegeben
 									WähleFBListe(fblv);
@@ -400,7 +400,7 @@ namespace OKSTRAWerkzeug
 										"Information",MessageBoxButtons.OK,MessageBoxIcon.Information
 										, DialogResult.No);
 								}
-								else if (fblvt.Length > 0)
+								else if (fblvt.Length > 0 && FBVersionAusDatei)
 								{
 									// eine FBL-Datei oder -URL wurde angegeben
 									WähleFBListe(fblv);
@@ -597,7 +597,7 @@ namespace OKSTRAWerkzeug
 										"Information",MessageBoxButtons.OK,MessageBoxIcon.Information
 										, DialogResult.No);
 								}
-								else if (fblvt.Length > 0)
+								else if (fblvt.Length > 0 && FBVersionAusDatei)
 								{
 									// eine FBL-Datei oder -URL wurde angegeben
 									WähleFBListe(fblv);

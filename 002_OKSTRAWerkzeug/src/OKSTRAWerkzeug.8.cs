@@ -415,6 +415,7 @@ namespace OKSTRAWerkzeug
         // line with an empty message.
         Oklabi_NET.Umgebung.Melde(-1, "Prüfe Datenbestand " + basename + "...", Oklabi_NET.eMeldTyp.SEKUNDAER, Oklabi_NET.eProtokollTyp.TEXT);
         Oklabi_NET.Umgebung.Melde(-1, "Prüfe Datenbestand " + basename + "...", Oklabi_NET.eMeldTyp.SEKUNDAER, Oklabi_NET.eProtokollTyp.ZWISCHENSATZ);
+        Oklabi_NET.Umgebung.SetzeEinstellung(Oklabi_NET.eEinstellung.Prüfe_Schlüsseltabellen, SchlüsseltabellenPrüfen);
         // Pruefe gets the progress watcher of the current mode, the two menu flags and the
         // optional points file.
         OklabiPruefNET.OklabiPruef.Pruefe(bestand, GewählteFBListe,
@@ -1003,7 +1004,7 @@ namespace OKSTRAWerkzeug
           bool bGeöffnet = false;
           try
           {
-            filename = filename.Replace("/", "\\");
+            filename = Path.DirectorySeparatorChar == '\\' ? filename.Replace("/", "\\") : filename.Replace("\\", "/");
             if (what.Equals("URL-IE"))
               Process.Start("msedge", filename);
             else
@@ -1018,6 +1019,8 @@ namespace OKSTRAWerkzeug
                   args += " -profildatei \"" + prof.GibDateiname() + "\" -profilname \"" + prof.GibName() + "\"";
                 Process.Start(filename, args);
               }
+              else if (Path.DirectorySeparatorChar == '/') // Mono's shell execute does not reach the desktop's opener
+                Process.Start("xdg-open", "\"" + filename + "\"");
               else
                 new Process { StartInfo = { FileName = filename, UseShellExecute = true } }.Start();
             bGeöffnet = true;

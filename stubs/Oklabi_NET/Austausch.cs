@@ -80,6 +80,7 @@ namespace Oklabi_NET
                 Enumerator pe = Profil.GibProfile();
                 while (pe.MoveNext())
                     if (((Profil)pe.Current).GibName() == kopf.Profil) { b.SetzeProfil((Profil)pe.Current); break; }
+                if (b.GibProfil() == null && Profil.GibStandardprofil(v).GibName() == kopf.Profil) b.SetzeProfil(Profil.GibStandardprofil(v));
             }
             Dictionary<string, Fachobjekt> nachId = new Dictionary<string, Fachobjekt>();
             List<KeyValuePair<Fachobjekt, Satz>> gebaut = new List<KeyValuePair<Fachobjekt, Satz>>();

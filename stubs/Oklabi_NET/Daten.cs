@@ -411,10 +411,5 @@ namespace Oklabi_NET
             foreach (Fachobjekt fo in Objekte) fo.Bestand = null;
             Objekte.Clear();
         }
-
-        public void InitialisiereKoordRefSys(eKoordRefSys krs) { throw new NotImplementedException("stand-in: InitialisiereKoordRefSys"); }
-        public void InitialisiereHoehensystem(eKoordRefSys hs) { throw new NotImplementedException("stand-in: InitialisiereHoehensystem"); }
-        public void Transformiere(eKoordRefSys krs) { throw new NotImplementedException("stand-in: Transformiere"); }
-        public void Migriere(Datenbestand quelle, Version ziel, Datenbestand ergebnis) { throw new NotImplementedException("stand-in: Migriere"); }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the outside class library Oklabi_NET: geometries (held as WKT with their
-// coordinate system), coordinates and the coordinate transformer.
+// coordinate system) and coordinates (the transformer: Transformation.cs).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,7 +83,6 @@ namespace Oklabi_NET
 
         public string GibWKB() { throw new NotImplementedException("stand-in: GibWKB"); }
         public Geometrie Interpoliere(double station) { throw new NotImplementedException("stand-in: Interpoliere"); }
-        public Geometrie Transformiere(eKoordRefSys ziel) { throw new NotImplementedException("stand-in: Transformiere"); }
         public Geometrie Wandle2D() { throw new NotImplementedException("stand-in: Wandle2D"); }
     }
 
@@ -99,17 +98,5 @@ namespace Oklabi_NET
         public double X() { return Wert(0); }
         public double Y() { return Wert(1); }
         public double Z() { return Wert(2); }
-    }
-
-    /// <summary>Transforms coordinates between the coordinate systems it supports.</summary>
-    public partial class Transformierer : OklabiObjekt
-    {
-        public bool IstUnterstuetzt(eKoordRefSys krs) { return false; }
-    }
-
-    /// <summary>A transformer for single coordinates; the coordinate is changed in place.</summary>
-    public partial class ProjTransformierer : Transformierer
-    {
-        public void Transformiere(Koordinate k, eKoordRefSys ziel, bool mitGitter) { throw new NotImplementedException("stand-in: ProjTransformierer"); }
     }
 }

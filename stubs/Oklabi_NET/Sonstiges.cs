@@ -1,5 +1,5 @@
-// Stand-in for the outside class library Oklabi_NET: HTTP input, foreign data sets (ISYBAU), the
-// database importer and the checker (OklabiPruefNET).
+// Stand-in for the outside class library Oklabi_NET: HTTP input, foreign data sets (ISYBAU) and the
+// database importer (the checker OklabiPruefNET: Pruef.cs).
 using System;
 using System.Collections;
 
@@ -48,29 +48,5 @@ namespace Oklabi_NET
         public void Uebernimm(string objektart, AnyType id, string eigenschaft, string spalte, AnyType wert, bool mehrwertig, bool geordnet) { }
         public void Verknuepfe(string objektart, AnyType id, string eigenschaft, string zielart, string spalte, AnyType zielId, string invers, bool geordnet) { }
         public void Verflechte() { }
-    }
-}
-
-namespace OklabiPruefNET
-{
-    using Oklabi_NET;
-
-    /// <summary>Checks data sets and draws them as SVG.</summary>
-    public static partial class OklabiPruef
-    {
-        public static void Pruefe(Datenbestand bestand, Fachbedeutungsliste fbl, DateiProtokollant protokoll, Fortschrittswaechter fortschritt, bool mitProfil, bool mitFbl, string protokolldatei)
-        {
-            throw new NotImplementedException("stand-in: Pruefe");
-        }
-
-        public static void ErzeugeSVG(Datenbestand bestand, Fachbedeutungsliste fbl, string datei, DateiProtokollant protokoll, ProgressBar fortschritt, bool topologienAlsOverlays, string protokolldatei)
-        {
-            throw new NotImplementedException("stand-in: ErzeugeSVG");
-        }
-
-        public static void ErzeugeSVG(ArrayList bestaende, Fachbedeutungsliste fbl, string datei, DateiProtokollant protokoll, ProgressBar fortschritt, bool topologienAlsOverlays, string protokolldatei)
-        {
-            throw new NotImplementedException("stand-in: ErzeugeSVG");
-        }
     }
 }
