@@ -1,7 +1,8 @@
 // Stand-in for the outside class library Oklabi_NET: the coordinate transformer and the coordinate
 // and height systems of geometries and data sets. The transformations are ProjNET's; the systems
 // are defined by WKT from their published (EPSG) parameters, DHDN and Pulkovo 1942(83) with their
-// published 7-parameter Helmert shifts (position vector) to ETRS89, which counts as WGS84.
+// published 7-parameter Helmert shifts (position vector) to WGS84; ETRS89 and WGS84 take none (the
+// null transformation). Where ProjNET computes only approximately, its results are corrected.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
