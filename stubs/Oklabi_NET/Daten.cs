@@ -136,6 +136,23 @@ namespace Oklabi_NET
             return TypVon(Werte[0]);
         }
 
+        /// <summary>The name of a value type; eTyp holds synonyms, so its own text is not unique.</summary>
+        internal static string TypName(eTyp typ)
+        {
+            switch (typ)
+            {
+                case eTyp.ZEICHENKETTE: return "ZEICHENKETTE";
+                case eTyp.Ganzzahl: return "Ganzzahl";
+                case eTyp.Zahl: return "Zahl";
+                case eTyp.Kommazahl: return "Kommazahl";
+                case eTyp.Wahrheitswert: return "Wahrheitswert";
+                case eTyp.DATUM: return "DATUM";
+                case eTyp.Assoziation: return "Assoziation";
+                case eTyp.GEOMETRIE: return "GEOMETRIE";
+                default: return typ.ToString();
+            }
+        }
+
         internal static eTyp TypVon(object o)
         {
             switch (o)

@@ -87,7 +87,7 @@ namespace Oklabi_NET
 
         private string Wertbefund(Objektart oa, Eigenschaft e, object w)
         {
-            if (!Passt(e, w)) return "Wert '" + AnyType.Text(w) + "' vom Typ " + AnyType.TypVon(w) + " passt nicht zum Typ " + e.GibTyp();
+            if (!Passt(e, w)) return "Wert '" + AnyType.Text(w) + "' vom Typ " + AnyType.TypName(AnyType.TypVon(w)) + " passt nicht zum Typ " + AnyType.TypName(e.GibTyp());
             switch (w)
             {
                 case Fachobjekt ziel: return Zielbefund(e, ziel);

@@ -177,7 +177,7 @@ namespace Oklabi_NET
                 case eAufzaehlungen.Einstellung:
                     return ((eEinstellung)wert).ToString();
                 case eAufzaehlungen.eTyp:
-                    return ((eTyp)wert).ToString();
+                    return AnyType.TypName((eTyp)wert);
                 case eAufzaehlungen.EMetadata:
                     return ((eMetadaten)wert).ToString();
                 default:
