@@ -45,14 +45,20 @@ namespace Oklabi_NET
                              : Version.Erzeuge(0, 0, 0, Fachmodell.Gib("?"));
         }
 
-        internal static void PruefeAbbruch()
+        /// <summary>Throws when the given cancel signal (else the one of Umgebung) has fired.</summary>
+        internal static void PruefeAbbruch(Abbruchsignal signal = null)
         {
-            if (Umgebung.IstAbgebrochen()) throw new Ausnahme("Abbruch durch den Benutzer", eMeldTyp.WARNUNG);
+            if (signal != null ? signal.Empfange() : Umgebung.IstAbgebrochen()) throw new Ausnahme("Abbruch durch den Benutzer", eMeldTyp.WARNUNG);
         }
 
-        internal static void MeldeFortschritt(int i, int n)
+        /// <summary>Reports i of n as percent to the given watcher (else to the one of Umgebung).</summary>
+        internal static void MeldeFortschritt(int i, int n, Fortschrittswaechter waechter = null)
         {
-            if (n > 0 && (i % 50 == 0 || i == n)) Umgebung.MeldeFortschritt(i * 100 / n, eFortTyp.Prozent);
+            if (n > 0 && (i % 50 == 0 || i == n))
+            {
+                if (waechter != null) waechter.Melde(i * 100 / n, eFortTyp.Prozent);
+                else Umgebung.MeldeFortschritt(i * 100 / n, eFortTyp.Prozent);
+            }
         }
 
         /// <summary>Counts the objects of each type (for the statistics of a file).</summary>

@@ -1,6 +1,6 @@
 // Stand-in for the outside class library Oklabi_NET: the converters of the file and database
-// formats: the stand-in's own XML format, its CTE line format (see Austausch.cs for what they
-// share) and SQLite/SpatiaLite.
+// formats: the stand-in's own XML format and its CTE line format (see Austausch.cs for what they
+// share); SQLite/SpatiaLite are in Sqlite.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,8 +26,8 @@ namespace Oklabi_NET
             {
                 if (koepfe == null)
                 {
-                    try { koepfe = Lies(Eingabe.LiesText()); }
-                    catch (Exception ex) when (ex is XmlException || ex is FormatException || ex is IOException || ex is InvalidDataException)
+                    try { koepfe = Lies(); }
+                    catch (Exception ex) when (ex is XmlException || ex is FormatException || ex is IOException || ex is InvalidDataException || ex is System.Data.Common.DbException)
                     {
                         Umgebung.Melde(-1, "Die Datei " + Eingabe.Pfad + " ist kein lesbarer Datenbestand: " + ex.Message, eMeldTyp.Fehler);
                         koepfe = new List<Kopf>();
@@ -37,7 +37,7 @@ namespace Oklabi_NET
             }
         }
 
-        internal abstract List<Kopf> Lies(string text);
+        internal abstract List<Kopf> Lies();
 
         /// <summary>The version of the (first) data set; "?" in its text when the file holds none.</summary>
         public override Version GibVersion() { return Austausch.LiesVersion(Koepfe.Count > 0 ? Koepfe[0].Version : "?"); }
@@ -77,16 +77,8 @@ namespace Oklabi_NET
             if (Komprimiert) Ausgabe.Komprimiert = true;
             Ausgabe.Schreiber.Write(text + Pruefsummenzeile(DateiEingabe.Pruefsumme(text)) + "\n");
             Ausgabe.Schliesse();
-            if (Konkordanz != null)
-                foreach (Fachobjekt fo in objekte)
-                    Konkordanz.SchreibeZeile(fo.GibObjektartname() + Trenner + Quote + ids[fo] + Quote + Trenner + fo.GibIdentifizierer());
+            SchreibeKonkordanz(objekte, ids);
             Umgebung.Melde(-1, objekte.Count + " Objekte geschrieben: " + Ausgabe.GibBeschreibung(), eMeldTyp.Protokoll);
-        }
-
-        internal string Kopfwert(Datenbestand b, Profil p, out string fbl)
-        {
-            fbl = Fbl != null ? Fbl.ToString() : b.Fbl != null ? b.Fbl.GibFblVersion().ToString() : "";
-            return p != null ? p.GibName() : "";
         }
     }
 }
@@ -104,9 +96,9 @@ namespace Oklabi_NET_Forms
         public int GibAnzahlSchemafehler() { return Fehler; }
         public Version GibVersion(bool pruefen) { return GibVersion(); }
 
-        internal override List<Kopf> Lies(string text)
+        internal override List<Kopf> Lies()
         {
-            XElement root = XDocument.Parse(text).Root;
+            XElement root = XDocument.Parse(Eingabe.LiesText()).Root;
             IEnumerable<XElement> bestaende = root.Name == "Datenbestaende" ? root.Elements("Datenbestand") : root.Name == "Datenbestand" ? new[] { root } : new XElement[0];
             List<Kopf> liste = new List<Kopf>();
             foreach (XElement d in bestaende)
@@ -141,11 +133,11 @@ namespace Oklabi_NET_Forms
     {
         public static CTEEingabeKonverter Erzeuge(DateiEingabe eingabe) { return new CTEEingabeKonverter { Eingabe = eingabe }; }
 
-        internal override List<Kopf> Lies(string text)
+        internal override List<Kopf> Lies()
         {
             Kopf k = null;
             Satz s = null;
-            foreach (string zeile in text.Split('\n').Select(z => z.TrimEnd('\r')))
+            foreach (string zeile in Eingabe.LiesText().Split('\n').Select(z => z.TrimEnd('\r')))
             {
                 if (zeile.Length == 0 || zeile[0] == '#') continue;
                 string[] t = zeile.Split(new[] { ' ' }, 3);
@@ -190,21 +182,6 @@ namespace Oklabi_NET_Forms
             }
             return k == null ? new List<Kopf>() : new List<Kopf> { k };
         }
-    }
-
-    /// <summary>Reads a SQLite/SpatiaLite database with a table per object type.</summary>
-    public partial class SpatialiteEingabeKonverter : EingabeKonverter
-    {
-        private string datei;
-
-        public static SpatialiteEingabeKonverter Erzeuge(string datei) { return new SpatialiteEingabeKonverter { datei = datei }; }
-
-        public void SetzeAbbruchsignal(CancelButton signal) { }
-        public void SetzeFortschrittswaechter(Oklabi_NET.ProgressBar waechter) { }
-        public void SetzeProtokoll(DateiAusgabe protokoll) { }
-        public override Version GibVersion() { throw new NotImplementedException("stand-in: SQLite lesen"); }
-        public override Datenbestand Lade(Datenbestand ziel, Objektartfilter filter) { throw new NotImplementedException("stand-in: SQLite lesen"); }
-        protected override IDictionary<string, int> Zaehle() { throw new NotImplementedException("stand-in: SQLite lesen"); }
     }
 }
 
@@ -293,23 +270,5 @@ namespace Oklabi_NET
         }
 
         internal override string Pruefsummenzeile(string summe) { return "#Pruefsumme: " + summe; }
-    }
-
-    /// <summary>Writes a data set into a SQL database, a table per object type.</summary>
-    public partial class SQLAusgabeKonverter : AusgabeKonverter
-    {
-        protected string Datei;
-
-        public void SetzeAbbruchsignal(CancelButton signal) { }
-        public void SetzeFortschrittswaechter(ProgressBar waechter) { }
-        public void SetzeProtokoll(DateiAusgabe protokoll) { }
-        public void SchreibeTabellen(Profil profil) { throw new NotImplementedException("stand-in: SQLite-Tabellen"); }
-        public override void Entlade(Datenbestand bestand) { throw new NotImplementedException("stand-in: SQLite schreiben"); }
-    }
-
-    /// <summary>Writes a data set into a SQLite/SpatiaLite file.</summary>
-    public partial class SpatialiteAusgabeKonverter : SQLAusgabeKonverter
-    {
-        public static AusgabeKonverter Erzeuge(string datei) { return new SpatialiteAusgabeKonverter { Datei = datei }; }
     }
 }

@@ -58,5 +58,20 @@ namespace Oklabi_NET
         }
 
         public abstract void Entlade(Datenbestand bestand);
+
+        /// <summary>The profile name for the head of the output, and the subject-code list version in fbl.</summary>
+        internal string Kopfwert(Datenbestand b, Profil p, out string fbl)
+        {
+            fbl = Fbl != null ? Fbl.ToString() : b.Fbl != null ? b.Fbl.GibFblVersion().ToString() : "";
+            return p != null ? p.GibName() : "";
+        }
+
+        /// <summary>Writes a line per written object into the concordance file, if one is set.</summary>
+        internal void SchreibeKonkordanz(List<Fachobjekt> objekte, Dictionary<Fachobjekt, string> ids)
+        {
+            if (Konkordanz != null)
+                foreach (Fachobjekt fo in objekte)
+                    Konkordanz.SchreibeZeile(fo.GibObjektartname() + Trenner + Quote + ids[fo] + Quote + Trenner + fo.GibIdentifizierer());
+        }
     }
 }
