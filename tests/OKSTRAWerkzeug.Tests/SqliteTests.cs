@@ -87,7 +87,7 @@ namespace OKSTRAWerkzeug.Tests
             string[] arten = Objektart.GibEnumerator(v).Cast<Objektart>().Where(oa => oa.IstInstanzierbar()).Select(oa => oa.GibName())
                 .Concat(new[] { "Metadaten" }).OrderBy(n => n, StringComparer.Ordinal).ToArray();
             Assert.Equal(arten, Sqlite3(datei, "SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name"));
-            Assert.Equal(new[] { "InternId", "OKSTRA_ID", "hat_Nachfolger_hist_Objekt", "Strassenklasse", "Strassennummer", "Zusatzbuchstabe", "Bezeichnung", "hat_Abschnitt_oder_Ast" },
+            Assert.Equal(new[] { "InternId", "OKSTRA_ID", "hat_Nachfolger_hist_Objekt", "Informationstext", "Strassenklasse", "Strassennummer", "Zusatzbuchstabe", "Bezeichnung", "hat_Abschnitt_oder_Ast" },
                 Sqlite3(datei, "SELECT name FROM pragma_table_info('Strasse')"));
             Assert.Empty(Sqlite3(datei, "SELECT * FROM Strasse"));
             Assert.Equal(protokoll, File.Exists(Path.Combine(ordner, "netz-write.sql")));
