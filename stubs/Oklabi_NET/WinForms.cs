@@ -31,7 +31,7 @@ namespace Oklabi_NET
 
         public System.Windows.Forms.ProgressBar m_Progress { get; private set; }
 
-        /// <summary>Prozent and FORTSCHRITT set the bar to the value, Schritte counts steps, ENDE and RESET empty it.</summary>
+        /// <summary>Prozent and FORTSCHRITT set the bar to the value, Schritte counts steps (0 steps: empty), ENDE and RESET empty it.</summary>
         public override void Melde(int wert, eFortTyp typ)
         {
             Oberflaeche.Ausfuehren(m_Progress, () =>
@@ -40,7 +40,10 @@ namespace Oklabi_NET
                 switch (typ)
                 {
                     case eFortTyp.ENDE: case eFortTyp.RESET: case eFortTyp.Stop: case eFortTyp.Schließen: v = 0; schritte = 0; break;
-                    case eFortTyp.Schritte: case eFortTyp.inkrement: case eFortTyp.WINKEN: v = (schritte += Math.Max(wert, 1)) % (m_Progress.Maximum + 1); break;
+                    case eFortTyp.Schritte: case eFortTyp.inkrement: case eFortTyp.WINKEN:
+                        schritte = wert == 0 && typ == eFortTyp.Schritte ? 0 : schritte + Math.Max(wert, 1);
+                        v = schritte % (m_Progress.Maximum + 1);
+                        break;
                     default: v = wert; break;
                 }
                 m_Progress.Value = Math.Max(m_Progress.Minimum, Math.Min(m_Progress.Maximum, v));
