@@ -49,7 +49,7 @@ namespace OKSTRAWerkzeug
           eTyp = eintrag.GibTyp ();
       }
 
-      if (eTyp != eTyp.dat)
+      if (eTyp != eTyp.DATUM)
         return;
       string s = this.editiertesFeld.SubItems[this.editiertePosition].Text;
       try

@@ -195,7 +195,7 @@ namespace OKSTRAWerkzeug
               // For an object, a reference row shows the partner count and can be expanded.
               // Example: 1 gives "1 Fachobjekt: X" and 3 gives "3 Fachobjekte: X". With 0 partners
               // the row is dropped unless empty entries are allowed.
-              if (typ == eTyp.objektverweis)
+              if (typ == eTyp.Assoziation)
               {
                 if (fObj != null)
                 {
@@ -343,7 +343,7 @@ namespace OKSTRAWerkzeug
               // list empty.
               switch (att.GibTyp())
               {
-                case eTyp.objektverweis:
+                case eTyp.Assoziation:
                   if (!att.IstMehrwertig())
                   {
                     Fachobjekt obj = att.Gib<Fachobjekt>();

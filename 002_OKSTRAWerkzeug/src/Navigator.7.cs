@@ -680,7 +680,7 @@ namespace OKSTRAWerkzeug
           {
             fo = (Fachobjekt)o0;
             relProp = (Eigenschaft)o00;
-            if (relProp.GibTyp() == eTyp.RELATION)
+            if (relProp.GibTyp() == eTyp.Assoziation)
             {
               relObjektart = relProp.GibAssoziation();
             }
@@ -708,7 +708,7 @@ namespace OKSTRAWerkzeug
           { // Relationsobjekte löschen
             relProp = o0 as Eigenschaft;
             fo = o00 as Fachobjekt;
-            if (relProp.GibTyp() == eTyp.RELATION)
+            if (relProp.GibTyp() == eTyp.Assoziation)
             {
               kontextMenuLöscheRelation.Visible = true;
               targetItem = explorerDialogRegister.SelectedItems[0];
@@ -915,7 +915,7 @@ namespace OKSTRAWerkzeug
         Eigenschaft rP = (Eigenschaft)explorerDialogBaum.SelectedNode.Tag;
         Fachobjekt parent = (Fachobjekt)explorerDialogBaum.SelectedNode.Parent.Tag;
         AnyType partner = null;
-        if (rP != null && parent != null && rel != null && rP.GibTyp() == eTyp.RELATION && !rP.IstKuenstlich() && !rP.IstNurLesbar())
+        if (rP != null && parent != null && rel != null && rP.GibTyp() == eTyp.Assoziation && !rP.IstKuenstlich() && !rP.IstNurLesbar())
         {
           try
           {

@@ -140,10 +140,12 @@ namespace OKSTRAWerkzeug
         /// </summary>
         private void setzeZurück_Click(object sender, EventArgs e)
         {
-            if (targetItem != null && NavigatorObjekt.PrüfeTyp(targetItem.Tag, typeof(Eigenschaft)))
+            object tag = targetItem != null ? targetItem.Tag : null;
+            if (NavigatorObjekt.PrüfeTyp(tag, typeof(ProfilEintrag))) tag = (tag as ProfilEintrag).Eintrag;
+            if (targetItem != null && NavigatorObjekt.PrüfeTyp(tag, typeof(Eigenschaft)))
             {
                 Fachobjekt fobj = (Fachobjekt)explorerDialogBaum.SelectedNode.Tag;
-                Eigenschaft eig = (Eigenschaft)targetItem.Tag;
+                Eigenschaft eig = (Eigenschaft)tag;
                 // Only writable, non-artificial, non-reference properties are reset. For any other
                 // property the click does nothing apart from clearing targetItem.
                 if (eig.GibTyp() != eTyp.REFERENZ && !eig.IstKuenstlich() && !eig.IstNurLesbar())

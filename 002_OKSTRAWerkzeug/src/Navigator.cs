@@ -900,12 +900,12 @@ namespace OKSTRAWerkzeug
                                     editBox = new Klappbox();
                                     break;
                                 case eTyp.Ganzzahl:
-                                case eTyp.Real:
+                                case eTyp.Zahl:
                                 case eTyp.ZEICHENKETTE:
                                 case eTyp.Langtext:
                                     editBox = new Textfeld();
                                     break;
-                                case eTyp.ZEIT:
+                                case eTyp.DATUM:
                                     editBox = new Datumfeld();
                                     break;
                                 default:

@@ -116,11 +116,11 @@ namespace Oklabi_NET
         /// <summary>The first value as T; an unset value gives T's default.</summary>
         public T Gib<T>() { return Werte.Count == 0 ? default(T) : Wandle<T>(Werte[0]); }
 
-        /// <summary>All values as a collection C (ArrayList or Hashtable keyed by position) of T.</summary>
+        /// <summary>All values as a collection C of T: an ArrayList in order, or a Hashtable keyed by the values (with their position).</summary>
         public C Gib<T, C>() where C : new()
         {
             C c = new C();
-            if (c is IDictionary d) for (int i = 0; i < Werte.Count; i++) d.Add(i, Wandle<T>(Werte[i]));
+            if (c is IDictionary d) for (int i = 0; i < Werte.Count; i++) d[Wandle<T>(Werte[i])] = i;
             else if (c is IList l) foreach (object o in Werte) l.Add(Wandle<T>(o));
             return c;
         }
@@ -199,8 +199,12 @@ namespace Oklabi_NET
         public int CompareTo(Fachobjekt other) { return other == null ? 1 : identifizierer.CompareTo(other.identifizierer); }
         public int CompareTo(object other) { return CompareTo(other as Fachobjekt); }
 
+        /// <summary>An entry of a key table (see Objektart.Schluesseleintraege) belongs to the model: it is only read.</summary>
+        internal bool IstSchluesseleintrag { get { return objektart.Eintraege.Contains(this); } }
+
         private Eigenschaft Pruefe(string name)
         {
+            if (IstSchluesseleintrag) throw new NurLesen("Der Eintrag " + this + " der Schlüsseltabelle darf nicht geändert werden");
             Eigenschaft e = objektart.Eigenschaft(name);
             if (e == null) throw new Ausnahme("Die Objektart " + objektart.GibName() + " hat keine Eigenschaft " + name);
             return e;
@@ -211,12 +215,15 @@ namespace Oklabi_NET
 
         /// <summary>
         /// The value of a property (unset: an empty value). InternId is the object's key in its
-        /// source (its identifier when it has none), Oklabinummer its identifier.
+        /// source (its identifier when it has none), Oklabinummer its identifier, Fachkennung
+        /// (for a type without a property of that name) the value of its key property.
         /// </summary>
         public AnyType Gib(string name)
         {
             if (name == "InternId") return AnyType.Erzeuge((object)(Quellkennung ?? identifizierer.ToString()));
             if (name == "Oklabinummer") return AnyType.Erzeuge((int)identifizierer);
+            Eigenschaft kennung = name == "Fachkennung" && !HatEigenschaft(name) ? objektart.GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung()) : null;
+            if (kennung != null) name = kennung.GibName();
             return Werte.TryGetValue(name, out AnyType a) ? a : AnyType.Erzeuge((object)null);
         }
 
@@ -307,7 +314,13 @@ namespace Oklabi_NET
         /// <summary>Removes the object from its data set together with every relation to it.</summary>
         public override void Vernichte()
         {
-            if (Bestand != null) Bestand.Entferne(this);
+            if (IstSchluesseleintrag) throw new NurLesen("Der Eintrag " + this + " der Schlüsseltabelle darf nicht gelöscht werden");
+            if (Bestand != null)
+            {
+                foreach (Fachobjekt fo in Bestand.Objekte)
+                    foreach (AnyType a in fo.Werte.Values) a.Werte.RemoveAll(w => ReferenceEquals(w, this));
+                Bestand.Entferne(this);
+            }
             foreach (KeyValuePair<string, AnyType> w in Werte.ToList())
             {
                 Eigenschaft e = objektart.Eigenschaft(w.Key);
@@ -370,10 +383,10 @@ namespace Oklabi_NET
 
         internal void Entferne(Fachobjekt fo) { Objekte.Remove(fo); fo.Bestand = null; }
 
-        /// <summary>Moves an object from its data set (or from none) into this one.</summary>
+        /// <summary>Moves an object from its data set (or from none) into this one; key-table entries stay with the model.</summary>
         public void Verschiebe(Fachobjekt fo)
         {
-            if (fo.Bestand == this) return;
+            if (fo.Bestand == this || fo.IstSchluesseleintrag) return;
             if (fo.Bestand != null) fo.Bestand.Objekte.Remove(fo);
             fo.Bestand = this;
             Objekte.Add(fo);

@@ -64,7 +64,7 @@ namespace OKSTRAWerkzeug.Tests
             return liste;
         }
 
-        private static string Temp(string name)
+        internal static string Temp(string name)
         {
             string ordner = Path.Combine(Path.GetTempPath(), "okstra-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(ordner);
