@@ -83,6 +83,51 @@ namespace OKSTRAWerkzeug.Tests
             Assert.DoesNotContain("Lade Datenbestand", j);
         }
 
+        [Fact]
+        public void SqliteExportUndImport()
+        {
+            string ordner = Ordner();
+            string db = Path.Combine(ordner, "netz.sqlite"), aus = Path.Combine(ordner, "aus.xml");
+            Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export", "-datei", db, "-format", "sqlite");
+            Lauf("-import", "-datei", db, "-export", "-datei", aus, "-format", "xml");
+            Assert.Equal(Inhalt(Hilfen.Testdatei("okstra-2.017.xml")), Inhalt(aus));
+        }
+
+        [Fact]
+        public void PruefungNenntDieFehlerDerDaten()
+        {
+            string log = Path.Combine(Ordner(), "pruef.log");
+            Lauf("-protokoll", log, "-import", "-datei", Hilfen.Testdatei("okstra-2.017-fehler.xml"), "-check", "-fblversion", "1.6 Bayern");
+            string text = File.ReadAllText(log);
+            Assert.Contains("Schlüsselwert 'X' ist kein Eintrag der Schlüsseltabelle Strassenklasse", text);
+            Assert.Contains("Fachbedeutung '5555.0001' fehlt in der Fachbedeutungsliste 1.6 Bayern", text);
+            Assert.Contains("Prüfung beendet: 6 Fehler in 4 von 6 Objekten", text);
+        }
+
+        [Theory]
+        [InlineData("m_2_km", "0.85025")]
+        [InlineData("km_2_m", "850250")]
+        public void KorrekturSkaliertDieStationen(string korrektur, string station)
+        {
+            string aus = Path.Combine(Ordner(), "aus.xml");
+            Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-korrektur", korrektur, "-export", "-datei", aus, "-format", "xml");
+            string[] stationen = System.Xml.Linq.XDocument.Load(aus).Root.Descendants("Eigenschaft")
+                .Where(e => (string)e.Attribute("name") == "Station").Select(e => e.Value).ToArray();
+            Assert.Contains(stationen, s => s.StartsWith(station));
+        }
+
+        [Fact]
+        public void MigrationTraegtDieAndereVersion()
+        {
+            string aus = Path.Combine(Ordner(), "alt.cte");
+            Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-migriere", "OKSTRA-1.015", "-export", "-datei", aus, "-format", "cte");
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(aus))
+            {
+                Assert.Equal("OKSTRA-1.015", w.Bestand.GibVersion().GibText(true));
+                Assert.Equal(8, w.Bestand.GibAnzahl());
+            }
+        }
+
         /// <summary>Options match by any prefix in any case, the first in Batch's order winning: -p is -protokoll, -u -unkomprimiert.</summary>
         [Fact]
         public void OptionenGeltenAbgekuerzt()
