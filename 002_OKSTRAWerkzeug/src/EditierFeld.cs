@@ -459,15 +459,15 @@ namespace OKSTRAWerkzeug
                     {
                         bool valid = false;
                         bool wrapString = false;
-                        // The valid flag is not consulted here. Any exception in the try block
-                        // ends this step without sending an event, and the cell keeps the typed
-                        // text.
+                        // Text that does not convert to the setting's type, like any exception
+                        // in the try block, ends this step without sending an event, and the
+                        // cell keeps the typed text.
                         AnyType wert = WandleWert(neuerWert, false, false, false, ref valid, ref wrapString);
 
                         try
                         {
                             bool senden = true;
-                            switch( editierteSetzung.Typ )
+                            switch( valid ? editierteSetzung.Typ : eTyp.Unbelegt )
                             {
                                 case eTyp.Ganzzahl : editierteSetzung.Setting = wert.Gib<int>();
                                     break;
@@ -475,7 +475,7 @@ namespace OKSTRAWerkzeug
                                     break;
                                 case eTyp.Zahl : editierteSetzung.Setting = wert.Gib<double>();
                                     break;
-                                case eTyp.ZEICHENKETTE : editierteSetzung.Setting = wert.Gib<string>();
+                                case eTyp.Texteingabe : editierteSetzung.Setting = wert.Gib<string>();
                                     break;
                                 // Setting types other than the four listed are not stored and
                                 // trigger no event.

@@ -262,10 +262,11 @@ namespace OKSTRAWerkzeug {
             editBox = null;
           }
           if (!setting.Readonly) {
-            // A setting with a Werte list always gets a dropdown, whatever its Typ. Numbers, text
-            // and file settings get a text field. Any other type only shows an information
-            // message, and no edit box is opened.
+            // A setting with a Werte list always gets a dropdown, whatever its Typ, and a switch
+            // one with "Ja"/"Nein". Numbers, text and file settings get a text field. Any other
+            // type only shows an information message, and no edit box is opened.
             switch (setting.Werte != null ? Oklabi_NET.eTyp.STYP_Liste : setting.Typ) {
+              case Oklabi_NET.eTyp.BOOLEAN:
               case Oklabi_NET.eTyp.STYP_Liste: editBox = new Klappbox();
                 break;
               case Oklabi_NET.eTyp.INTEGER:

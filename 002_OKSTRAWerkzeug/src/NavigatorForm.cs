@@ -780,6 +780,7 @@ namespace OKSTRAWerkzeug
       this.Closed += new System.EventHandler(this.DialogNachbehandlung);
       this.Activated += new System.EventHandler(this.BeiAktivierung);
       this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ExitKnopf);
+      this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.KontextHilfe);
       this.ResumeLayout(false);
 
     }

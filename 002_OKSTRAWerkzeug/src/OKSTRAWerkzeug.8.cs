@@ -991,8 +991,8 @@ namespace OKSTRAWerkzeug
     /// what picks the viewer. "URL" and "URL-IE" skip the existence check, "URL-IE" opens in
     /// msedge, and "TEXT" uses notepad. "Werkzeug" and "Profileditor" start the file as a program
     /// with arguments such as: Profileditor depending -profildatei "p.xml" -profilname "P".
-    /// Everything else goes through the shell. Forward slashes become backslashes, and any
-    /// exception turns into a warning.
+    /// Everything else goes through the shell (on Linux: xdg-open). Slashes become the system's path
+    /// separator, and any exception turns into a warning.
     /// </summary>
     public void ZeigeDateiAn(string filename, string what)
     { // bei Batch keine Ausgabe über anzuzeigende Dateien
@@ -1003,7 +1003,7 @@ namespace OKSTRAWerkzeug
           bool bGeöffnet = false;
           try
           {
-            filename = filename.Replace("/", "\\");
+            filename = filename.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
             if (what.Equals("URL-IE"))
               Process.Start("msedge", filename);
             else
@@ -1018,6 +1018,8 @@ namespace OKSTRAWerkzeug
                   args += " -profildatei \"" + prof.GibDateiname() + "\" -profilname \"" + prof.GibName() + "\"";
                 Process.Start(filename, args);
               }
+              else if (Path.DirectorySeparatorChar == '/') // Mono's shell start on Linux does not hand a document to the viewer
+                Process.Start("xdg-open", "\"" + filename + "\"");
               else
                 new Process { StartInfo = { FileName = filename, UseShellExecute = true } }.Start();
             bGeöffnet = true;

@@ -1207,7 +1207,7 @@ namespace OKSTRAWerkzeug
 				// when nothing matched, returns without showing it and without setting geöffnet.
 				// E.g. an Eigenschaft of type Ganzzahl with eintragDatentyp Standard opens the
 				// box.
-				if( typ != Oklabi_NET.eTyp.Ganzzahl && typ != Oklabi_NET.eTyp.Kommazahl &&
+				if( typ != Oklabi_NET.eTyp.Ganzzahl && typ != Oklabi_NET.eTyp.Kommazahl && typ != Oklabi_NET.eTyp.Zahl &&
 					typ != Oklabi_NET.eTyp.Text && typ != Oklabi_NET.eTyp.MaskierterText ) return;
 
 				// The box starts with the current text of the edited subitem.

@@ -364,8 +364,6 @@ namespace Oklabi_NET
         Assoziation,
         BINAERDATEN,
         Blob,
-        BOOLEAN,
-        Binäreingabe,
         Bool,
         DATEI,
         DATUM,
@@ -374,7 +372,6 @@ namespace Oklabi_NET
         DOUBLE,
         Datetime,
         Enum,
-        FLIESSKOMMAZAHL,
         Ganzzahl,
         GEO,
         GEOMETRIE,
@@ -386,7 +383,6 @@ namespace Oklabi_NET
         GEOMETRIE_PUNKT_3D,
         GEOMETRIE_VOLUMEN,
         GEOMETRIE_VOLUMEN_3D,
-        INTEGER,
         INTEGER64,
         Instanz,
         Kommazahl,
@@ -417,7 +413,6 @@ namespace Oklabi_NET
         TREFERENCE,
         TSINGLE,
         TSTRING,
-        Texteingabe,
         Textliste,
         Typ_Dezimal,
         Typ_Dezimalformat,
@@ -457,7 +452,14 @@ namespace Oklabi_NET
         xMuss,
         xText,
         xVergleichswert,
-        xxText
+        xxText,
+        // Names of the same types in the settings and their editors (Einstellung, EinstellungenDialog,
+        // Klappbox, EditierFeld): one value each with the value type the data uses.
+        BOOLEAN = Wahrheitswert,
+        Binäreingabe = Wahrheitswert,
+        INTEGER = Ganzzahl,
+        FLIESSKOMMAZAHL = Zahl,
+        Texteingabe = Text
     }
 }
 namespace Oklabi_NET_Forms

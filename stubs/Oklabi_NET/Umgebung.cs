@@ -62,6 +62,7 @@ namespace Oklabi_NET
                 { eEinstellung.OklabiVersion, "Stand-in 1.0" },
                 { eEinstellung.OklabiDatum, "2026-12-15" },
                 { eEinstellung.OklabiCommonDatum, "2026-12-15" },
+                { eEinstellung.Baudatum, File.GetLastWriteTime(Path.Combine(GibProgrammverzeichnis(), "Oklabi_NET.dll")).ToString("dd.MM.yyyy") },
                 { eEinstellung.Ressourcenpfad, daten },
                 { eEinstellung.FBL_Pfad, Path.Combine(daten, "fbl") },
                 { eEinstellung.Profilpfad, Path.Combine(daten, "profile") },
@@ -71,6 +72,20 @@ namespace Oklabi_NET
                 { eEinstellung.AusgabeDatei, Path.Combine(GibProgrammverzeichnis(), "OKSTRA-Werkzeug.log") },
             };
         }
+
+        /// <summary>
+        /// Settings that the callers name twice (the settings list by its entry, the tool by its own
+        /// name: Infobox, EPSG code in menus, help folder) are kept once, under the entry's name.
+        /// </summary>
+        private static readonly Dictionary<eEinstellung, eEinstellung> gleichbedeutend = new Dictionary<eEinstellung, eEinstellung>
+        {
+            { eEinstellung.SICHBAR_INFOBOX, eEinstellung.Zeige_Textbotschaft },
+            { eEinstellung.GUI_FensterauswahlZeigeInfofensterFlag, eEinstellung.Zeige_Textbotschaft },
+            { eEinstellung.SRS_bMitEpsgSchluessel, eEinstellung.Zeige_EPSG_Code },
+            { eEinstellung.Doku, eEinstellung.Dokumentationspfad },
+        };
+
+        private static eEinstellung Gleich(eEinstellung e) { return gleichbedeutend.TryGetValue(e, out eEinstellung g) ? g : e; }
 
         private static Dictionary<eEinstellung, string> Werte
         {
@@ -86,7 +101,7 @@ namespace Oklabi_NET
                             {
                                 int i = zeile.IndexOf('=');
                                 if (i > 0 && Enum.TryParse(zeile.Substring(0, i).Trim(), out eEinstellung e))
-                                    werte[e] = zeile.Substring(i + 1);
+                                    werte[Gleich(e)] = zeile.Substring(i + 1);
                             }
                     }
                     return werte;
@@ -100,7 +115,7 @@ namespace Oklabi_NET
         public static T GibEinstellung<T>(eEinstellung e)
         {
             string s;
-            lock (sperre) Werte.TryGetValue(e, out s);
+            lock (sperre) Werte.TryGetValue(Gleich(e), out s);
             if (typeof(T) == typeof(string)) return (T)(object)(s ?? "");
             if (string.IsNullOrEmpty(s)) return default(T);
             if (typeof(T) == typeof(bool)) return (T)(object)(s == "true" || s == "1" || s.Equals("ja", StringComparison.OrdinalIgnoreCase));
@@ -111,9 +126,13 @@ namespace Oklabi_NET
         /// <summary>Sets a setting and writes every setting that differs from its default to the settings file.</summary>
         public static void SetzeEinstellung<T>(eEinstellung e, T wert)
         {
+            e = Gleich(e);
             lock (sperre)
             {
                 Werte[e] = wert is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : wert is bool b ? (b ? "true" : "false") : Convert.ToString(wert);
+                // No more threads than the maximum: a larger count is kept as the maximum.
+                if (e == eEinstellung.Thread_Anzahl && GibEinstellung<int>(e) > GibEinstellung<int>(eEinstellung.Thread_Maximum))
+                    werte[e] = werte[eEinstellung.Thread_Maximum];
                 Dictionary<eEinstellung, string> vorgaben = Vorgaben();
                 File.WriteAllLines(Einstellungsdatei, werte
                     .Where(w => !vorgaben.TryGetValue(w.Key, out string v) || v != w.Value)
