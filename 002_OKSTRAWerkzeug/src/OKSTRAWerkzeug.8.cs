@@ -992,8 +992,8 @@ namespace OKSTRAWerkzeug
     /// what picks the viewer. "URL" and "URL-IE" skip the existence check, "URL-IE" opens in
     /// msedge, and "TEXT" uses notepad. "Werkzeug" and "Profileditor" start the file as a program
     /// with arguments such as: Profileditor depending -profildatei "p.xml" -profilname "P".
-    /// Everything else goes through the shell. Forward slashes become backslashes, and any
-    /// exception turns into a warning.
+    /// Everything else goes through the shell (on Linux: xdg-open). Slashes become the system's path
+    /// separator, and any exception turns into a warning.
     /// </summary>
     public void ZeigeDateiAn(string filename, string what)
     { // bei Batch keine Ausgabe über anzuzeigende Dateien

@@ -364,14 +364,11 @@ namespace Oklabi_NET
         Assoziation,
         BINAERDATEN,
         Blob,
-        BOOLEAN,
-        Binäreingabe,
         DATEI,
         DATUM,
         DATUM_ZEIT,
         DATUM_ZEIT_INTERVALL,
         Enum,
-        FLIESSKOMMAZAHL,
         Ganzzahl,
         GEOMETRIE,
         GEOMETRIE_FLAECHE,
@@ -407,7 +404,6 @@ namespace Oklabi_NET
         TREFERENCE,
         TSINGLE,
         TSTRING,
-        Texteingabe,
         Textliste,
         Typ_Dezimal,
         Typ_Dezimalformat,
@@ -458,7 +454,13 @@ namespace Oklabi_NET
         INTEGER = Ganzzahl,
         GEO = GEOMETRIE,
         Bool = Wahrheitswert,
-        Datetime = DATUM
+        Datetime = DATUM,
+        // names of the same types in the settings and their editors (Einstellung, EinstellungenDialog,
+        // Klappbox, EditierFeld)
+        BOOLEAN = Wahrheitswert,
+        Binäreingabe = Wahrheitswert,
+        FLIESSKOMMAZAHL = Zahl,
+        Texteingabe = Text
     }
 }
 namespace Oklabi_NET_Forms
