@@ -105,7 +105,7 @@ namespace OKSTRAPlugin
 						if (Umgebung.GibTextZuWert(Oklabi_NET.eAufzaehlungen.KoordRefSys, erg).IndexOf("<") < 0)
 						{
 							eKoordRefSys erg1 = (eKoordRefSys) erg;
-							comboBoxSRS.SelectedValue = erg1;
+							comboBoxSRS.SelectedIndex = Array.IndexOf((eKoordRefSys[])comboBoxSRS.Tag, erg1);
 						}
 					}
 					catch (Exception exc)

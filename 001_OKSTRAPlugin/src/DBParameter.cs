@@ -10,7 +10,7 @@ namespace OKSTRAPlugin
 {
     public class DBParameter : Form
     {
-        private bool abbruch = true;
+        private bool abbruch;
         private TextBox textBoxServer, textBoxDatenbank, textBoxSchema, textBoxPort, textBoxBenutzer, textBoxPasswort;
         private Button buttonVerbinden, buttonAbbrechen;
 
@@ -37,7 +37,8 @@ namespace OKSTRAPlugin
         public string Passwort { get { return textBoxPasswort.Text; } set { textBoxPasswort.Text = value ?? ""; } }
 
         /// <summary>
-        /// true after "Abbrechen" or closing the window any other way than "Verbinden".
+        /// true after "Abbrechen" or closing the window any other way than "Verbinden"; false before the
+        /// dialog was shown, so that batch runs connect with the values set here.
         /// </summary>
         public bool IstAbgebrochen { get { return abbruch; } set { abbruch = value; } }
 

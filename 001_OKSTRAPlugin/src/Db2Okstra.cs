@@ -1613,7 +1613,7 @@ namespace OKSTRAPlugin
                     }
                 }
             }
-            else if (et == eTyp.Text)
+            else if (et == eTyp.ZEICHENKETTE)
             {
                 // Zuweisung
                 if(!ValueIsNull(val))

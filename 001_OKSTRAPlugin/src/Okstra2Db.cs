@@ -872,8 +872,8 @@ namespace OKSTRAPlugin {
 						OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow("Die Datenübertragung wird auf Wunsch des Benutzers abgebrochen.", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information, DialogResult.No);
 						return ergebnisListe;
 					}
-					metadata.Dimension = wahl.Dimension;
 				}
+				metadata.Dimension = wahl.Dimension;
 				SRS = (int) wahl.GewähltesSRS;
 				ENCODING = wahl.GewählteKodierung;
 				GEOMGENERIC = wahl.GenerischeGeometrie;
@@ -1802,7 +1802,9 @@ namespace OKSTRAPlugin {
 					if (eig.GibTyp() == eTyp.OBJEKT && !eig.IstInvers()) {
 						//	add little for the key table, too
 						Objektart ota = eig.GibAssoziation();
-						if (ota == null || !ota.IstInstanzierbar() || !(ota.IstKonzeptionell() || ota.IstSchluesseltabelle() || ota.IstAufzaehlung()) || m_bUseThreads || PrüfeObjektartTabelle(this, verb, ota))
+						if (ota == null || !ota.IstInstanzierbar() || !(ota.IstKonzeptionell() || ota.IstSchluesseltabelle() || ota.IstAufzaehlung()))
+							continue;
+						if ((m_bUseThreads || PrüfeObjektartTabelle(this, verb, ota)) && (ota.IstKonzeptionell() || FülleSpalten(verb, ota, ota.GibName())))
 							continue;
 						return false;
 					}

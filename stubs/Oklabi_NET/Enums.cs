@@ -64,25 +64,27 @@ namespace Oklabi_NET
     }
     public enum eEinheitTyp
     {
-        E120,
-        E137,
-        E550,
-        E551,
-        E552,
-        E553,
-        E554,
-        E555,
-        E556,
-        E557,
-        FLAECHE,
-        FLAECHE_3D,
-        KNOTEN,
-        KNOTEN_3D,
-        LINIE,
-        LINIE_3D,
-        VOLUMEN,
-        VOLUMEN_3D,
-        ZEIT_JAHR_TAG
+        // units by their numbers: 120 date, 137 time, 550-553 point, line, area, volume, 554-557 the same in 3-D
+        E120 = 120,
+        E137 = 137,
+        E550 = 550,
+        E551 = 551,
+        E552 = 552,
+        E553 = 553,
+        E554 = 554,
+        E555 = 555,
+        E556 = 556,
+        E557 = 557,
+        // the same value under the names other call sites use
+        ZEIT_JAHR_TAG = E120,
+        KNOTEN = E550,
+        LINIE = E551,
+        FLAECHE = E552,
+        VOLUMEN = E553,
+        KNOTEN_3D = E554,
+        LINIE_3D = E555,
+        FLAECHE_3D = E556,
+        VOLUMEN_3D = E557
     }
     public enum eEinstellung
     {
@@ -364,14 +366,12 @@ namespace Oklabi_NET
         Assoziation,
         BINAERDATEN,
         Blob,
-        BOOLEAN,
         Binäreingabe,
         DATEI,
         DATUM,
         DATUM_ZEIT,
         DATUM_ZEIT_INTERVALL,
         Enum,
-        FLIESSKOMMAZAHL,
         Ganzzahl,
         GEOMETRIE,
         GEOMETRIE_FLAECHE,
@@ -386,15 +386,12 @@ namespace Oklabi_NET
         Kommazahl,
         KOORDINATE,
         Kann,
-        LOGISCH,
         LZAHL,
         LangeGanzzahl,
         Langtext,
         MaskierterText,
         Muss,
         Profiltyp,
-        Reell,
-        REELLZAHL,
         REFERENZ,
         RELATION,
         STYP_Liste,
@@ -425,7 +422,6 @@ namespace Oklabi_NET
         Wahlpflicht,
         Wahrheitswert,
         ZEICHENKETTE,
-        ZEIT,
         Zahl,
         Zahlenintervall,
         Zahlenzuweisung,
@@ -458,7 +454,13 @@ namespace Oklabi_NET
         INTEGER = Ganzzahl,
         GEO = GEOMETRIE,
         Bool = Wahrheitswert,
-        Datetime = DATUM
+        Datetime = DATUM,
+        BOOLEAN = Wahrheitswert,
+        LOGISCH = Wahrheitswert,
+        REELLZAHL = Zahl,
+        Reell = Zahl,
+        FLIESSKOMMAZAHL = Kommazahl,
+        ZEIT = DATUM
     }
 }
 namespace Oklabi_NET_Forms

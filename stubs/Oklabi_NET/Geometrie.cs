@@ -51,7 +51,7 @@ namespace Oklabi_NET
 
         public static Geometrie Erzeuge(eGeoTyp typ, eKoordRefSys krs, string wkt)
         {
-            return new Geometrie { Typ = typ, Krs = krs, Wkt = wkt.Trim() };
+            return new Geometrie { Typ = typ, Krs = krs, Wkt = Normiere(typ, wkt) };
         }
 
         public static Geometrie Erzeuge(eGeoTyp typ, eKoordRefSys krs, string wkt, eLinientyp linientyp) { return Erzeuge(typ, krs, wkt); }
@@ -82,9 +82,7 @@ namespace Oklabi_NET
         }
 
         public string GibWKB() { throw new NotImplementedException("stand-in: GibWKB"); }
-        public Geometrie Interpoliere(double station) { throw new NotImplementedException("stand-in: Interpoliere"); }
         public Geometrie Transformiere(eKoordRefSys ziel) { throw new NotImplementedException("stand-in: Transformiere"); }
-        public Geometrie Wandle2D() { throw new NotImplementedException("stand-in: Wandle2D"); }
     }
 
     /// <summary>A point geometry.</summary>

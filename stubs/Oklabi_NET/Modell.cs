@@ -152,7 +152,9 @@ namespace Oklabi_NET
 
         internal Objektart Art(string name)
         {
-            Arten.TryGetValue(name ?? "", out Objektart oa);
+            // database tables carry the names in lower case
+            if (!Arten.TryGetValue(name ?? "", out Objektart oa))
+                oa = Arten.Values.FirstOrDefault(a => string.Equals(a.GibName(), name, StringComparison.OrdinalIgnoreCase));
             return oa;
         }
     }
@@ -313,18 +315,22 @@ namespace Oklabi_NET
         private readonly XElement def;
         private readonly int oid;
         private readonly eTyp typ;
+        private readonly eEinheitTyp einheit;
         internal readonly eGeoTyp GeoTyp = eGeoTyp.KEINE;
 
         internal Eigenschaft(Objektart objektart, XElement def, int oid)
         {
             this.objektart = objektart; this.def = def; this.oid = oid;
             typ = (eTyp)Enum.Parse(typeof(eTyp), (string)def.Attribute("typ"));
+            einheit = def.Attribute("einheit") == null ? eEinheitTyp.E120 : (eEinheitTyp)Enum.Parse(typeof(eEinheitTyp), (string)def.Attribute("einheit"));
+            // a geometry property has the type GEOMETRIE; its unit tells point, line or area
             switch (typ)
             {
-                case eTyp.GEOMETRIE_PUNKT: GeoTyp = eGeoTyp.PUNKT; break;
-                case eTyp.GEOMETRIE_LINIE: GeoTyp = eGeoTyp.LINIE; break;
-                case eTyp.GEOMETRIE_FLAECHE: GeoTyp = eGeoTyp.FLAECHE; break;
+                case eTyp.GEOMETRIE_PUNKT: GeoTyp = eGeoTyp.PUNKT; einheit = eEinheitTyp.KNOTEN; break;
+                case eTyp.GEOMETRIE_LINIE: GeoTyp = eGeoTyp.LINIE; einheit = eEinheitTyp.LINIE; break;
+                case eTyp.GEOMETRIE_FLAECHE: GeoTyp = eGeoTyp.FLAECHE; einheit = eEinheitTyp.FLAECHE; break;
             }
+            if (GeoTyp != eGeoTyp.KEINE) typ = eTyp.GEOMETRIE;
         }
 
         private bool Flag(string attr) { return (bool?)def.Attribute(attr) ?? false; }
@@ -345,10 +351,10 @@ namespace Oklabi_NET
         public Objektart GibFachdatentyp() { return IstFachdatentyp ? GibAssoziation() : null; }
         private bool IstFachdatentyp { get { Objektart z = GibAssoziation(); return z != null && z.IstFachdatentyp(); } }
         public string GibInverse() { return (string)def.Attribute("invers") ?? ""; }
-        public eEinheitTyp GibEinheit() { return def.Attribute("einheit") == null ? (eEinheitTyp)0 : (eEinheitTyp)Enum.Parse(typeof(eEinheitTyp), (string)def.Attribute("einheit")); }
+        public eEinheitTyp GibEinheit() { return einheit; }
 
-        /// <summary>Minimum and maximum count; -1 stands for any number.</summary>
-        public ArrayList GibKardinalitaet() { return new ArrayList { Zahl("min", 0), Zahl("max", -1) }; }
+        /// <summary>Minimum and maximum count; int.MaxValue stands for any number.</summary>
+        public ArrayList GibKardinalitaet() { return new ArrayList { Zahl("min", 0), Zahl("max", int.MaxValue) }; }
         public int GibLaenge() { return Zahl("laenge", 0); }
         public int GibLaengeMin() { return Zahl("laengeMin", 0); }
         public string GibMuster() { return (string)def.Attribute("muster") ?? ""; }
@@ -370,11 +376,16 @@ namespace Oklabi_NET
             return new ArrayList { wert, false };
         }
 
-        /// <summary>Values allowed for a long text, from the Wert elements of the schema.</summary>
+        /// <summary>
+        /// Values allowed for a long text, from the Wert elements of the schema; without them, for a
+        /// property of a key table, its values in the table's entries, in the order of their keys.
+        /// </summary>
         public AnyType GibTabellenwerte()
         {
             AnyType liste = AnyType.Erzeuge(null);
             foreach (XElement w in def.Elements("Wert")) liste.Werte.Add(w.Value);
+            if (liste.IstUnbelegt() && objektart.IstSchluesseltabelle())
+                foreach (Fachobjekt fo in objektart.Schluesseleintraege()) liste.Werte.Add(fo.Gib(GibName()).GibText());
             return liste;
         }
 

@@ -70,7 +70,8 @@ namespace Oklabi_NET
 
         public int GibAnzahlObjektarten() { return version.Arten.Count; }
         public int GibAnzahlEintraege(Objektart oa) { return oa.Schluesseleintraege().Count; }
-        public Enumerator GibObjektarten() { return new Enumerator(version.Arten.Values.Where(IstZugelassen).ToList()); }
+        /// <summary>The object types of the profile that objects can have (neither abstract nor data types).</summary>
+        public Enumerator GibObjektarten() { return new Enumerator(version.Arten.Values.Where(oa => IstZugelassen(oa) && oa.IstInstanzierbar()).ToList()); }
 
         /// <summary>The sub-properties of a data-type property (all properties of its target type).</summary>
         public Enumerator GibEigenschaften(Eigenschaft e)

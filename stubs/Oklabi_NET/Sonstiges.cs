@@ -1,5 +1,5 @@
-// Stand-in for the outside class library Oklabi_NET: foreign data sets (ISYBAU), the database
-// importer and the checker (OklabiPruefNET).
+// Stand-in for the outside class library Oklabi_NET: foreign data sets (ISYBAU) and the checker
+// (OklabiPruefNET).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,14 +57,6 @@ namespace Oklabi_NET
         }
     }
 
-    /// <summary>Builds objects of a data set from database rows and links them afterwards.</summary>
-    public partial class DBImporteur : OklabiObjekt
-    {
-        public static DBImporteur Erzeuge(Datenbestand bestand) { throw new NotImplementedException("stand-in: DBImporteur"); }
-        public void Uebernimm(string objektart, AnyType id, string eigenschaft, string spalte, AnyType wert, bool mehrwertig, bool geordnet) { }
-        public void Verknuepfe(string objektart, AnyType id, string eigenschaft, string zielart, string spalte, AnyType zielId, string invers, bool geordnet) { }
-        public void Verflechte() { }
-    }
 }
 
 namespace OklabiPruefNET
