@@ -461,9 +461,9 @@ namespace OKSTRAPlugin
                     else
                     {
                         // The relation table's name is the connection's base name plus a suffix
-                        // taken from metadata and version. It is queried only when the check was
-                        // not cancelled.
-                        string zwTab = verb.Zwischentabelle + Okstra2Db.GibTabellensuffix(metadata, vers);
+                        // taken from metadata and version, in the metadata's schema. It is queried
+                        // only when the check was not cancelled.
+                        string zwTab = metadata.GibTabelle(verb.Zwischentabelle + Okstra2Db.GibTabellensuffix(metadata, vers));
 
                         // Relationen "von-nach" auswerten
                         LiesVerboteneRelationen(verb, p, zwTab, "SOURCE", indent, ref verboten);

@@ -13,6 +13,8 @@ namespace Oklabi_NET
     {
         internal readonly List<object> Werte = new List<object>();
         private bool geordnet;
+        /// <summary>Set for the value of a multi-valued property: its text is a list even with one value.</summary>
+        internal bool Liste;
 
         private static AnyType Mit(object wert, bool geordnet = false)
         {
@@ -40,7 +42,7 @@ namespace Oklabi_NET
 
         internal AnyType Kopie()
         {
-            AnyType a = new AnyType { geordnet = geordnet };
+            AnyType a = new AnyType { geordnet = geordnet, Liste = Liste };
             a.Werte.AddRange(Werte);
             return a;
         }
@@ -127,7 +129,8 @@ namespace Oklabi_NET
 
         public T GibBei<T>(int position) { return Wandle<T>(Werte[position]); }
 
-        public string GibText() { return string.Join(" ", Werte.Select(Text)); }
+        /// <summary>The values' text; a list reads "Liste[a,b]" (ordered) or "Menge[a,b]".</summary>
+        public string GibText() { return Liste ? (geordnet ? "Liste[" : "Menge[") + string.Join(",", Werte.Select(Text)) + "]" : string.Join(" ", Werte.Select(Text)); }
         public override string ToString() { return GibText(); }
 
         public eTyp GibTyp()
@@ -241,13 +244,15 @@ namespace Oklabi_NET
             if (e.IstNurLesbar()) throw new NurLesen("Die Eigenschaft " + name + " darf nicht geändert werden");
             foreach (object alt in Gib(name).Werte) InversEntfernen(e, alt);
             Werte[name] = wert == null ? AnyType.Erzeuge((object)null) : wert.Kopie();
+            Werte[name].Liste = e.IstMehrwertig();
             foreach (object neu in Werte[name].Werte) InversSetzen(e, neu);
         }
 
         public void FuegeHinzu(string name, AnyType wert)
         {
             Eigenschaft e = Pruefe(name);
-            if (!Werte.TryGetValue(name, out AnyType a)) Werte[name] = a = AnyType.Erzeuge((object)null);
+            if (!Werte.TryGetValue(name, out AnyType a)) Werte[name] = a = AnyType.Erzeuge((string)null, e.IstGeordnet());
+            a.Liste = e.IstMehrwertig();
             if (wert == null) return;
             foreach (object neu in wert.Werte)
             {

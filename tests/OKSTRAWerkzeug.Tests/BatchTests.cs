@@ -117,10 +117,25 @@ namespace OKSTRAWerkzeug.Tests
             Assert.False(File.Exists(aus));
         }
 
+        /// <summary>B4, then B3: a data set written to PostgreSQL by one run is read back by the next.</summary>
+        [Fact]
+        public void ExportInDieDatenbankUndImportDaraus()
+        {
+            string schema = DatenbankTests.Schema(), aus = Path.Combine(Ordner(), "aus.xml");
+            string[] db = { "-host", DatenbankTests.Server, "-datenbank", DatenbankTests.Datenbank, "-schema", schema,
+                "-username", DatenbankTests.Benutzer, "-passwort", DatenbankTests.Passwort };
+            string text = Lauf(new[] { "-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export" }.Concat(db).Concat(new[] { "-dimension", "2", "-dbsrs", "UTM32N" }).ToArray());
+            Assert.Contains("Export in die Datenbank okstra auf 127.0.0.1:5432, Schema " + schema, text);
+            Assert.Equal("SRID=25832;MULTIPOINT(692510 5335390)", DatenbankTests.Sql("SELECT st_asewkt(punktgeometrie) FROM " + schema + ".allgemeines_punktobjekt"));
+            Lauf(new[] { "-import" }.Concat(db).Concat(new[] { "-export", "-datei", aus, "-format", "xml" }).ToArray());
+            Assert.Equal(Inhalt(Hilfen.Testdatei("okstra-2.017.xml")), Inhalt(aus));
+        }
+
         /// <summary>A job that fails stops the run; the jobs after it do not run.</summary>
         [Theory]
         [InlineData("-export -datei AUS1 -format xml -import -datei IN -export -datei AUS2 -format xml", "Operation 1 von 3", "kein Datenbestand geladen")]
         [InlineData("-import -datei IN -import -datei KAPUTT -export -datei AUS2 -format xml", "Operation 2 von 3", "Die Daten werden nicht geladen")]
+        [InlineData("-import -host 127.0.0.1 -datenbank okstra -username okstra -passwort falsch -export -datei AUS2 -format xml", "Operation 1 von 2", "Fehler bei Verbindung mit der Datenbank.")]
         public void ErsterFehlschlagBeendetDenLauf(string kommandozeile, string operation, string grund)
         {
             string ordner = Ordner();

@@ -60,14 +60,14 @@ namespace OKSTRAWerkzeug.Tests
             });
         }
 
-        /// <summary>The settings dialog (DBAuswahl): 2-D coordinates in UTM32 N, then "Wählen".</summary>
-        internal static Dialoge Auswahl(Dialoge d)
+        /// <summary>The settings dialog (DBAuswahl): 2-D coordinates in the data's system (default UTM32 N), then "Wählen".</summary>
+        internal static Dialoge Auswahl(Dialoge d, string srs = "UTM32 N")
         {
             return d.Formular<Form>(f =>
             {
                 Assert.Equal("DBAuswahl", f.GetType().Name);
                 f.Controls.Find("radioButton2D", true).OfType<RadioButton>().Single().Checked = true;
-                f.Controls.Find("comboBoxSRS", true).OfType<ComboBox>().Single().SelectedItem = "UTM32 N";
+                f.Controls.Find("comboBoxSRS", true).OfType<ComboBox>().Single().SelectedItem = srs;
                 Klick(f, "buttonSchliessen");
             });
         }
@@ -79,9 +79,9 @@ namespace OKSTRAWerkzeug.Tests
         }
 
         /// <summary>Datei > Daten ausgeben... > Datenbank > entladen > in Datenbank, into the schema.</summary>
-        internal static List<string> Entlade(OKSTRAWerkzeug w, string schema)
+        internal static List<string> Entlade(OKSTRAWerkzeug w, string schema, string srs = "UTM32 N")
         {
-            using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)))
+            using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema), srs))
             {
                 Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", "in Datenbank");
                 return d.Meldungen;
@@ -110,17 +110,133 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal("OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'version'"));
         }
 
+        /// <summary>
+        /// The same objects, values (several values of a property as well) and relations come back, in
+        /// each data model; the database holds OKSTRA_ID in capitals.
+        /// </summary>
+        [Theory]
+        [InlineData("okstra-2.017.xml", "UTM32 N")]
+        [InlineData("plugins-2.017-b.xml", "UTM32 N")]
+        [InlineData("idmvu-1.000.xml", "UTM32 N")]
+        [InlineData("okstra-1.015.cte", "Gauss-Krüger 4 DHDN")]
+        public void LadenBringtDenEntladenenBestandZurueck(string datei, string srs)
+        {
+            string schema = Schema();
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei(datei)))
+            {
+                List<string> vorher = DateiTests.Inhalt(w.Bestand);
+                Assert.Empty(Entlade(w, schema, srs));
+                w.Bestand = null;
+                Assert.Empty(Lade(w, schema));
+                Assert.Equal(vorher.Select(z => z.ToUpperInvariant()), DateiTests.Inhalt(w.Bestand).Select(z => z.ToUpperInvariant()));
+            }
+        }
+
+        /// <summary>The connection and options come from a control file chosen in the file dialog; the settings dialog shows them.</summary>
         [Fact]
-        public void LadenBringtDenEntladenenBestandZurueck()
+        public void EntladenMitSteuerdatei()
+        {
+            string schema = Schema(), datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), schema + ".settings");
+            System.IO.File.WriteAllText(datei, "# Verbindung\nserver=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer
+                + "\npassword=" + Passwort + "\nschema=" + schema + "\ndimension=2\ncoordrefsys=25832\n");
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            using (Dialoge d = new Dialoge().Datei(datei).Formular<Form>(f => Klick(f, "buttonSchliessen")))
+            {
+                Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", "in Datenbank, Steuerdatei lesen");
+                Assert.Empty(d.Meldungen);
+            }
+            Assert.Equal("SRID=25832;MULTIPOINT(692510 5335390)", Sql("SELECT st_asewkt(punktgeometrie) FROM " + schema + ".allgemeines_punktobjekt"));
+        }
+
+        [Theory]
+        [InlineData("in Datenbank, Profil beachten")]
+        [InlineData("in Datenbank, nur mit Profil-Eigenschaften")]
+        public void EntladenMitProfil(string eintrag)
         {
             string schema = Schema();
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
             {
-                List<string> vorher = DateiTests.Inhalt(w.Bestand);
-                Assert.Empty(Entlade(w, schema));
-                w.Bestand = null;
-                Assert.Empty(Lade(w, schema));
-                Assert.Equal(vorher, DateiTests.Inhalt(w.Bestand));
+                using (Dialoge d = new Dialoge())
+                {
+                    Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", eintrag);
+                    Assert.Equal(new[] { "Kein Profil ausgewählt. Der Vorgang wird abgebrochen." }, d.Meldungen.ToArray(), StringComparer.Ordinal);
+                }
+                Standardprofil(w, "OKSTRA-2.017");
+                using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)))
+                {
+                    Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", eintrag);
+                    Assert.Empty(d.Meldungen);
+                }
+            }
+            Assert.Equal("Standardprofil OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
+            Assert.Equal("3", Sql("SELECT count(*) FROM " + schema + ".zwischentab WHERE source = 'abschnitt'"));
+        }
+
+        /// <summary>A wrong password or a refused connection is reported in a message, and nothing is loaded or written.</summary>
+        [Theory]
+        [InlineData("Daten laden", "okstra", "1", "Connection refused")]
+        [InlineData("Daten laden", "falsch", "5432", "28P01: password authentication failed")]
+        [InlineData("Daten ausgeben...", "okstra", "1", "Connection refused")]
+        [InlineData("Daten ausgeben...", "falsch", "5432", "28P01: password authentication failed")]
+        public void VerbindungsfehlerWerdenGemeldet(string menue, string passwort, string port, string ursache)
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            using (Mitschrift m = new Mitschrift())
+            using (Dialoge d = Verbindung(new Dialoge(), Schema(), passwort, port))
+            {
+                Datenbestand vorher = w.Bestand;
+                Klicke(w, d, "Datei", menue, "Datenbank", menue == "Daten laden" ? "laden" : "entladen", menue == "Daten laden" ? "in Bestand" : "in Datenbank");
+                Assert.Equal(new[] { "Fehler bei Verbindung mit der Datenbank." }, d.Meldungen.ToArray(), StringComparer.Ordinal);
+                Assert.Contains(m.Zeilen, z => z.Contains(ursache));
+                Assert.Same(vorher, w.Bestand);
+            }
+        }
+
+        /// <summary>Einstellungen > Profile... > Standardprofil > version.</summary>
+        private static void Standardprofil(OKSTRAWerkzeug w, string version)
+        {
+            Hilfen.Menue(w, "Einstellungen", "Profile...", "Standardprofil", version).PerformClick();
+        }
+
+        /// <summary>Bearbeiten > Plugins... > Datenbank > Profil > entry, on the schema; "Ja" to deleting the data.</summary>
+        private static List<string> Profil(OKSTRAWerkzeug w, string eintrag, string schema)
+        {
+            using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)).Antwort(DialogResult.Yes))
+            {
+                Hilfen.Menue(w, "Bearbeiten", "Plugins...", "Datenbank", "Profil", eintrag).PerformClick();
+                return d.Meldungen;
+            }
+        }
+
+        [Theory]
+        [InlineData("Tabellen für Profil erstellen (alle Eigenschaften)")]
+        [InlineData("Tabellen für Profil erstellen (nur Profil-Eigenschaften)")]
+        public void ProfilErstelltDieTabellen(string eintrag)
+        {
+            string schema = Schema();
+            using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
+            {
+                Standardprofil(w, "OKSTRA-2.017");
+                Assert.Equal(new[] { "Alle Daten in der Datenbank werden gelöscht. Wollen Sie die vorhandenen Daten löschen?" }, Profil(w, eintrag, schema));
+            }
+            Assert.Equal("abschnitt,abschnitt_oder_ast_symbol,allgemeines_flaechenobjekt,allgemeines_linienobjekt,allgemeines_punktobjekt,ast,betriebskilometer,"
+                + "block,metadaten,nullpunkt,nullpunkt_symbol,nullpunktort,strasse,strassenelementpunkt,strassenklasse,strassenpunkt,zwischentab",
+                Sql("SELECT string_agg(table_name, ',' ORDER BY table_name) FROM information_schema.tables WHERE table_schema = '" + schema + "'"));
+            Assert.Equal("Standardprofil OKSTRA-2.017 OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
+        }
+
+        [Fact]
+        public void ProfilPruefungMeldetNichtZugelasseneTabellen()
+        {
+            string schema = Schema();
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-1.015.cte")))
+            using (Mitschrift m = new Mitschrift())
+            {
+                Assert.Empty(Entlade(w, schema, "Gauss-Krüger 4 DHDN"));
+                Standardprofil(w, "OKSTRA-2.017");
+                Assert.Equal(new[] { "Es wurden Objektarten entdeckt, die im Profil nicht erlaubt sind. Bitte untersuchen Sie das Protokoll." },
+                    Profil(w, "vorhandene Tabellen gegen Profil prüfen", schema).ToArray(), StringComparer.Ordinal);
+                Assert.Contains("   Objektart strasse ist nicht zugelassen", m.Zeilen);
             }
         }
     }
