@@ -50,9 +50,8 @@ namespace OKSTRAWerkzeug.Tests
         /// <summary>The connection dialog (DBParameter) filled with the server's settings, then "Verbinden".</summary>
         internal static Dialoge Verbindung(Dialoge d, string schema, string passwort = Passwort, string port = "5432")
         {
-            return d.Formular<Form>(f =>
+            return d.Formular("DBParameter", f =>
             {
-                Assert.Equal("DBParameter", f.GetType().Name);
                 string[,] felder = { { "textBoxServer", Server }, { "textBoxDatenbank", Datenbank }, { "textBoxSchema", schema },
                     { "textBoxPort", port }, { "textBoxBenutzer", Benutzer }, { "textBoxPasswort", passwort } };
                 for (int i = 0; i < felder.GetLength(0); i++) f.Controls.Find(felder[i, 0], true).Single().Text = felder[i, 1];
@@ -63,9 +62,8 @@ namespace OKSTRAWerkzeug.Tests
         /// <summary>The settings dialog (DBAuswahl): 2-D coordinates in the data's system (default UTM32 N), then "Wählen".</summary>
         internal static Dialoge Auswahl(Dialoge d, string srs = "UTM32 N")
         {
-            return d.Formular<Form>(f =>
+            return d.Formular("DBAuswahl", f =>
             {
-                Assert.Equal("DBAuswahl", f.GetType().Name);
                 f.Controls.Find("radioButton2D", true).OfType<RadioButton>().Single().Checked = true;
                 f.Controls.Find("comboBoxSRS", true).OfType<ComboBox>().Single().SelectedItem = srs;
                 Klick(f, "buttonSchliessen");
@@ -103,7 +101,11 @@ namespace OKSTRAWerkzeug.Tests
         {
             string schema = Schema();
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            {
                 Assert.Empty(Entlade(w, schema));
+                // a second time: the tables are made anew
+                Assert.Empty(Entlade(w, schema));
+            }
             Assert.Equal("12|B 12 Ortsdurchfahrt|Strassenklasse.B", Sql("SELECT strassennummer, bezeichnung, strassenklasse FROM " + schema + ".strasse"));
             Assert.Equal("SRID=25832;MULTIPOINT(692000 5335000)|0", Sql("SELECT st_asewkt(punktgeometrie), station FROM " + schema + ".strassenpunkt WHERE station = 0"));
             Assert.Equal("2", Sql("SELECT count(*) FROM " + schema + ".zwischentab WHERE source = 'abschnitt' AND role = 'hat_Strassenpunkt'"));
@@ -140,12 +142,30 @@ namespace OKSTRAWerkzeug.Tests
             System.IO.File.WriteAllText(datei, "# Verbindung\nserver=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer
                 + "\npassword=" + Passwort + "\nschema=" + schema + "\ndimension=2\ncoordrefsys=25832\n");
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
-            using (Dialoge d = new Dialoge().Datei(datei).Formular<Form>(f => Klick(f, "buttonSchliessen")))
+            using (Dialoge d = new Dialoge().Datei(datei).Formular("DBAuswahl", f => Klick(f, "buttonSchliessen")))
             {
                 Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", "in Datenbank, Steuerdatei lesen");
                 Assert.Empty(d.Meldungen);
             }
             Assert.Equal("SRID=25832;MULTIPOINT(692510 5335390)", Sql("SELECT st_asewkt(punktgeometrie) FROM " + schema + ".allgemeines_punktobjekt"));
+        }
+
+        /// <summary>Lines without "=" or value are reported and skipped; without the password the connection dialog asks for the connection.</summary>
+        [Fact]
+        public void SteuerdateiMitFehlerhaftenZeilen()
+        {
+            string schema = Schema(), datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), schema + ".settings");
+            System.IO.File.WriteAllText(datei, "server=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer + "\nschema=" + schema + "\nohne Wert\nencoding=\n");
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            using (Mitschrift m = new Mitschrift())
+            using (Dialoge d = Auswahl(Verbindung(new Dialoge().Datei(datei), schema)))
+            {
+                Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", "in Datenbank, Steuerdatei lesen");
+                Assert.Equal(new[] { "Probleme bei Interpretation der Steuerdatei. Bitte prüfen Sie das Protokoll." }, d.Meldungen.ToArray(), StringComparer.Ordinal);
+                Assert.Contains("Steuerdatei " + datei + ", Zeile 6 enthält kein Gleichheitszeichen.", m.Zeilen);
+                Assert.Contains("Steuerdatei " + datei + ", Zeile 7 enthält leeren Wert.", m.Zeilen);
+            }
+            Assert.Equal("1", Sql("SELECT count(*) FROM " + schema + ".strasse"));
         }
 
         [Theory]
@@ -170,6 +190,26 @@ namespace OKSTRAWerkzeug.Tests
             }
             Assert.Equal("Standardprofil OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
             Assert.Equal("3", Sql("SELECT count(*) FROM " + schema + ".zwischentab WHERE source = 'abschnitt'"));
+        }
+
+        /// <summary>A schema name with capitals is kept as written (quoted); names PostgreSQL reserves or cannot take unquoted are refused.</summary>
+        [Theory]
+        [InlineData("Netz_", "")]
+        [InlineData("1netz", "Name für neues Datenbankschema ist unzulässig: 1netz")]
+        [InlineData("netz-a", "Name für neues Datenbankschema ist unzulässig: netz-a")]
+        [InlineData("pg_netz", "Name für neues Datenbankschema ist reserviert: pg_netz")]
+        public void SchemanamenNachDenRegelnPostgreSQLs(string schema, string fehler)
+        {
+            if (schema == "Netz_") schema += Guid.NewGuid().ToString("N").Substring(0, 8);
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            using (Dialoge d = fehler.Length == 0 ? Auswahl(Verbindung(new Dialoge(), schema)) : Verbindung(new Dialoge(), schema))
+            {
+                Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", "in Datenbank");
+                if (fehler.Length > 0)
+                    Assert.Equal(new[] { "Fehler beim Schreiben von Daten in die Datenbank. Die Meldung lautet:\n" + fehler }, d.Meldungen.ToArray(), StringComparer.Ordinal);
+                else
+                    Assert.Equal("1", Sql("SELECT count(*) FROM \\\"" + schema + "\\\".strasse"));
+            }
         }
 
         /// <summary>A wrong password or a refused connection is reported in a message, and nothing is loaded or written.</summary>

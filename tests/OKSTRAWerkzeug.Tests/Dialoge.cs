@@ -59,6 +59,18 @@ namespace OKSTRAWerkzeug.Tests
             return this;
         }
 
+        /// <summary>The next form whose type has this name (from an assembly the tests do not reference) is handed to the handler.</summary>
+        internal Dialoge Formular(string typ, Action<Form> handler)
+        {
+            antworten.Enqueue(f =>
+            {
+                if (f.GetType().Name != typ) return false;
+                handler(f);
+                return true;
+            });
+            return this;
+        }
+
         internal bool AlleBeantwortet { get { return antworten.Count == 0; } }
 
         private static object Besitzer(Form f)
