@@ -68,10 +68,12 @@ namespace Oklabi_NET
         public bool ErlaubtNurFachobjekt(Eigenschaft e) { return false; }
         public bool ErlaubtNurFachobjekt(Enumerator e) { return ErlaubtNurFachobjekt(Von(e)); }
 
-        public int GibAnzahlObjektarten() { return version.Arten.Count; }
-        public int GibAnzahlEintraege(Objektart oa) { return oa.Schluesseleintraege().Count; }
         /// <summary>The object types of the profile that objects can have (neither abstract nor data types).</summary>
-        public Enumerator GibObjektarten() { return new Enumerator(version.Arten.Values.Where(oa => IstZugelassen(oa) && oa.IstInstanzierbar()).ToList()); }
+        private List<Objektart> Objektarten() { return version.Arten.Values.Where(oa => IstZugelassen(oa) && oa.IstInstanzierbar()).ToList(); }
+
+        public int GibAnzahlObjektarten() { return Objektarten().Count; }
+        public int GibAnzahlEintraege(Objektart oa) { return oa.Schluesseleintraege().Count; }
+        public Enumerator GibObjektarten() { return new Enumerator(Objektarten()); }
 
         /// <summary>The sub-properties of a data-type property (all properties of its target type).</summary>
         public Enumerator GibEigenschaften(Eigenschaft e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Oklabi_NET;
@@ -138,8 +139,8 @@ namespace OKSTRAWerkzeug.Tests
         [Fact]
         public void EntladenMitSteuerdatei()
         {
-            string schema = Schema(), datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), schema + ".settings");
-            System.IO.File.WriteAllText(datei, "# Verbindung\nserver=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer
+            string schema = Schema(), datei = Path.Combine(Path.GetTempPath(), schema + ".settings");
+            File.WriteAllText(datei, "# Verbindung\nserver=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer
                 + "\npassword=" + Passwort + "\nschema=" + schema + "\ndimension=2\ncoordrefsys=25832\n");
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
             using (Dialoge d = new Dialoge().Datei(datei).Formular("DBAuswahl", f => Klick(f, "buttonSchliessen")))
@@ -154,8 +155,8 @@ namespace OKSTRAWerkzeug.Tests
         [Fact]
         public void SteuerdateiMitFehlerhaftenZeilen()
         {
-            string schema = Schema(), datei = System.IO.Path.Combine(System.IO.Path.GetTempPath(), schema + ".settings");
-            System.IO.File.WriteAllText(datei, "server=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer + "\nschema=" + schema + "\nohne Wert\nencoding=\n");
+            string schema = Schema(), datei = Path.Combine(Path.GetTempPath(), schema + ".settings");
+            File.WriteAllText(datei, "server=" + Server + "\ndatenbank=" + Datenbank + "\nport=5432\nuser=" + Benutzer + "\nschema=" + schema + "\nohne Wert\nencoding=\n");
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
             using (Mitschrift m = new Mitschrift())
             using (Dialoge d = Auswahl(Verbindung(new Dialoge().Datei(datei), schema)))
@@ -238,12 +239,13 @@ namespace OKSTRAWerkzeug.Tests
             Hilfen.Menue(w, "Einstellungen", "Profile...", "Standardprofil", version).PerformClick();
         }
 
-        /// <summary>Bearbeiten > Plugins... > Datenbank > Profil > entry, on the schema; "Ja" to deleting the data.</summary>
+        /// <summary>Bearbeiten > Plugins... > Datenbank > Profil > entry, on the schema; making the tables, "Ja" to deleting the data.</summary>
         private static List<string> Profil(OKSTRAWerkzeug w, string eintrag, string schema)
         {
-            using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)).Antwort(DialogResult.Yes))
+            using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)))
             {
-                Hilfen.Menue(w, "Bearbeiten", "Plugins...", "Datenbank", "Profil", eintrag).PerformClick();
+                if (eintrag.StartsWith("Tabellen")) d.Antwort(DialogResult.Yes);
+                Klicke(w, d, "Bearbeiten", "Plugins...", "Datenbank", "Profil", eintrag);
                 return d.Meldungen;
             }
         }
