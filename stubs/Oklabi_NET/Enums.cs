@@ -64,25 +64,27 @@ namespace Oklabi_NET
     }
     public enum eEinheitTyp
     {
-        E120,
-        E137,
-        E550,
-        E551,
-        E552,
-        E553,
-        E554,
-        E555,
-        E556,
-        E557,
-        FLAECHE,
-        FLAECHE_3D,
-        KNOTEN,
-        KNOTEN_3D,
-        LINIE,
-        LINIE_3D,
-        VOLUMEN,
-        VOLUMEN_3D,
-        ZEIT_JAHR_TAG
+        // units by their numbers: 120 date, 137 time, 550-553 point, line, area, volume, 554-557 the same in 3-D
+        E120 = 120,
+        E137 = 137,
+        E550 = 550,
+        E551 = 551,
+        E552 = 552,
+        E553 = 553,
+        E554 = 554,
+        E555 = 555,
+        E556 = 556,
+        E557 = 557,
+        // the same value under the names other call sites use
+        ZEIT_JAHR_TAG = E120,
+        KNOTEN = E550,
+        LINIE = E551,
+        FLAECHE = E552,
+        VOLUMEN = E553,
+        KNOTEN_3D = E554,
+        LINIE_3D = E555,
+        FLAECHE_3D = E556,
+        VOLUMEN_3D = E557
     }
     public enum eEinstellung
     {
@@ -383,15 +385,12 @@ namespace Oklabi_NET
         Kommazahl,
         KOORDINATE,
         Kann,
-        LOGISCH,
         LZAHL,
         LangeGanzzahl,
         Langtext,
         MaskierterText,
         Muss,
         Profiltyp,
-        Reell,
-        REELLZAHL,
         REFERENZ,
         RELATION,
         STYP_Liste,
@@ -421,7 +420,6 @@ namespace Oklabi_NET
         Wahlpflicht,
         Wahrheitswert,
         ZEICHENKETTE,
-        ZEIT,
         Zahl,
         Zahlenintervall,
         Zahlenzuweisung,
@@ -444,6 +442,8 @@ namespace Oklabi_NET
         xText,
         xVergleichswert,
         xxText,
+        // a number of double precision that the database plug-ins tell from FLIESSKOMMAZAHL
+        REELLZAHL,
         // the same value under the names other call sites use
         OBJEKT = Assoziation,
         Instanz = Assoziation,
@@ -460,7 +460,11 @@ namespace Oklabi_NET
         BOOLEAN = Wahrheitswert,
         Binäreingabe = Wahrheitswert,
         FLIESSKOMMAZAHL = Zahl,
-        Texteingabe = Text
+        Texteingabe = Text,
+        // names of the same types in the database plug-ins
+        LOGISCH = Wahrheitswert,
+        Reell = Zahl,
+        ZEIT = DATUM
     }
 }
 namespace Oklabi_NET_Forms

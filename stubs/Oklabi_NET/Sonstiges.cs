@@ -1,5 +1,4 @@
-// Stand-in for the outside class library Oklabi_NET: foreign data sets (ISYBAU) and the database
-// importer (the checker OklabiPruefNET: Pruef.cs).
+// Stand-in for the outside class library Oklabi_NET: foreign data sets (ISYBAU).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -57,12 +56,4 @@ namespace Oklabi_NET
         }
     }
 
-    /// <summary>Builds objects of a data set from database rows and links them afterwards.</summary>
-    public partial class DBImporteur : OklabiObjekt
-    {
-        public static DBImporteur Erzeuge(Datenbestand bestand) { throw new NotImplementedException("stand-in: DBImporteur"); }
-        public void Uebernimm(string objektart, AnyType id, string eigenschaft, string spalte, AnyType wert, bool mehrwertig, bool geordnet) { }
-        public void Verknuepfe(string objektart, AnyType id, string eigenschaft, string zielart, string spalte, AnyType zielId, string invers, bool geordnet) { }
-        public void Verflechte() { }
-    }
 }

@@ -343,7 +343,7 @@ namespace OKSTRAWerkzeug.Tests
             Kontext(Baum, "Neu", "Punkt", "allgemeines_Punktobjekt");
             Assert.StartsWith("allgemeines_Punktobjekt:", Baum.SelectedNode.Text);
             Fachobjekt punkt = Neues(Ausgegeben(), "allgemeines_Punktobjekt");
-            Assert.Equal(new[] { "693000.5 5335500" }, Ueber(punkt, "dargestellt_von_Punkt", "hat_Lage").Select(p => p.Gib("Koordinate").GibText()));
+            Assert.Equal(new[] { "Liste[693000.5,5335500]" }, Ueber(punkt, "dargestellt_von_Punkt", "hat_Lage").Select(p => p.Gib("Koordinate").GibText()));
         }
 
         [Fact]
@@ -355,7 +355,7 @@ namespace OKSTRAWerkzeug.Tests
             Kontext(Baum, "Neu", "Linie", "allgemeines_Linienobjekt");
             Fachobjekt linie = Neues(Ausgegeben(), "allgemeines_Linienobjekt");
             List<Fachobjekt> elemente = Ueber(linie, "dargestellt_von_Linie", "besteht_aus_Linienelementen");
-            Assert.Equal(new[] { "0 0|3 4", "3 4|6 4" }, elemente.Select(e => Ueber(e, "beginnt_bei_Punkt", "hat_Lage").Single().Gib("Koordinate").GibText()
+            Assert.Equal(new[] { "Liste[0,0]|Liste[3,4]", "Liste[3,4]|Liste[6,4]" }, elemente.Select(e => Ueber(e, "beginnt_bei_Punkt", "hat_Lage").Single().Gib("Koordinate").GibText()
                 + "|" + Ueber(e, "endet_bei_Punkt", "hat_Lage").Single().Gib("Koordinate").GibText()).OrderBy(t => t));
         }
 
