@@ -151,7 +151,7 @@ namespace Oklabi_NET
             string rumpf = Wkt.Substring(wort.Length);
             wort = Regex.Replace(wort, @"\s+(Z|M|ZM)\s*$", "", RegexOptions.IgnoreCase).TrimEnd();
             rumpf = Regex.Replace(rumpf, @"(-?[\d.eE+-]+)\s+(-?[\d.eE+-]+)(\s+-?[\d.eE+-]+)+", "$1 $2");
-            return new Geometrie { Typ = Typ, Krs = Krs, Hs = Hs, Wkt = wort + (wort.Length > 0 ? " " : "") + rumpf };
+            return Mit(Krs, Hs, wort + (wort.Length > 0 ? " " : "") + rumpf);
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace Oklabi_NET
         /// </summary>
         public Geometrie Interpoliere(double abweichung)
         {
-            return new Geometrie { Typ = Typ, Krs = Krs, Hs = Hs, Wkt = Wkt };
+            return Mit(Krs, Hs);
         }
     }
 }

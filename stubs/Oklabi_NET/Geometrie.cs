@@ -51,7 +51,11 @@ namespace Oklabi_NET
 
         public static Geometrie Erzeuge(eGeoTyp typ, eKoordRefSys krs, string wkt)
         {
-            return new Geometrie { Typ = typ, Krs = krs, Wkt = Normiere(typ, wkt) };
+            Geometrie g = typ == eGeoTyp.PUNKT ? new GeoPunkt() : new Geometrie();
+            g.Typ = typ;
+            g.Krs = krs;
+            g.Wkt = Normiere(typ, wkt);
+            return g;
         }
 
         public static Geometrie Erzeuge(eGeoTyp typ, eKoordRefSys krs, string wkt, eLinientyp linientyp) { return Erzeuge(typ, krs, wkt); }
