@@ -649,6 +649,8 @@ namespace OKSTRAWerkzeug
                 {
                     dateiToolStripMenuItem.DropDownItems.RemoveAt(0);
                     dateiToolStripMenuItem.DropDownItems.Insert(0, item);
+                    // Taken out of the menu, the item must not go on to open its own drop-down.
+                    öffnenToolStripMenuItem.DropDownItems.Clear();
                     Tool.ProfilCallback = new NavigatorForm.EintragGewählt(WähleProfil);
                 }
             }

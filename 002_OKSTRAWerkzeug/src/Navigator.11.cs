@@ -332,7 +332,7 @@ namespace OKSTRAWerkzeug
 				{
 					Oklabi_NET.Eigenschaft en = entry.Eintrag as Oklabi_NET.Eigenschaft;
 					// Only relation properties are examined in the property branch.
-					if(en.GibTyp() == eTyp.RELATION)
+					if(en.GibTyp() == eTyp.Assoziation)
 					{
 						// Untersuche Relationen (Mindestkardinalität 1, Partnerobjektart nicht erlaubt)
 						Oklabi_NET.Objektart oa = en.GibObjektart();
@@ -552,7 +552,7 @@ namespace OKSTRAWerkzeug
 					if(ke.Typ == EintragArt.Eigenschaft)
 					{
 						Oklabi_NET.Eigenschaft eig = ke.Eintrag as Oklabi_NET.Eigenschaft;
-						if(eig.GibTyp() == eTyp.RELATION && eig.GibAssoziation().IstKonzeptionell())
+						if(eig.GibTyp() == eTyp.Assoziation && eig.GibAssoziation().IstKonzeptionell())
 						{
 							foreach(TreeNode kk in k.Nodes)
 							{
@@ -602,7 +602,7 @@ namespace OKSTRAWerkzeug
 			{
 				// A trailing backslash is ensured, so the executable is looked for directly in the
 				// startup folder. A missing file is silently ignored.
-				string name = Application.StartupPath;
+				string name = AppDomain.CurrentDomain.BaseDirectory;
 				if(!name.EndsWith("\\"))
 					name += "\\";
 				name += "OKSTRA-Werkzeug.exe";

@@ -614,13 +614,13 @@ namespace OKSTRAWerkzeug
                                         profEintrag.Wert = flagge ? 0 : 1;
                                         switch (typ)
                                         {
-                                            case eTyp.ZahlenzuweisungUntyp:
-                                            case eTyp.Zeitintervall:
+                                            case eTyp.Ganzzahl:
+                                            case eTyp.LangeGanzzahl:
                                                 profEintrag.Maximum = isInEnumerator ? profil.GibObergrenze(enumer) : profil.GibObergrenze(eig);
                                                 profEintrag.Minimum = isInEnumerator ? profil.GibUntergrenze(enumer) : profil.GibUntergrenze(eig);
                                                 break;
-                                            case eTyp.Zahlenzuweisung:
-                                            case eTyp.Zahlenintervall:
+                                            case eTyp.Zahl:
+                                            case eTyp.Kommazahl:
                                                 profEintrag.Maximum = isInEnumerator ? profil.GibObergrenze(enumer) : profil.GibObergrenze(eig);
                                                 profEintrag.Minimum = isInEnumerator ? profil.GibUntergrenze(enumer) : profil.GibUntergrenze(eig);
                                                 profEintrag.MaxLaenge = isInEnumerator ? profil.GibLaenge(enumer) : profil.GibLaenge(eig);

@@ -220,7 +220,7 @@ namespace OKSTRAWerkzeug
                         bOwned = bExists;
                     }
                 }
-                else if (typ == eTyp.Text)
+                else if (typ == eTyp.ZEICHENKETTE)
                 {
                     key = enumer.GibObjekt<string>();
                     if (SucheNode(knoten, kennung + key))
@@ -273,7 +273,7 @@ namespace OKSTRAWerkzeug
                                 ival = pEnum.GibObjekt<int>();
                                 strKey = ival.ToString();
                             }
-                            else if (typ == eTyp.Text) {
+                            else if (typ == eTyp.ZEICHENKETTE) {
                                 strKey = pEnum.GibObjekt<string>();
                             }
                             if (strKey != null && strKey == key) {

@@ -291,7 +291,7 @@ namespace OKSTRAWerkzeug
                   if (!object.Equals(kardEig[1], ein.KardMax) || !object.Equals(kardEig[0], ein.KardMin))
                     bWarn = true;
                 }
-                if (!bFuerFstKlasse && typ == eTyp.objektverweis && eig.IstInvers())
+                if (!bFuerFstKlasse && typ == eTyp.Assoziation && eig.IstInvers())
                   attr += " (invers)";
               }
               // Each row gets its own new ProfilEintrag as tag, so later edits of a row do not
@@ -384,7 +384,7 @@ namespace OKSTRAWerkzeug
               string attr = "";
               Verweistyp beSicher = Verweistyp.Unbekannt; // nur falls Objektverweis
               // Bei Verweis auf Objektart Typ der Datenhaltung als Text
-              if (value == eTyp.objektverweis)
+              if (value == eTyp.Assoziation)
               {
                 Objektart objart = eig.GibAssoziation();
                 if (objart != null)
@@ -434,7 +434,7 @@ namespace OKSTRAWerkzeug
                   withLength = true;
                   withMinLength = true;
                 }
-                else if (value == eTyp.Ganzzahl || value == eTyp.dezimalzahl)
+                else if (value == eTyp.Ganzzahl || value == eTyp.Zahl)
                 {
                   withBounds = true;
                   withLength = true;
@@ -501,7 +501,7 @@ namespace OKSTRAWerkzeug
               }
               // The reference kind row is editable and is marked whenever the kind is not
               // "beides"; an unknown kind adds no row.
-              if (value.Equals(eTyp.objektverweis))
+              if (value.Equals(eTyp.Assoziation))
               {
                 switch (beSicher)
                 {

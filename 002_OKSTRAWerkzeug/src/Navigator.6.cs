@@ -62,7 +62,7 @@ namespace OKSTRAWerkzeug
                 // A reference gets either a nested object type or key tables taken from the child
                 // nodes. Every other type gets at most a bereichZahl or bereichText element.
                 eTyp typ = eig.GibTyp();
-                if (typ.Equals(eTyp.Verweis))
+                if (typ.Equals(eTyp.Assoziation))
                 {
                     // The fachid attribute is added only for the two restricted reference kinds.
                     // Any other Fachid value adds nothing here.
@@ -238,7 +238,7 @@ namespace OKSTRAWerkzeug
                 }
                 else
                 {
-                    // Typ!=eTyp.Verweis
+                    // Typ!=eTyp.Assoziation
                     switch (typ)
                     {
                         // These numeric types share one branch. Ganzzahl bounds are unboxed as int
@@ -525,7 +525,7 @@ namespace OKSTRAWerkzeug
                                 break;
                             }
 
-                        case eTyp.Text:
+                        case eTyp.ZEICHENKETTE:
                             {
                                 // Text properties compare minimum length, maximum length and
                                 // pattern against the schema.
@@ -646,7 +646,7 @@ namespace OKSTRAWerkzeug
                             case eTyp.Ganzzahl:
                                 sw.WriteLine(ind + indent + "<text name=\"" + eig.GibName() + "\">" + any.Gib<int>() + "</text>");
                                 break;
-                            case eTyp.Text:
+                            case eTyp.ZEICHENKETTE:
                                 sw.WriteLine(ind + indent + "<text name=\"" + eig.GibName() + "\">" + EscapeSpecialChars(any.Gib<string>(), true) + "</text>");
                                 break;
                         }

@@ -68,7 +68,7 @@ namespace OKSTRAWerkzeug
         {
           result = VerarbeiteGeometrie(oArt, prop, eigList);
         }
-        else if (typ == eTyp.RELATION)
+        else if (typ == eTyp.Assoziation)
         {
           result = VerarbeiteRelation(profil, oArt, prop, eigList, oaList, bKompakt, bVerbose, sw, indent, indent2);
         }

@@ -148,7 +148,7 @@ namespace OKSTRAWerkzeug
                 Eigenschaft eig = (Eigenschaft)tag;
                 // Only writable, non-artificial, non-reference properties are reset. For any other
                 // property the click does nothing apart from clearing targetItem.
-                if (eig.GibTyp() != eTyp.REFERENZ && !eig.IstKuenstlich() && !eig.IstNurLesbar())
+                if (eig.GibTyp() != eTyp.Assoziation && !eig.IstKuenstlich() && !eig.IstNurLesbar())
                 {
                     try
                     {
@@ -423,7 +423,7 @@ namespace OKSTRAWerkzeug
                                             // Only reference-typed properties are followed. The
                                             // object-type nodes under them are recolored, but
                                             // their values are not changed.
-                                            if (peintr.Typ == EintragArt.Eigenschaft && (peintr.Eintrag as Eigenschaft).GibTyp() == eTyp.REFERENZ)
+                                            if (peintr.Typ == EintragArt.Eigenschaft && (peintr.Eintrag as Eigenschaft).GibTyp() == eTyp.Assoziation)
                                             {
                                                 foreach (TreeNode tngennant2 in tngennant.Nodes)
                                                     if (NavigatorObjekt.PrüfeTyp(tngennant2.Tag, typeof(ProfilEintrag)))
@@ -740,7 +740,7 @@ namespace OKSTRAWerkzeug
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge(42 + idn));
                                 sid = sid + (42 + idn);
                                 break;
-                            case eTyp.Text:
+                            case eTyp.ZEICHENKETTE:
                                 // Text keys use undef_ plus the counter. Example: after the
                                 // integer key above, a second text key is tested as X.44undef_2,
                                 // because sid and idn carry over.
@@ -760,7 +760,7 @@ namespace OKSTRAWerkzeug
                             case eTyp.Ganzzahl:
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge(0));
                                 break;
-                            case eTyp.Text:
+                            case eTyp.ZEICHENKETTE:
                                 laden.Setze(ei.GibName(), AnyType.Erzeuge("<undefiniert>"));
                                 break;
                             default: break;

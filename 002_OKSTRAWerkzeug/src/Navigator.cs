@@ -941,7 +941,7 @@ namespace OKSTRAWerkzeug
                                     }
                                     break;
                                 case eTyp.Ganzzahl:
-                                case eTyp.Real:
+                                case eTyp.Zahl:
                                 case eTyp.Langtext:
                                 case eTyp.Enum:
                                     // A caption containing "grenze ausgeschlossen" after its first
@@ -951,7 +951,7 @@ namespace OKSTRAWerkzeug
                                     if (tvItem.Text.IndexOf("grenze ausgeschlossen") > 0)
                                     {
                                         editBox = new Klappbox();
-                                        genTyp = eTyp.AUFZAEHLUNG;
+                                        genTyp = eTyp.BOOLEAN;
                                     }
                                     else if (tvItem.Text.StartsWith("Wert "))
                                     {
@@ -963,7 +963,7 @@ namespace OKSTRAWerkzeug
                                         genTyp = eTyp.Ganzzahl;
                                     }
                                     break;
-                                case eTyp.Profiltyp:
+                                case eTyp.Assoziation:
                                     // The reference-type row offers exactly these three choices,
                                     // in this order.
                                     if (tvItem.Text == "Verweistyp")
@@ -972,6 +972,7 @@ namespace OKSTRAWerkzeug
                                         ((Klappbox)editBox).Werteliste = new string[]{ "Objektverweis oder Fachkennung",
                                                                                 "nur per Objektverweis",
                                                                                 "nur per Fachkennung (symbolisch)" };
+                                        genTyp = eTyp.ZEICHENKETTE;
                                     }
                                     break;
                             }

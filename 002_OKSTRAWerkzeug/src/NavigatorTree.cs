@@ -846,7 +846,7 @@ namespace OKSTRAWerkzeug
         Eigenschaft eig = tag as Eigenschaft;
         // An unselected reference still counts when its target type is valid in oaGültigkeit or
         // the reference kind is NurKennungen or NurInstanzen.
-        if (eig.GibTyp() == eTyp.Typ_Referenz && !object.Equals(entry1.Wert, 1))
+        if (eig.GibTyp() == eTyp.Assoziation && !object.Equals(entry1.Wert, 1))
         {
           String name = eig.GibAssoziation().GibName();
           if (oaGültigkeit.ContainsKey(name) && (bool)oaGültigkeit[name])
@@ -874,10 +874,10 @@ namespace OKSTRAWerkzeug
         eTyp et = eig.GibTyp();
         switch (et)
         {
-          case eTyp.Typ_Dezimal:
-          case eTyp.Typ_Dezimalformat:
-          case eTyp.Typ_Text:
-          case eTyp.Typ_Memo:
+          case eTyp.Ganzzahl:
+          case eTyp.LangeGanzzahl:
+          case eTyp.Zahl:
+          case eTyp.Kommazahl:
             {
               // Upper and lower limits are compared on their first two items and only when both
               // sides are present.
@@ -899,7 +899,7 @@ namespace OKSTRAWerkzeug
                 }
               }
 
-              if (et == eTyp.Typ_Text || et == eTyp.Typ_Memo)
+              if (et == eTyp.Zahl || et == eTyp.Kommazahl)
               {
                 // A profile MaxLaenge of Int32.MaxValue is treated as 0; for example MaxValue
                 // against a standard length of 0 counts as equal.
@@ -917,7 +917,7 @@ namespace OKSTRAWerkzeug
             break;
           // Strings use the same unlimited-equals-0 rule for the maximum, and also compare the
           // minimum length and the pattern.
-          case eTyp.Typ_Zeichen:
+          case eTyp.ZEICHENKETTE:
             {
               // Special Fall für Zeichenketten
               int laenge = eig.GibLaenge();

@@ -582,7 +582,7 @@ namespace OKSTRAWerkzeug
             // nothing happens.
             if (!IstProfilEditor)
             {
-                string pfadOkw = Application.StartupPath;
+                string pfadOkw = AppDomain.CurrentDomain.BaseDirectory;
                 if (!pfadOkw.EndsWith("\\")) pfadOkw += "\\";
                 pfadOkw += "OKSTRA-Profileditor.exe";
                 if (File.Exists(pfadOkw)) ZeigeDateiAn(pfadOkw, "Profileditor");

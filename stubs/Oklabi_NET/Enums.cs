@@ -364,7 +364,6 @@ namespace Oklabi_NET
         Assoziation,
         BINAERDATEN,
         Blob,
-        BOOLEAN,
         Binäreingabe,
         DATEI,
         DATUM,
@@ -393,7 +392,6 @@ namespace Oklabi_NET
         MaskierterText,
         Muss,
         Profiltyp,
-        Reell,
         REELLZAHL,
         REFERENZ,
         RELATION,
@@ -408,7 +406,6 @@ namespace Oklabi_NET
         TSINGLE,
         TSTRING,
         Texteingabe,
-        Textliste,
         Typ_Dezimal,
         Typ_Dezimalformat,
         Typ_Memo,
@@ -454,10 +451,13 @@ namespace Oklabi_NET
         DOUBLE = Zahl,
         LREAL = Zahl,
         Real = Kommazahl,
+        Reell = Zahl,
+        Textliste = LangeGanzzahl,
         STRING = ZEICHENKETTE,
         INTEGER = Ganzzahl,
         GEO = GEOMETRIE,
         Bool = Wahrheitswert,
+        BOOLEAN = Wahrheitswert,
         Datetime = DATUM
     }
 }

@@ -347,8 +347,8 @@ namespace Oklabi_NET
         public string GibInverse() { return (string)def.Attribute("invers") ?? ""; }
         public eEinheitTyp GibEinheit() { return def.Attribute("einheit") == null ? (eEinheitTyp)0 : (eEinheitTyp)Enum.Parse(typeof(eEinheitTyp), (string)def.Attribute("einheit")); }
 
-        /// <summary>Minimum and maximum count; -1 stands for any number.</summary>
-        public ArrayList GibKardinalitaet() { return new ArrayList { Zahl("min", 0), Zahl("max", -1) }; }
+        /// <summary>Minimum and maximum count; int.MaxValue stands for any number.</summary>
+        public ArrayList GibKardinalitaet() { return new ArrayList { Zahl("min", 0), Zahl("max", int.MaxValue) }; }
         public int GibLaenge() { return Zahl("laenge", 0); }
         public int GibLaengeMin() { return Zahl("laengeMin", 0); }
         public string GibMuster() { return (string)def.Attribute("muster") ?? ""; }

@@ -1,5 +1,7 @@
 // Stand-in for the outside class library Oklabi_NET: profiles. A profile admits a subset of a
-// version's object types and properties; the standard profile of a version admits everything.
+// version's object types and properties and restricts them (cardinality, length, pattern, bounds,
+// reference kind, key values, coordinate systems, subject-code versions); the standard profile of
+// a version admits everything. Profile files are read in ProfilDatei.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,19 +37,24 @@ namespace Oklabi_NET
             lock (profildateien) if (!profildateien.Contains(datei)) profildateien.Add(datei);
         }
 
-        /// <summary>The profiles of the profile folder and of the files added with SetzeProfildatei.</summary>
+        /// <summary>
+        /// The profiles of the profile folder and of the files added with SetzeProfildatei, read
+        /// anew. A file that cannot be read as a profile file is reported as an error and skipped.
+        /// </summary>
         public static Enumerator GibProfile()
         {
             List<string> dateien = new List<string>();
             string ordner = Umgebung.GibEinstellung<string>(eEinstellung.Profilpfad);
             if (Directory.Exists(ordner)) dateien.AddRange(Directory.GetFiles(ordner, "*.xml").OrderBy(d => d, StringComparer.Ordinal));
-            lock (profildateien) dateien.AddRange(profildateien.Where(d => !dateien.Contains(d)));
+            lock (profildateien) dateien.AddRange(profildateien.Where(d => !dateien.Contains(d) && File.Exists(d)));
             List<Profil> profile = new List<Profil>();
-            foreach (string d in dateien) profile.AddRange(Lies(d));
+            foreach (string d in dateien)
+            {
+                try { profile.AddRange(Lies(d)); }
+                catch (ProfilFehler f) { Umgebung.Melde(-1, "Es gab Fehler beim Lesen des Profils: " + f.GibMeldungstext(), eMeldTyp.Fehler, eProtokollTyp.LADE_FEHLER); }
+            }
             return new Enumerator(profile);
         }
-
-        private static IEnumerable<Profil> Lies(string datei) { throw new NotImplementedException("stand-in: Profildatei lesen"); }
 
         public string GibName() { return name; }
         public string GibDateiname() { return datei; }
@@ -55,21 +62,60 @@ namespace Oklabi_NET
         public bool IstStandardprofil() { return istStandard; }
         public override string ToString() { return name; }
 
-        public bool IstZugelassen(Objektart oa) { return oa != null && oa.GibVersion() == version; }
-        public bool IstZugelassen(Objektart oa, Eigenschaft e) { return IstZugelassen(oa) && e != null; }
+        /// <summary>
+        /// An object type of the profile's version is admitted by the standard profile; by a file
+        /// profile when its schema is listed and the type is not excluded. A type that is not
+        /// itself listable (abstract, data type) is admitted with one of its sub-types.
+        /// </summary>
+        public bool IstZugelassen(Objektart oa)
+        {
+            if (oa == null || oa.GibVersion() != version) return false;
+            if (istStandard) return true;
+            if ((!oa.IstInstanzierbar() || oa.IstFachdatentyp()) && oa.Unterarten.Count > 0) return oa.Unterarten.Any(IstZugelassen);
+            return pakete.Contains(oa.GibSchemaname()) && !(arten.TryGetValue(oa.GibName(), out Artregel r) && r.Weg);
+        }
+
+        /// <summary>A property is admitted when its type is, its maximum is not 0 and a relation's target type is admitted.</summary>
+        public bool IstZugelassen(Objektart oa, Eigenschaft e)
+        {
+            if (!IstZugelassen(oa) || e == null || (int)GibKardinalitaet(e)[1] == 0) return false;
+            Objektart ziel = e.GibTyp() == eTyp.Assoziation ? e.GibAssoziation() : null;
+            return ziel == null || IstZugelassen(ziel) || ziel.Unterarten.Any(IstZugelassen);
+        }
+
         public bool IstZugelassen(Objektart oa, Enumerator e) { return IstZugelassen(oa, Von(e)); }
-        public bool IstZugelassen<T>(T element) { return element is Objektart oa ? IstZugelassen(oa) : element is Eigenschaft e ? IstZugelassen(e.GibObjektart(), e) : IstZugelassen(((Fachobjekt)(object)element).GibObjektart()); }
-        public bool IstZugelassen<T>(T element, Eigenschaft e) { return IstZugelassen<T>(element) && e != null; }
+
+        public bool IstZugelassen<T>(T element)
+        {
+            if (element is Objektart oa) return IstZugelassen(oa);
+            if (element is Eigenschaft e) return IstZugelassen(e.GibObjektart(), e);
+            Fachobjekt fo = (Fachobjekt)(object)element;
+            return IstZugelassen(fo.GibObjektart()) && (!fo.GibObjektart().IstSchluesseltabelle() || Werte.Zugelassen(Tabelle(fo.GibObjektart()), Kennung(fo)));
+        }
+
+        /// <summary>
+        /// What the profile says for the property alone: an object type as its partner, a key-table
+        /// entry as its value (whether the type or entry is admitted at all is asked separately).
+        /// </summary>
+        public bool IstZugelassen<T>(T element, Eigenschaft e)
+        {
+            if (e == null) return IstZugelassen<T>(element);
+            Eigregel r = Regel(e);
+            if (element is Objektart oa) return oa.GibVersion() == version && (r == null || !r.WegArten.Contains(oa.GibName()));
+            Fachobjekt fo = (Fachobjekt)(object)element;
+            return fo.GibVersion() == version && (r == null || !r.WegZiel && Werte.Zugelassen(r.Werte, Kennung(fo)));
+        }
+
         public bool IstZugelassen<T>(T element, Enumerator e) { return IstZugelassen<T>(element, Von(e)); }
 
         public bool IstErweiterbar(Objektart oa) { return oa.IstErweiterbar(); }
-        public bool ErlaubtNurFachkennung(Eigenschaft e) { return false; }
+        public bool ErlaubtNurFachkennung(Eigenschaft e) { Eigregel r = Regel(e); return r != null && r.Fachid == Verweistyp.NurKennungen; }
         public bool ErlaubtNurFachkennung(Enumerator e) { return ErlaubtNurFachkennung(Von(e)); }
-        public bool ErlaubtNurFachobjekt(Eigenschaft e) { return false; }
+        public bool ErlaubtNurFachobjekt(Eigenschaft e) { Eigregel r = Regel(e); return r != null && r.Fachid == Verweistyp.NurInstanzen; }
         public bool ErlaubtNurFachobjekt(Enumerator e) { return ErlaubtNurFachobjekt(Von(e)); }
 
-        public int GibAnzahlObjektarten() { return version.Arten.Count; }
-        public int GibAnzahlEintraege(Objektart oa) { return oa.Schluesseleintraege().Count; }
+        public int GibAnzahlObjektarten() { return version.Arten.Values.Count(IstZugelassen); }
+        public int GibAnzahlEintraege(Objektart oa) { return GibKennungen(oa).Werte.Count; }
         public Enumerator GibObjektarten() { return new Enumerator(version.Arten.Values.Where(IstZugelassen).ToList()); }
 
         /// <summary>The sub-properties of a data-type property (all properties of its target type).</summary>
@@ -79,27 +125,67 @@ namespace Oklabi_NET
             return new Enumerator(ziel == null ? new ArrayList() : ziel.GibEigenschaften(true));
         }
 
-        public ArrayList GibKardinalitaet(Eigenschaft e) { return e.GibKardinalitaet(); }
+        public ArrayList GibKardinalitaet(Eigenschaft e)
+        {
+            ArrayList k = e.GibKardinalitaet();
+            Eigregel r = Regel(e);
+            return r == null ? k : new ArrayList { r.Min ?? (int)k[0], r.Max ?? (int)k[1] };
+        }
         public ArrayList GibKardinalitaet(Enumerator e) { return GibKardinalitaet(Von(e)); }
-        public ArrayList GibKardinalitaet(Objektart oa) { return new ArrayList { 0, -1 }; }
-        public int GibLaenge(Eigenschaft e) { return e.GibLaenge(); }
+
+        public ArrayList GibKardinalitaet(Objektart oa)
+        {
+            Artregel r = null;
+            if (!istStandard) arten.TryGetValue(oa.GibName(), out r);
+            return new ArrayList { r == null ? 0 : r.Min, r == null ? int.MaxValue : r.Max };
+        }
+
+        public int GibLaenge(Eigenschaft e) { Eigregel r = Regel(e); return (r == null ? null : r.MaxLang ?? r.Dezimal) ?? e.GibLaenge(); }
         public int GibLaenge(Enumerator e) { return GibLaenge(Von(e)); }
-        public int GibLaengeMin(Eigenschaft e) { return e.GibLaengeMin(); }
+        public int GibLaengeMin(Eigenschaft e) { Eigregel r = Regel(e); return (r == null ? null : r.MinLang) ?? e.GibLaengeMin(); }
         public int GibLaengeMin(Enumerator e) { return GibLaengeMin(Von(e)); }
-        public string GibMuster(Eigenschaft e) { return e.GibMuster(); }
+        public string GibMuster(Eigenschaft e) { Eigregel r = Regel(e); return (r == null ? null : r.Muster) ?? e.GibMuster(); }
         public string GibMuster(Enumerator e) { return GibMuster(Von(e)); }
-        public ArrayList GibObergrenze(Eigenschaft e) { return e.GibObergrenze(); }
+
+        /// <summary>A bound as the pair [value, excluded]: a new list, so that callers may change it.</summary>
+        public ArrayList GibObergrenze(Eigenschaft e) { Eigregel r = Regel(e); return r != null && r.Ober != null ? new ArrayList(r.Ober) : e.GibObergrenze(); }
         public ArrayList GibObergrenze(Enumerator e) { return GibObergrenze(Von(e)); }
-        public ArrayList GibUntergrenze(Eigenschaft e) { return e.GibUntergrenze(); }
+        public ArrayList GibUntergrenze(Eigenschaft e) { Eigregel r = Regel(e); return r != null && r.Unter != null ? new ArrayList(r.Unter) : e.GibUntergrenze(); }
         public ArrayList GibUntergrenze(Enumerator e) { return GibUntergrenze(Von(e)); }
 
-        public AnyType GibKennungen(Objektart oa) { return oa.GibKennungen(); }
-        public AnyType GibKennungen(Objektart oa, Eigenschaft e) { return oa.GibKennungen(); }
-        public AnyType GibKennungen(Objektart oa, Enumerator e) { return oa.GibKennungen(); }
-        public AnyType GibEintraege(Objektart oa, Eigenschaft e) { return e.GibTabellenwerte(); }
-        public Fachobjekt GibEintrag<T>(Objektart oa, T kennung) { return oa.GibEintrag(kennung); }
+        /// <summary>The keys of a key table that the profile admits (with those it adds), also as values of a property.</summary>
+        public AnyType GibKennungen(Objektart oa) { return GibKennungen(oa, (Eigenschaft)null); }
 
-        public ArrayList GibKoordRefSys() { return new ArrayList(); }
-        public ArrayList GibFblVersionen() { return new ArrayList(); }
+        public AnyType GibKennungen(Objektart oa, Eigenschaft e)
+        {
+            AnyType liste = AnyType.Erzeuge(null);
+            Werte tabelle = Tabelle(oa);
+            Eigregel r = e == null ? null : Regel(e);
+            IEnumerable<object> alle = oa.GibKennungen().Werte.Concat(tabelle == null ? new object[0] : tabelle.Neu.Keys.Cast<object>());
+            foreach (object k in alle)
+            {
+                string text = AnyType.Text(k);
+                if (Werte.Zugelassen(tabelle, text) && (r == null || !r.WegZiel && Werte.Zugelassen(r.Werte, text))) liste.Werte.Add(k);
+            }
+            return liste;
+        }
+
+        public AnyType GibKennungen(Objektart oa, Enumerator e) { return GibKennungen(oa, Von(e)); }
+        public AnyType GibEintraege(Objektart oa, Eigenschaft e) { return e.GibTabellenwerte(); }
+
+        /// <summary>The entry of a key table by its key: one of the model's or one the profile adds.</summary>
+        public Fachobjekt GibEintrag<T>(Objektart oa, T kennung)
+        {
+            Werte tabelle = Tabelle(oa);
+            return oa.GibEintrag(kennung) ?? (tabelle != null && tabelle.Neu.TryGetValue(Convert.ToString(kennung, System.Globalization.CultureInfo.InvariantCulture), out Fachobjekt fo) ? fo : null);
+        }
+
+        /// <summary>The coordinate systems of the profile: a new list, so that callers may change it.</summary>
+        public ArrayList GibKoordRefSys() { return new ArrayList(koordRefSys); }
+        public ArrayList GibFblVersionen() { return new ArrayList(fblVersionen); }
+
+        private static string Kennung(Fachobjekt fo) { return fo.Gib("Fachkennung").GibText(); }
+        private Eigregel Regel(Eigenschaft e) { return e != null && !istStandard && eigenschaften.TryGetValue(e, out Eigregel r) ? r : null; }
+        private Werte Tabelle(Objektart oa) { return !istStandard && tabellen.TryGetValue(oa.GibName(), out Werte w) ? w : null; }
     }
 }

@@ -177,6 +177,7 @@ namespace Oklabi_NET
                 case eAufzaehlungen.Einstellung:
                     return ((eEinstellung)wert).ToString();
                 case eAufzaehlungen.eTyp:
+                case eAufzaehlungen.oklabi:
                     return AnyType.TypName((eTyp)wert);
                 case eAufzaehlungen.EMetadata:
                     return ((eMetadaten)wert).ToString();

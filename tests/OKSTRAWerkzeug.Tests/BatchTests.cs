@@ -132,5 +132,14 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Contains("Es gab Fehler bei der Ausführung der " + operation + ", die weitere Bearbeitung wird abgebrochen", text);
             Assert.False(File.Exists(Path.Combine(ordner, "aus2")));
         }
+
+        [Fact]
+        public void PruefungMitProfil()
+        {
+            string profil = Path.Combine(Hilfen.Programmverzeichnis, "daten", "profile", "strassennetz.xml");
+            string text = Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-check", "-profildatei", profil, "-profilname", "Strassennetz");
+            Assert.Contains("Prüfung des Datenbestands mit Profil Strassennetz (" + profil + ")", text);
+            Assert.Contains("Objektart allgemeines_Punktobjekt ist im Profil Strassennetz nicht zugelassen", text);
+        }
     }
 }

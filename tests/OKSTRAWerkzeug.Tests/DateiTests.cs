@@ -267,5 +267,21 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Contains(d.Meldungen, m => m.Contains("Abbruch durch den Benutzer"));
             }
         }
+
+        /// <summary>With Einstellungen > Profile... > Profil verwenden only what the chosen profile admits is written, under its name.</summary>
+        [Fact]
+        public void AusgabeMitProfilSchreibtNurWasEsZulaesst()
+        {
+            string datei = Temp("profil.xml");
+            using (OKSTRAWerkzeug w = Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
+            {
+                Hilfen.Menue(w, "Einstellungen", "Profile...", "Profildatei strassennetz.xml ...", "Strassennetz").PerformClick();
+                Hilfen.Menue(w, "Einstellungen", "Profile...", "Profil verwenden").PerformClick();
+                Gib(w, "XML-Format...", datei);
+            }
+            System.Xml.Linq.XElement wurzel = System.Xml.Linq.XDocument.Load(datei).Root;
+            Assert.Equal("Strassennetz", (string)wurzel.Attribute("profil"));
+            Assert.Equal(new[] { "A1", "K1", "N1", "O1", "P1", "P2", "S1" }, wurzel.Elements("Objekt").Select(o => (string)o.Attribute("id")).OrderBy(i => i));
+        }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
@@ -15,7 +14,6 @@ namespace OKSTRAWerkzeug.Tests
     /// <summary>T10: the Navigator on a loaded data set (Bearbeiten > Navigieren...).</summary>
     public class NavigatorTests : IDisposable
     {
-        private const BindingFlags Alle = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
         /// <summary>Answers the dialogs of the whole test: those queued, and any other one (cancelled), so a broken job fails instead of waiting.</summary>
         private readonly Dialoge d = new Dialoge();
         private readonly OKSTRAWerkzeug w;
@@ -34,8 +32,8 @@ namespace OKSTRAWerkzeug.Tests
             d.Dispose();
         }
 
-        private TreeView Baum { get { return (TreeView)nav.Controls.Find("explorerDialogBaum", true).Single(); } }
-        private ListView Liste { get { return (ListView)nav.Controls.Find("explorerDialogRegister", true).Single(); } }
+        private TreeView Baum { get { return Bedienung.Baum(nav); } }
+        private ListView Liste { get { return Bedienung.Liste(nav); } }
 
         /// <summary>Bearbeiten > Navigieren..., all preselected object types.</summary>
         private void Oeffne()
@@ -46,84 +44,16 @@ namespace OKSTRAWerkzeug.Tests
             Application.DoEvents();
         }
 
-        /// <summary>Selects the tree nodes along the path; each step is the start of a node's text.</summary>
-        private TreeNode Waehle(params string[] pfad)
-        {
-            TreeNodeCollection knoten = Baum.Nodes;
-            TreeNode n = null;
-            foreach (string text in pfad)
-            {
-                n = knoten.Cast<TreeNode>().FirstOrDefault(k => k.Text.StartsWith(text));
-                Assert.True(n != null, "Knoten fehlt: " + text + " in " + string.Join(", ", knoten.Cast<TreeNode>().Select(k => k.Text)));
-                Baum.SelectedNode = n;
-                Application.DoEvents();
-                knoten = n.Nodes;
-            }
-            return n;
-        }
-
-        /// <summary>Selects the list row whose name ends with the text and gives the list the focus.</summary>
-        private ListViewItem Zeile(string name)
-        {
-            ListViewItem z = Liste.Items.Cast<ListViewItem>().FirstOrDefault(i => i.Text.EndsWith(name));
-            Assert.True(z != null, "Zeile fehlt: " + name + " in " + string.Join(", ", Liste.Items.Cast<ListViewItem>().Select(i => i.Text)));
-            Liste.SelectedItems.Clear();
-            z.Selected = true;
-            Fokus(Liste);
-            return z;
-        }
-
-        private static void Fokus(Control c)
-        {
-            c.Focus();
-            Application.DoEvents();
-            Assert.True(c.Focused, c.Name + " hat keinen Fokus");
-        }
-
-        private static void Oeffne(Menu m) { m.GetType().GetMethod("OnPopup", Alle).Invoke(m, new object[] { EventArgs.Empty }); }
-
-        /// <summary>Opens the context menu on the control (which gets the focus) and clicks the entry along the path.</summary>
-        private void Kontext(Control c, params string[] pfad)
-        {
-            Fokus(c);
-            Menu m = c.ContextMenu;
-            Oeffne(m);
-            foreach (string text in pfad)
-            {
-                MenuItem mi = m.MenuItems.Cast<MenuItem>().FirstOrDefault(i => i.Visible && i.Text == text);
-                Assert.True(mi != null, "Kontextmenüeintrag fehlt: " + text + " in " + string.Join(", ", m.MenuItems.Cast<MenuItem>().Where(i => i.Visible).Select(i => i.Text)));
-                if (mi.IsParent) { Oeffne(mi); m = mi; }
-                else mi.PerformClick();
-            }
-            Application.DoEvents();
-        }
-
-        private void Doppelklick(string name)
-        {
-            Zeile(name);
-            Liste.GetType().GetMethod("OnDoubleClick", Alle).Invoke(Liste, new object[] { EventArgs.Empty });
-            Application.DoEvents();
-        }
-
-        /// <summary>Double-clicks the list row with the name: the editor opens over its value.</summary>
-        private T Editiere<T>(string name) where T : EditierFeld
-        {
-            Doppelklick(name);
-            T editor = Application.OpenForms.OfType<T>().SingleOrDefault(f => f.Visible);
-            Assert.True(editor != null, typeof(T).Name + " nicht geöffnet");
-            return editor;
-        }
-
-        private static T Feld<T>(Form f, string name) where T : Control { return (T)f.Controls.Find(name, true).Single(); }
-
-        /// <summary>Enter in the editor: the value is taken over.</summary>
-        private static void Uebernimm(EditierFeld editor)
-        {
-            Feld<Button>(editor, "AcceptEF").PerformClick();
-            Application.DoEvents();
-        }
-
-        private string Wert(string name) { return Liste.Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith(name)).SubItems[1].Text; }
+        private TreeNode Waehle(params string[] pfad) { return Bedienung.Waehle(nav, pfad); }
+        private ListViewItem Zeile(string name) { return Bedienung.Zeile(nav, name); }
+        private static void Fokus(Control c) { Bedienung.Fokus(c); }
+        private static void Oeffne(Menu m) { Bedienung.Oeffne(m); }
+        private void Kontext(Control c, params string[] pfad) { Bedienung.Kontext(c, pfad); }
+        private void Doppelklick(string name) { Bedienung.Doppelklick(nav, name); }
+        private T Editiere<T>(string name) where T : EditierFeld { return Bedienung.Editiere<T>(nav, name); }
+        private static T Feld<T>(Form f, string name) where T : Control { return Bedienung.Feld<T>(f, name); }
+        private static void Uebernimm(EditierFeld editor) { Bedienung.Uebernimm(editor); }
+        private string Wert(string name) { return Bedienung.Wert(nav, name); }
 
         /// <summary>The next export goes into the file, without a concordance (asked only for the sorted output).</summary>
         private void Ziel(string datei)

@@ -356,5 +356,17 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Equal(anzahl, w.Bestand == null ? 0 : w.Bestand.GibAnzahl());
             }
         }
+
+        [Fact]
+        public void BestandreduzierungMitEinschraenkendemProfil()
+        {
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Hilfen.Menue(w, "Einstellungen", "Profile...", "Profildatei strassennetz.xml ...", "Strassennetz").PerformClick();
+                Assert.Empty(Plugin(w, "Korrekturen", "Datenbestand", "mit Profil reduzieren"));
+                Assert.Empty(Objekte(w.Bestand, "allgemeines_Punktobjekt"));
+                Assert.Equal(15, w.Bestand.GibAnzahl());
+            }
+        }
     }
 }

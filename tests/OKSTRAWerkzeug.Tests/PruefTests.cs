@@ -65,21 +65,30 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal(new[] { "xdg-open " + log }, Angezeigt(anzeige));
         }
 
-        [Fact]
-        public void PruefenMitProfilAusDemDatenbestand()
+        /// <summary>
+        /// With Profil verwenden and the profile chosen along the path in Einstellungen > Profile...: a
+        /// copy of the sample file checked with Prüfen... > eintrag; the entries of Prüfen... and the log.
+        /// </summary>
+        private static string MitProfilGeprueft(string name, string eintrag, out string[] eintraege, params string[] profil)
         {
-            string datei = Kopie("okstra-2.017-fehler.xml");
+            string datei = Kopie(name);
             using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
             {
                 Hilfen.Menue(w, "Einstellungen", "Profile...", "Profil verwenden").PerformClick();
-                Hilfen.Menue(w, "Einstellungen", "Profile...", "Standardprofil", "OKSTRA-2.017").PerformClick();
+                Hilfen.Menue(w, new[] { "Einstellungen", "Profile..." }.Concat(profil).ToArray()).PerformClick();
                 DateiTests.Lade(w, datei);
-                Assert.Equal(new[] { "Prüfung mit Profil aus Datenbestand", "Prüfung mit gewähltem Profil", "Prüfung ohne Profil" },
-                    Hilfen.Menue(w, "Bearbeiten", "Prüfen...").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+                eintraege = Hilfen.Menue(w, "Bearbeiten", "Prüfen...").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
                 using (Dialoge d = new Dialoge().Antwort(DialogResult.No))
-                    Hilfen.Menue(w, "Bearbeiten", "Prüfen...", "Prüfung mit Profil aus Datenbestand").PerformClick();
+                    Hilfen.Menue(w, "Bearbeiten", "Prüfen...", eintrag).PerformClick();
             }
-            string log = Path.ChangeExtension(datei, null) + "-pruefen.log";
+            return Path.ChangeExtension(datei, null) + "-pruefen.log";
+        }
+
+        [Fact]
+        public void PruefenMitProfilAusDemDatenbestand()
+        {
+            string log = MitProfilGeprueft("okstra-2.017-fehler.xml", "Prüfung mit Profil aus Datenbestand", out string[] eintraege, "Standardprofil", "OKSTRA-2.017");
+            Assert.Equal(new[] { "Prüfung mit Profil aus Datenbestand", "Prüfung mit gewähltem Profil", "Prüfung ohne Profil" }, eintraege);
             Assert.Contains("Protokoll: Prüfung des Datenbestands OKSTRA-2.017 mit 6 Objekten, Profil Standardprofil OKSTRA-2.017, Fachbedeutungsliste 1.6 Bayern", File.ReadAllLines(log));
             Assert.Equal(BefundeDerFehlerdatei, Fehler(log));
         }
@@ -139,6 +148,13 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Equal(anzahl, Befunde(b, Fachbedeutungsliste.Erzeuge(FblVersion.Erzeuge(1, 6, "Bayern")), einmal, nurSchwerwiegende).Length);
             }
             finally { Umgebung.SetzeEinstellung(eEinstellung.Prüfe_Schlüsseltabellen, true); }
+        }
+
+        [Fact]
+        public void PruefenMitGewaehltemProfilMeldetNichtZugelasseneObjektart()
+        {
+            string log = MitProfilGeprueft("okstra-2.017.xml", "Prüfung mit gewähltem Profil", out string[] eintraege, "Profildatei strassennetz.xml ...", "Strassennetz");
+            Assert.Equal(new[] { "Objekt G1 (allgemeines_Punktobjekt): Objektart allgemeines_Punktobjekt ist im Profil Strassennetz nicht zugelassen" }, Fehler(log));
         }
     }
 }

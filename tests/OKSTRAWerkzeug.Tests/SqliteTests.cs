@@ -131,5 +131,24 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Equal(new[] { "Standardprofil OKSTRA-2.017" }, Sqlite3(datei, "SELECT Wert FROM Metadaten WHERE Name = 'profil'"));
             }
         }
+
+        /// <summary>Tables for a profile that admits only the schema Strassennetz: exactly its types, without the properties it excludes.</summary>
+        [Fact]
+        public void TabellenFuerEinEinschraenkendesProfil()
+        {
+            string ordner, datei;
+            using (OKSTRAWerkzeug w = Netz(out ordner))
+            {
+                Hilfen.Menue(w, "Einstellungen", "Profile...", "Profildatei strassennetz.xml ...", "Strassennetz").PerformClick();
+                datei = Path.Combine(ordner, "strassennetz.sqlite");
+                using (new Dialoge().Datei(datei).Antwort(DialogResult.No))
+                    Hilfen.Menue(w, "Bearbeiten", "SQLite...", "Tabellen für Profil anlegen").PerformClick();
+            }
+            string[] arten = Objektart.GibEnumerator(Oklabi_NET.Version.Erzeuge(2, 17)).Cast<Objektart>().Where(oa => oa.IstInstanzierbar() && oa.GibSchemaname() == "Strassennetz")
+                .Select(oa => oa.GibName()).Concat(new[] { "Metadaten" }).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+            Assert.Equal(arten, Sqlite3(datei, "SELECT name FROM sqlite_master WHERE type = 'table' ORDER BY name"));
+            Assert.Equal(new[] { "InternId", "OKSTRA_ID", "hat_Nachfolger_hist_Objekt", "Informationstext", "Punktgeometrie", "Station", "Abstand_zur_Bestandsachse", "auf_Abschnitt_oder_Ast" },
+                Sqlite3(datei, "SELECT name FROM pragma_table_info('Strassenpunkt')"));
+        }
     }
 }
