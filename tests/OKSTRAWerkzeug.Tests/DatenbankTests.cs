@@ -262,7 +262,7 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Equal(new[] { "Alle Daten in der Datenbank werden gelöscht. Wollen Sie die vorhandenen Daten löschen?" }, Profil(w, eintrag, schema));
             }
             Assert.Equal("abschnitt,abschnitt_oder_ast_symbol,allgemeines_flaechenobjekt,allgemeines_linienobjekt,allgemeines_punktobjekt,ast,betriebskilometer,"
-                + "block,metadaten,nullpunkt,nullpunkt_symbol,nullpunktort,strasse,strassenelementpunkt,strassenklasse,strassenpunkt,zwischentab",
+                + "block,metadaten,nullpunkt,nullpunkt_symbol,nullpunktort,strasse,strassenelementpunkt,strassenklasse,strassenpunkt,widmung,zeitraum,zwischentab",
                 Sql("SELECT string_agg(table_name, ',' ORDER BY table_name) FROM information_schema.tables WHERE table_schema = '" + schema + "'"));
             Assert.Equal("Standardprofil OKSTRA-2.017 OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
         }
