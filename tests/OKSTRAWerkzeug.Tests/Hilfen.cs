@@ -30,7 +30,10 @@ namespace OKSTRAWerkzeug.Tests
             return w;
         }
 
-        /// <summary>A menu entry reached through its captions, e.g. "Bearbeiten", "Migrieren...".</summary>
+        /// <summary>
+        /// A menu entry reached through its captions, e.g. "Bearbeiten", "Migrieren...", opening each
+        /// drop-down on the way; a hidden entry (a plug-in that is not shown) is reached without opening it.
+        /// </summary>
         internal static ToolStripMenuItem Menue(Form form, params string[] pfad)
         {
             ToolStripItemCollection items = form.MainMenuStrip.Items;
@@ -39,8 +42,7 @@ namespace OKSTRAWerkzeug.Tests
             {
                 m = items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text.Replace("&", "") == text);
                 Assert.True(m != null, "Menüeintrag fehlt: " + text + " in " + string.Join(" > ", pfad));
-                m.ShowDropDown();
-                m.HideDropDown();
+                if (m.Available) { m.ShowDropDown(); m.HideDropDown(); }
                 items = m.DropDownItems;
             }
             return m;

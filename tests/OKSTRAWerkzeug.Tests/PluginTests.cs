@@ -15,23 +15,8 @@ namespace OKSTRAWerkzeug.Tests
         /// <summary>Bearbeiten > Plugins... > Gruppe > Beschreibung [> Untergruppe].</summary>
         private static void Plugin(OKSTRAWerkzeug w, Dialoge d, params string[] pfad)
         {
-            Eintrag(w, new[] { "Bearbeiten", "Plugins..." }.Concat(pfad).ToArray()).PerformClick();
+            Hilfen.Menue(w, new[] { "Bearbeiten", "Plugins..." }.Concat(pfad).ToArray()).PerformClick();
             Assert.True(d.AlleBeantwortet, "Dialoge offen; Meldungen: " + string.Join(" | ", d.Meldungen));
-        }
-
-        /// <summary>A menu entry by its captions; as Hilfen.Menue, but a hidden entry (a plug-in that is not shown) is reached without opening it.</summary>
-        private static ToolStripMenuItem Eintrag(Form form, params string[] pfad)
-        {
-            ToolStripItemCollection items = form.MainMenuStrip.Items;
-            ToolStripMenuItem m = null;
-            foreach (string text in pfad)
-            {
-                m = items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text.Replace("&", "") == text);
-                Assert.True(m != null, "Menüeintrag fehlt: " + text + " in " + string.Join(" > ", pfad));
-                if (m.Available) { m.ShowDropDown(); m.HideDropDown(); }
-                items = m.DropDownItems;
-            }
-            return m;
         }
 
         private static List<string> Plugin(OKSTRAWerkzeug w, params string[] pfad)
