@@ -199,7 +199,7 @@ namespace Oklabi_NET
                         if (ids.TryGetValue(ziel, out string id)) { f.Art = "ref"; f.Text = id; }
                         else if (ziel.GibObjektart().IstSchluesseltabelle())
                         {
-                            Eigenschaft k = ziel.GibObjektart().GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(x => x.IstKennung());
+                            Eigenschaft k = ziel.GibObjektart().Kennung();
                             if (k == null) continue;
                             f.Art = "schluessel"; f.Text = ziel.Gib(k.GibName()).GibText();
                         }

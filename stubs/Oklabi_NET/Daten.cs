@@ -242,7 +242,7 @@ namespace Oklabi_NET
         {
             if (name == "InternId") return AnyType.Erzeuge((object)(Quellkennung ?? identifizierer.ToString()));
             if (name == "Oklabinummer") return AnyType.Erzeuge((int)identifizierer);
-            Eigenschaft kennung = name == "Fachkennung" && !HatEigenschaft(name) ? objektart.GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung()) : null;
+            Eigenschaft kennung = name == "Fachkennung" && !HatEigenschaft(name) ? objektart.Kennung() : null;
             if (kennung != null) name = kennung.GibName();
             return Werte.TryGetValue(name, out AnyType a) ? a : AnyType.Erzeuge((object)null);
         }

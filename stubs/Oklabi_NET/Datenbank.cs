@@ -83,7 +83,7 @@ namespace Oklabi_NET
         /// <summary>The version's key-table entry with the key of a key-table row.</summary>
         private static Fachobjekt Eintrag(Fachobjekt zeile)
         {
-            Eigenschaft k = zeile.GibObjektart().GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung());
+            Eigenschaft k = zeile.GibObjektart().Kennung();
             return k == null ? null : zeile.GibObjektart().GibEintrag(zeile.Gib(k.GibName()).Gib<object>());
         }
 

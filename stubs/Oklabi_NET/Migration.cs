@@ -79,7 +79,7 @@ namespace Oklabi_NET
             {
                 if (kopien.TryGetValue(fo, out Fachobjekt kopie)) return kopie;
                 Objektart tabelle = z.GibAssoziation();
-                Eigenschaft k = fo.GibObjektart().GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(x => x.IstKennung());
+                Eigenschaft k = fo.GibObjektart().Kennung();
                 return tabelle == null || k == null ? null : tabelle.GibEintrag(fo.Gib(k.GibName()).GibText());
             }
             if (w is Geometrie g) return g.Mit(g.Krs, g.Hs);

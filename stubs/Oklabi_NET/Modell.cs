@@ -247,12 +247,15 @@ namespace Oklabi_NET
         public bool IstErweiterbar() { return IstSchluesseltabelle() && !Flag("geschlossen"); }
         public bool IstKonfiguriert() { return true; }
 
+        /// <summary>The property marked as key (kennung), or null.</summary>
+        internal Eigenschaft Kennung() { return GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung()); }
+
         /// <summary>A type has a subject key when one of its properties is marked as key (kennung).</summary>
-        public bool HatFachkennung() { return GibEigenschaften(true).Cast<Eigenschaft>().Any(e => e.IstKennung()); }
+        public bool HatFachkennung() { return Kennung() != null; }
 
         public bool HatGanzzahlkennung()
         {
-            Eigenschaft k = GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung());
+            Eigenschaft k = Kennung();
             return k != null && k.GibTyp() == eTyp.Ganzzahl;
         }
 
@@ -276,7 +279,7 @@ namespace Oklabi_NET
         public AnyType GibKennungen()
         {
             AnyType liste = AnyType.Erzeuge(null);
-            Eigenschaft k = GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung());
+            Eigenschaft k = Kennung();
             foreach (Fachobjekt fo in Schluesseleintraege())
                 if (k != null && !fo.Gib(k.GibName()).IstUnbelegt()) liste.Werte.Add(fo.Gib(k.GibName()).Werte[0]);
             return liste;
@@ -301,7 +304,7 @@ namespace Oklabi_NET
 
         public Fachobjekt GibEintrag<T>(T kennung)
         {
-            Eigenschaft k = GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung());
+            Eigenschaft k = Kennung();
             if (k == null) return null;
             return Schluesseleintraege().FirstOrDefault(fo => Equals(fo.Gib(k.GibName()).Gib<object>(), (object)kennung)
                 || Convert.ToString(fo.Gib(k.GibName()).Gib<object>(), CultureInfo.InvariantCulture) == Convert.ToString(kennung, CultureInfo.InvariantCulture));

@@ -177,7 +177,7 @@ namespace Oklabi_NET
         private static Werte LiesWerte(Objektart oa, XElement werte)
         {
             Werte w = new Werte { Alle = (string)werte.Attribute("auswahl") == "alle" };
-            Eigenschaft kennung = oa.GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(e => e.IstKennung());
+            Eigenschaft kennung = oa.Kennung();
             foreach (XElement wert in Kinder(werte, "wert"))
             {
                 string k = (string)wert.Attribute("kennung");

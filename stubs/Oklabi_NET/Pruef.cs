@@ -125,7 +125,7 @@ namespace Oklabi_NET
             if (!ziel.GibObjektart().IstVomTyp(soll.GibName()))
                 return "Ziel " + Kennung(ziel) + " ist " + ziel.GibObjektartname() + ", verlangt ist " + soll.GibName();
             if (!schluessel || !soll.IstSchluesseltabelle()) return null;
-            Eigenschaft k = soll.GibEigenschaften(true).Cast<Eigenschaft>().FirstOrDefault(x => x.IstKennung());
+            Eigenschaft k = soll.Kennung();
             if (k == null) return null;
             string kennung = ziel.Gib(k.GibName()).GibText();
             AnyType erlaubt = profil != null ? profil.GibKennungen(soll) : soll.GibKennungen();
