@@ -860,7 +860,7 @@ namespace OKSTRAPlugin
             {
                 return (eKoordRefSys)this.srsMap[rs];
             }
-            return eKoordRefSys.UBEKANNT;
+            return eKoordRefSys.Unbekannt;
         }
 
 
@@ -1563,7 +1563,7 @@ namespace OKSTRAPlugin
                     String gsql = (String)val;
 
                     int idx = gsql.IndexOf(";");
-                    eKoordRefSys prs = eKoordRefSys.UBEKANNT;
+                    eKoordRefSys prs = eKoordRefSys.Unbekannt;
                     if (idx > 0)
                     {
                         String[] sArr2 = gsql.Substring(0, (idx)).Split("=".ToCharArray());
@@ -2356,7 +2356,7 @@ namespace OKSTRAPlugin
                 default:
                     break;
             }
-            return (eKoordRefSys.UBEKANNT);
+            return (eKoordRefSys.Unbekannt);
         }
 
     }

@@ -2907,7 +2907,7 @@ namespace OKSTRAPlugin {
 						
 					Koordinate pos = any.Gib<Koordinate>();
 					eKoordRefSys eks = pos.GibKoordRefSys();
-					if (eks == eKoordRefSys.KEINER) {
+					if (eks == eKoordRefSys.Unbekannt) {
 						eks = (eKoordRefSys) SRS;
 						pos = Koordinate.Erzeuge(pos.X(),pos.Y(),pos.Z(),eks);
 					}

@@ -114,7 +114,7 @@ namespace OKSTRAPlugin
 			if( bFirstDiff & bMark )
 			{
 				item.Selected = true;
-				bFirstDiff = true;
+				bFirstDiff = false;
 			}
 			// Fülle leaves Abgebrochen true, so ZeigeAn must be called after the last Fülle to
 			// clear it.
@@ -132,8 +132,8 @@ namespace OKSTRAPlugin
 			// ggf. ersten markieren
 			if( bFirstDiff && 1 < this.listViewVergleich.Items.Count )
 			{
-				// With at least two rows the second one is selected on display, replacing any
-				// selection made by Fülle.
+				// When Fülle selected no differing row, the second one is selected on display
+				// (with at least two rows).
 				this.listViewVergleich.Items[1].Selected = true;
 			}
 
@@ -147,8 +147,8 @@ namespace OKSTRAPlugin
 		{
 			// dann gleich die Markierung abräumen (nur eine Markierung im Fenster)
 			int nIndex = 0;
-			// The search starts at the selected row itself, or at row 0 when nothing is selected,
-			// and that selection is cleared first.
+			// The search starts at the row after the selected one (the last row stays), or at row 0
+			// when nothing is selected, and that selection is cleared first.
 			if( null != this.listViewVergleich.SelectedIndices && 0 < this.listViewVergleich.SelectedIndices.Count )
 			{
 				nIndex = this.listViewVergleich.SelectedIndices[0];
@@ -157,11 +157,13 @@ namespace OKSTRAPlugin
 			if( this.listViewVergleich.Items.Count > nIndex && this.listViewVergleich.Items[nIndex].Selected)
 			{
 				this.listViewVergleich.Items[nIndex].Selected = false;
+				if( nIndex < this.listViewVergleich.Items.Count - 1 )
+					nIndex++;
 			}
 
 			// The loop stops at the first row whose Tag is the bool true; if none comes first,
 			// nIndex ends at Count - 2 and that row is selected. Example: with 5 rows, row 1
-			// selected and only row 2 flagged, rows 1 and 2 are checked and row 2 is selected.
+			// selected and only rows 1 and 2 flagged, row 2 is checked and selected.
 			for( ; nIndex < this.listViewVergleich.Items.Count - 2; nIndex++ )
 			{
 				// falls als Unterschiedsmerker gefüllt

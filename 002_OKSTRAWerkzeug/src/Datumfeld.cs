@@ -54,11 +54,11 @@ namespace OKSTRAWerkzeug
       string s = this.editiertesFeld.SubItems[this.editiertePosition].Text;
       try
       {
-        // Parse follows the current culture. If it fails, or the parsed date lies outside MinDate
-        // and MaxDate so that setting Value throws, the picker falls back to now minus three
+        // Parsed with the German culture of the dd.MM.yyyy form. If it fails, or the parsed date
+        // lies outside MinDate and MaxDate so that setting Value throws, the picker falls back to now minus three
         // seconds. Setting Value raises DatumValueChanged when the date changes, so opening can
         // already rewrite the cell text in dd.MM.yyyy form.
-        this.dateTimePicker1.Value = DateTime.Parse (s);
+        this.dateTimePicker1.Value = DateTime.Parse (s, System.Globalization.CultureInfo.GetCultureInfo ("de-DE"));
       }
       catch
       {

@@ -459,15 +459,15 @@ namespace OKSTRAWerkzeug
                     {
                         bool valid = false;
                         bool wrapString = false;
-                        // Text that does not convert to the setting's type, like any exception
-                        // in the try block, ends this step without sending an event, and the
-                        // cell keeps the typed text.
+                        // The valid flag is not consulted here. Any exception in the try block
+                        // ends this step without sending an event, and the cell keeps the typed
+                        // text.
                         AnyType wert = WandleWert(neuerWert, false, false, false, ref valid, ref wrapString);
 
                         try
                         {
                             bool senden = true;
-                            switch( valid ? editierteSetzung.Typ : eTyp.Unbelegt )
+                            switch( editierteSetzung.Typ )
                             {
                                 case eTyp.Ganzzahl : editierteSetzung.Setting = wert.Gib<int>();
                                     break;
@@ -1041,9 +1041,10 @@ namespace OKSTRAWerkzeug
                 case eTyp.DATUM:
                     try
                     {
-                        // Parsed with the current culture. Only year, month and day are kept, so
+                        // Parsed with the German culture of the date field's dd.MM.yyyy text (ISO
+                        // text is read as well). Only year, month and day are kept, so
                         // any time part is dropped.
-                        DateTime neuerWert = DateTime.Parse(wert);
+                        DateTime neuerWert = DateTime.Parse(wert, CultureInfo.GetCultureInfo("de-DE"));
                         return AnyType.Erzeuge(Datum.Erzeuge(neuerWert.Year, neuerWert.Month, neuerWert.Day));
                     }
                     catch (Exception e) { string syserr = e.Message; }

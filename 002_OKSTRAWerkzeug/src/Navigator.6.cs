@@ -1133,7 +1133,7 @@ namespace OKSTRAWerkzeug
                             // bei kompakt / bei frei durchiterierter Eigenschaft alle Keys am Stück ohne Langtexte
                             if (bKompakt || e != null)
                             {
-                                if (typeK == eTyp.Text)
+                                if (typeK == eTyp.ZEICHENKETTE)
                                 {
                                     s += "\"" + (ie.GibObjekt<string>()) + "\" ";
                                     n++;
@@ -1160,7 +1160,7 @@ namespace OKSTRAWerkzeug
                                 int v = 0;
                                 string w = "";
 
-                                if (typeK == eTyp.Text)
+                                if (typeK == eTyp.ZEICHENKETTE)
                                 {
                                     w = ie.GibObjekt<string>();
                                     s = indent + "                  \"" + w + "\" ";
@@ -1192,7 +1192,7 @@ namespace OKSTRAWerkzeug
                                         case eTyp.Ganzzahl:
                                             s = s + tWert.Gib<int>().ToString() + " ";
                                             break;
-                                        case eTyp.Text:
+                                        case eTyp.ZEICHENKETTE:
                                             s += "\"" + (tWert.Gib<string>()) + "\" ";
                                             break;
                                         default:

@@ -832,10 +832,10 @@ namespace OKSTRAWerkzeug
             Navigator navig = GibNavigator;
             if (navig == null)
                 return;
-            eKoordRefSys addme = eKoordRefSys.UNDEFINIERT;
+            eKoordRefSys addme = eKoordRefSys.Unbekannt;
             if (sender is MenuItem && NavigatorObjekt.PrüfeTyp((sender as MenuItem).Tag, typeof(eKoordRefSys)))
                 addme = (eKoordRefSys)(sender as MenuItem).Tag;
-            if (addme == eKoordRefSys.UNDEFINIERT)
+            if (addme == eKoordRefSys.Unbekannt)
                 return;
             TreeNode tnSRS = null;
             // Only the first root node with this text is used. The system is skipped if that node
@@ -894,7 +894,7 @@ namespace OKSTRAWerkzeug
                 return;
             TreeNode tnToRemove = explorerDialogBaum.SelectedNode;
             TreeNode tnParent = tnToRemove;
-            eKoordRefSys removeme = eKoordRefSys.UNDEFINIERT;
+            eKoordRefSys removeme = eKoordRefSys.Unbekannt;
             ArrayList removeSrs = new ArrayList();
             bool aktuellEntfernen = false;
             if (explorerDialogBaum.Focused)

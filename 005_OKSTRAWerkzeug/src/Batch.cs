@@ -1364,7 +1364,7 @@ namespace OKSTRAWerkzeug
             if (strSrsUc.Equals("ETRS89"))
                 return eKoordRefSys.ETRS89;
             if (strSrsUc.Equals("OHNE") || strSrsUc.Equals("UNDEFINIERT"))
-                return eKoordRefSys.UNDEF;
+                return eKoordRefSys.Unbekannt;
             throw new Exception("Nicht unterstütztes Koordinatenrefenzsystem: " + strSrs);
         }
 

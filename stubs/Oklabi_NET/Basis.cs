@@ -118,7 +118,7 @@ namespace Oklabi_NET
         public void FuegeHinzu(Objektart oa) { arten.Add(oa); }
         public void Invertiere(bool invertieren) { invertiert = invertieren; }
 
-        public bool Erlaubt(Objektart oa)
+        internal bool Erlaubt(Objektart oa)
         {
             bool drin = false;
             foreach (object o in arten)

@@ -115,8 +115,13 @@ namespace Oklabi_NET
             }
         }
 
-        /// <summary>The first value as T; an unset value gives T's default.</summary>
-        public T Gib<T>() { return Werte.Count == 0 ? default(T) : Wandle<T>(Werte[0]); }
+        /// <summary>The first value as T; an unset value gives null, and is no value of a value type T (an error).</summary>
+        public T Gib<T>()
+        {
+            if (Werte.Count > 0) return Wandle<T>(Werte[0]);
+            if (default(T) != null) throw new Ausnahme("Der Wert ist nicht belegt, also kein " + typeof(T).Name);
+            return default(T);
+        }
 
         /// <summary>All values as a collection C of T: an ArrayList in order, or a Hashtable keyed by the values (with their position).</summary>
         public C Gib<T, C>() where C : new()
@@ -414,7 +419,8 @@ namespace Oklabi_NET
             Objekte.Add(fo);
         }
 
-        public int GibAnzahl() { return Objekte.Count; }
+        /// <summary>The number of objects; the key-table entries of a standard data set belong to the model and are not counted.</summary>
+        public int GibAnzahl() { return Objekte.Count(o => !o.IstSchluesseleintrag); }
         public int GibAnzahlObjekte(string objektart) { return Objekte.Count(o => o.GibObjektartname() == objektart); }
 
         /// <summary>Names of the object types that have objects here, sorted.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the outside class library Oklabi_NET: its enumerations, with the values that the
-// project's code names (one spelling each). eKoordRefSys carries EPSG codes; synonyms are aliases.
+// project's code names. eKoordRefSys carries EPSG codes; synonyms are aliases.
 namespace Oklabi_NET
 {
     public enum EigenschaftProperty
@@ -232,10 +232,6 @@ namespace Oklabi_NET
     public enum eKoordRefSys
     {
         Unbekannt = 0,
-        UBEKANNT = Unbekannt,
-        UNDEFINIERT = Unbekannt,
-        UNDEF = Unbekannt,
-        KEINER = Unbekannt,
         IstLokal = 1,
         WGS84_LATLON = 4326,
         WGS84 = WGS84_LATLON,
@@ -390,9 +386,7 @@ namespace Oklabi_NET
         Langtext,
         MaskierterText,
         Muss,
-        Profiltyp,
         REFERENZ,
-        RELATION,
         STYP_Liste,
         Schluessel,
         Standard,
@@ -403,16 +397,9 @@ namespace Oklabi_NET
         TREFERENCE,
         TSINGLE,
         TSTRING,
-        Typ_Dezimal,
-        Typ_Dezimalformat,
-        Typ_Memo,
-        Typ_Referenz,
-        Typ_Text,
-        Typ_Zeichen,
         UNDEFINIERT,
         Unbekannt,
         Unbelegt,
-        Verweis,
         Waehlfrei,
         Waehlpflicht,
         Wahlfrei,
@@ -420,18 +407,11 @@ namespace Oklabi_NET
         Wahrheitswert,
         ZEICHENKETTE,
         Zahl,
-        Zahlenintervall,
-        Zahlenzuweisung,
-        ZahlenzuweisungUntyp,
         Zeiger,
-        Zeitintervall,
-        dat,
-        dezimalzahl,
         koord,
         logischerWert,
         oKann,
         oMuss,
-        objektverweis,
         str,
         vorzeichen,
         xInstanz,

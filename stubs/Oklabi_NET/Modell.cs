@@ -392,15 +392,14 @@ namespace Oklabi_NET
             return liste;
         }
 
-        public AnyType GibTabellenwert(int nr)
-        {
-            AnyType liste = GibTabellenwerte();
-            return nr >= 0 && nr < liste.Werte.Count ? AnyType.Erzeuge((string)liste.Werte[nr]) : AnyType.Erzeuge(null);
-        }
+        /// <summary>This property's value in the key-table entry with the given key.</summary>
+        public AnyType GibTabellenwert(int kennung) { return Tabellenwert(kennung); }
+        public AnyType GibTabellenwert(string kennung) { return Tabellenwert(kennung); }
 
-        public AnyType GibTabellenwert(string text)
+        private AnyType Tabellenwert(object kennung)
         {
-            return GibTabellenwerte().Werte.Contains(text) ? AnyType.Erzeuge(text) : AnyType.Erzeuge(null);
+            Fachobjekt fo = objektart.GibEintrag(kennung);
+            return fo != null ? fo.Gib(GibName()) : AnyType.Erzeuge(null);
         }
 
         public bool HatVariableLaenge() { return def.Attribute("laenge") == null || Flag("variabel"); }

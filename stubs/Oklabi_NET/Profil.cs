@@ -14,6 +14,8 @@ namespace Oklabi_NET
     {
         private static readonly Dictionary<Version, Profil> standard = new Dictionary<Version, Profil>();
         private static readonly List<string> profildateien = new List<string>();
+        /// <summary>The files already reported as no profile files: reported once.</summary>
+        private static readonly HashSet<string> gemeldet = new HashSet<string>();
         private string name;
         private string datei = "";
         private Version version;
@@ -38,20 +40,25 @@ namespace Oklabi_NET
         }
 
         /// <summary>
-        /// The profiles of the profile folder and of the files added with SetzeProfildatei, read
-        /// anew. A file that cannot be read as a profile file is reported as an error and skipped.
+        /// The profiles of the profile folder and of the files added with SetzeProfildatei (a file in
+        /// both read once), read anew. A file that cannot be read as a profile file is skipped and
+        /// reported as an error the first time.
         /// </summary>
         public static Enumerator GibProfile()
         {
             List<string> dateien = new List<string>();
             string ordner = Umgebung.GibEinstellung<string>(eEinstellung.Profilpfad);
             if (Directory.Exists(ordner)) dateien.AddRange(Directory.GetFiles(ordner, "*.xml").OrderBy(d => d, StringComparer.Ordinal));
-            lock (profildateien) dateien.AddRange(profildateien.Where(d => !dateien.Contains(d) && File.Exists(d)));
+            lock (profildateien) dateien.AddRange(profildateien.Where(d => !dateien.Any(v => Path.GetFullPath(v) == Path.GetFullPath(d)) && File.Exists(d)));
             List<Profil> profile = new List<Profil>();
             foreach (string d in dateien)
             {
                 try { profile.AddRange(Lies(d)); }
-                catch (ProfilFehler f) { Umgebung.Melde(-1, "Es gab Fehler beim Lesen des Profils: " + f.GibMeldungstext(), eMeldTyp.Fehler, eProtokollTyp.LADE_FEHLER); }
+                catch (ProfilFehler f)
+                {
+                    lock (gemeldet) if (!gemeldet.Add(Path.GetFullPath(d))) continue;
+                    Umgebung.Melde(-1, "Es gab Fehler beim Lesen des Profils: " + f.GibMeldungstext(), eMeldTyp.Fehler, eProtokollTyp.LADE_FEHLER);
+                }
             }
             return new Enumerator(profile);
         }
@@ -174,7 +181,14 @@ namespace Oklabi_NET
         }
 
         public AnyType GibKennungen(Objektart oa, Enumerator e) { return GibKennungen(oa, Von(e)); }
-        public AnyType GibEintraege(Objektart oa, Eigenschaft e) { return e.GibTabellenwerte(); }
+
+        /// <summary>The values of a property of the key-table entries that the profile admits, in the order of GibKennungen.</summary>
+        public AnyType GibEintraege(Objektart oa, Eigenschaft e)
+        {
+            AnyType liste = AnyType.Erzeuge(null);
+            foreach (object k in GibKennungen(oa).Werte) liste.Werte.Add(GibEintrag(oa, k).Gib(e.GibName()).GibText());
+            return liste;
+        }
 
         /// <summary>The entry of a key table by its key: one of the model's or one the profile adds.</summary>
         public Fachobjekt GibEintrag<T>(Objektart oa, T kennung)

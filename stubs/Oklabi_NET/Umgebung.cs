@@ -109,9 +109,6 @@ namespace Oklabi_NET
             }
         }
 
-        /// <summary>Reads the settings file again (after another program changed it).</summary>
-        internal static void LiesEinstellungen() { lock (sperre) werte = null; }
-
         public static T GibEinstellung<T>(eEinstellung e)
         {
             string s;
@@ -196,6 +193,7 @@ namespace Oklabi_NET
                 case eAufzaehlungen.Einstellung:
                     return ((eEinstellung)wert).ToString();
                 case eAufzaehlungen.eTyp:
+                case eAufzaehlungen.ENUMDatentypenID:
                 case eAufzaehlungen.oklabi:
                     return AnyType.TypName((eTyp)wert);
                 case eAufzaehlungen.EMetadata:

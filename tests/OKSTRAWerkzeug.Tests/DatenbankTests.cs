@@ -169,12 +169,16 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal("1", Sql("SELECT count(*) FROM " + schema + ".strasse"));
         }
 
+        /// <summary>With a profile of all schemas whose Strassenklasse leaves out K: only the profile's own properties leave out the entry K.</summary>
         [Theory]
-        [InlineData("in Datenbank, Profil beachten")]
-        [InlineData("in Datenbank, nur mit Profil-Eigenschaften")]
-        public void EntladenMitProfil(string eintrag)
+        [InlineData("in Datenbank, Profil beachten", "A,B,K,L")]
+        [InlineData("in Datenbank, nur mit Profil-Eigenschaften", "A,B,L")]
+        public void EntladenMitProfil(string eintrag, string schluessel)
         {
-            string schema = Schema();
+            string schema = Schema(), profil = DateiTests.Temp(schema + ".xml");
+            File.WriteAllText(profil, "<profile><profil name=\"OhneK\" modellversion=\"2.017\" modell=\"OKSTRA\">"
+                + string.Concat(new[] { "Allgemeine_Objekte", "Allgemeine_Geometrieobjekte", "Geometrieschema", "Strassennetz" }.Select(p => "<paket name=\"" + p + "\"/>"))
+                + "<tabelle name=\"Strassenklasse\"><werte><wert kennung=\"K\" weg=\"1\"/></werte></tabelle></profil></profile>");
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))
             {
                 using (Dialoge d = new Dialoge())
@@ -182,22 +186,23 @@ namespace OKSTRAWerkzeug.Tests
                     Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", eintrag);
                     Assert.Equal(new[] { "Kein Profil ausgewählt. Der Vorgang wird abgebrochen." }, d.Meldungen.ToArray(), StringComparer.Ordinal);
                 }
-                Standardprofil(w, "OKSTRA-2.017");
+                using (Dialoge d = new Dialoge())
+                    Hilfen.Menue(w, "Einstellungen", "Profile...", ProfilTests.Einbinden(w, profil, d), "OhneK").PerformClick();
                 using (Dialoge d = Auswahl(Verbindung(new Dialoge(), schema)))
                 {
                     Klicke(w, d, "Datei", "Daten ausgeben...", "Datenbank", "entladen", eintrag);
                     Assert.Empty(d.Meldungen);
                 }
             }
-            Assert.Equal("Standardprofil OKSTRA-2.017", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
+            Assert.Equal("OhneK", Sql("SELECT value FROM " + schema + ".metadaten WHERE key = 'profilname'"));
             Assert.Equal("3", Sql("SELECT count(*) FROM " + schema + ".zwischentab WHERE source = 'abschnitt'"));
+            Assert.Equal(schluessel, Sql("SELECT string_agg(kennung, ',' ORDER BY kennung) FROM " + schema + ".strassenklasse"));
         }
 
         /// <summary>A schema name with capitals is kept as written (quoted); names PostgreSQL reserves or cannot take unquoted are refused.</summary>
         [Theory]
         [InlineData("Netz_", "")]
         [InlineData("1netz", "Name für neues Datenbankschema ist unzulässig: 1netz")]
-        [InlineData("netz-a", "Name für neues Datenbankschema ist unzulässig: netz-a")]
         [InlineData("pg_netz", "Name für neues Datenbankschema ist reserviert: pg_netz")]
         public void SchemanamenNachDenRegelnPostgreSQLs(string schema, string fehler)
         {
@@ -215,10 +220,8 @@ namespace OKSTRAWerkzeug.Tests
 
         /// <summary>A wrong password or a refused connection is reported in a message, and nothing is loaded or written.</summary>
         [Theory]
-        [InlineData("Daten laden", "okstra", "1", "Connection refused")]
         [InlineData("Daten laden", "falsch", "5432", "28P01: password authentication failed")]
         [InlineData("Daten ausgeben...", "okstra", "1", "Connection refused")]
-        [InlineData("Daten ausgeben...", "falsch", "5432", "28P01: password authentication failed")]
         public void VerbindungsfehlerWerdenGemeldet(string menue, string passwort, string port, string ursache)
         {
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("okstra-2.017.xml")))

@@ -55,11 +55,18 @@ namespace OKSTRAWerkzeug.Tests
 
         private static void Knopf(EinstellungenDialog d, string name) { ((Button)d.Controls.Find(name, true).Single()).PerformClick(); }
 
-        /// <summary>The value a newly started program reads: the settings file is read again.</summary>
+        /// <summary>Reads a setting in an application domain of its own, where the library starts anew.</summary>
+        public sealed class Neustart : MarshalByRefObject
+        {
+            public string Gib(eEinstellung e) { return Umgebung.GibEinstellung<string>(e); }
+        }
+
+        /// <summary>The value a newly started program reads from the settings file.</summary>
         private static string NachNeustart(eEinstellung e)
         {
-            typeof(Umgebung).GetMethod("LiesEinstellungen", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            return Umgebung.GibEinstellung<string>(e);
+            AppDomain neu = AppDomain.CreateDomain("Neustart", null, AppDomain.CurrentDomain.SetupInformation);
+            try { return ((Neustart)neu.CreateInstanceAndUnwrap(typeof(Neustart).Assembly.FullName, typeof(Neustart).FullName)).Gib(e); }
+            finally { AppDomain.Unload(neu); }
         }
 
         /// <summary>Puts the settings a test changed back to the values the list started with.</summary>

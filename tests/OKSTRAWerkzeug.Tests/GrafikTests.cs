@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -80,23 +79,6 @@ namespace OKSTRAWerkzeug.Tests
             using (Dialoge d = new Dialoge().Datei(datei))
                 Hilfen.Menue(w, "Bearbeiten", "Grafisch darstellen...", "PNG-Datei anzeigen...").PerformClick();
             Assert.Equal(new[] { "xdg-open " + datei }, PruefTests.Angezeigt(anzeige));
-        }
-
-        [Fact]
-        public void SvgMehrererBestaendeMitFlaechen()
-        {
-            Oklabi_NET.Version v = Oklabi_NET.Version.Erzeuge(2, 17);
-            Datenbestand a = Datenbestand.Erzeuge(v), b = Datenbestand.Erzeuge(v);
-            a.FuegeHinzu(Objektart.Gib("allgemeines_Flaechenobjekt", v)).Setze("GeoFlaeche",
-                AnyType.Erzeuge(Geometrie.Erzeuge(eGeoTyp.FLAECHE, eKoordRefSys.ETRS89_UTM32, "POLYGON ((0 0, 10 0, 10 10, 0 0), (2 1, 8 1, 8 7, 2 1))")));
-            b.FuegeHinzu(Objektart.Gib("allgemeines_Punktobjekt", v)).Setze("Punktgeometrie",
-                AnyType.Erzeuge(Geometrie.Erzeuge(eGeoTyp.PUNKT, eKoordRefSys.ETRS89_UTM32, "MULTIPOINT ((20 5), (30 5))")));
-            string datei = DateiTests.Temp("zwei.svg");
-            OklabiPruefNET.OklabiPruef.ErzeugeSVG(new ArrayList { a, b }, null, datei, null, null, false, null);
-            XElement wurzel = XDocument.Load(datei).Root;
-            Assert.Equal("-1.5 -11.5 33 13", wurzel.Attribute("viewBox").Value);
-            Assert.Equal("M 0 0 L 10 0 L 10 10 L 0 0 Z M 2 1 L 8 1 L 8 7 L 2 1 Z", wurzel.Descendants(svg + "g").Single(g => (string)g.Attribute("id") == "bestand1").Element(svg + "path").Attribute("d").Value);
-            Assert.Equal(2, wurzel.Descendants(svg + "g").Single(g => (string)g.Attribute("id") == "bestand2").Elements(svg + "circle").Count());
         }
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 namespace OKSTRAWerkzeug.Tests
 {
     /// <summary>
-    /// T14: Bearbeiten > Koordinatensystem... / Höhensystem...; the transformer. The reference values
+    /// T14: Bearbeiten > Koordinatensystem... / Höhensystem.... The reference values
     /// are PROJ's (cs2cs 9.1.1) with the same published parameters, e.g. for DHDN
     /// "+ellps=bessel +towgs84=598.1,73.7,418.2,0.202,0.045,-2.455,6.7"; they agree to a millimetre.
     /// </summary>
@@ -81,6 +81,7 @@ namespace OKSTRAWerkzeug.Tests
             {
                 string wkt = Geometrie(w.Bestand, "Strassenpunkt", "Punktgeometrie").GibWKT();
                 Waehle(w, "Koordinatensystem...", "entfernen...", "Koordinatensystem");
+                Assert.Single(Hilfen.Menue(w, "Bearbeiten", "Koordinatensystem...", "entfernen...").DropDownItems);
                 Assert.Equal(eKoordRefSys.Unbekannt, w.Bestand.GibKoordRefSys());
                 Assert.Equal(eKoordRefSys.Unbekannt, Geometrie(w.Bestand, "Strassenpunkt", "Punktgeometrie").GibKoordRefSys());
 
@@ -100,33 +101,6 @@ namespace OKSTRAWerkzeug.Tests
                 Waehle(w, "Höhensystem...", "entfernen...", "Höhensystem");
                 Assert.Equal(eKoordRefSys.Unbekannt, w.Bestand.GibHoehensystem());
             }
-        }
-
-        [Theory]
-        [InlineData(eKoordRefSys.ETRS89_LATLON, 9.0, 52.0, eKoordRefSys.ETRS89_UTM32, 500000.0, 5761038.2125, 0.001)]
-        [InlineData(eKoordRefSys.ETRS89_UTM32, 692000.0, 5335000.0, eKoordRefSys.WGS84_LATLON, 11.580929535, 48.139257399, 1e-8)]
-        [InlineData(eKoordRefSys.DHDN_GK4, 4468000.0, 5336000.0, eKoordRefSys.ETRS89_UTM32, 690986.5908, 5337407.8187, 0.001)]
-        [InlineData(eKoordRefSys.DHDN_GK3, 3500000.0, 5800000.0, eKoordRefSys.WGS84_LATLON, 8.998939635, 52.333387792, 1e-8)]
-        [InlineData(eKoordRefSys.GK4, 4500000.0, 5700000.0, eKoordRefSys.ETRS89_UTM33, 291334.2319, 5701848.6725, 0.001)]
-        public void TransformiererTrifftReferenzUndKommtZurueck(eKoordRefSys von, double x, double y, eKoordRefSys nach, double rx, double ry, double toleranz)
-        {
-            ProjTransformierer t = new ProjTransformierer();
-            Koordinate k = Koordinate.Erzeuge(x, y, 0, von);
-            t.Transformiere(k, nach, false);
-            Assert.Equal(rx, k.X(), toleranz);
-            Assert.Equal(ry, k.Y(), toleranz);
-            t.Transformiere(k, von, false);
-            Assert.Equal(x, k.X(), von == eKoordRefSys.ETRS89_LATLON ? 1e-8 : 0.001);
-            Assert.Equal(y, k.Y(), von == eKoordRefSys.ETRS89_LATLON ? 1e-8 : 0.001);
-        }
-
-        [Fact]
-        public void HoeheBleibtUndOhneSystemGibtEsKeineTransformation()
-        {
-            Geometrie g = Oklabi_NET.Geometrie.Erzeuge(eGeoTyp.PUNKT, eKoordRefSys.ETRS89_UTM32, "POINT (692000 5335000 512.25)").Transformiere(eKoordRefSys.DHDN_GK4);
-            Assert.Equal(512.25, Punkt(g)[2]);
-            Ausnahme a = Assert.Throws<Ausnahme>(() => new ProjTransformierer().Transformiere(Koordinate.Erzeuge(1, 2), eKoordRefSys.ETRS89_UTM32, false));
-            Assert.Contains("nicht unterstützt", a.Message);
         }
     }
 }

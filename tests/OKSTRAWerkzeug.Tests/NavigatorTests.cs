@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Oklabi_NET;
@@ -114,17 +112,11 @@ namespace OKSTRAWerkzeug.Tests
         [Fact]
         public void DatumImDatumfeldAendern()
         {
-            CultureInfo kultur = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                Oeffne();
-                Waehle("Betriebskilometer:K1");
-                Datumfeld editor = Editiere<Datumfeld>("Baudatum");
-                Feld<DateTimePicker>(editor, "dateTimePicker1").Value = new DateTime(2021, 3, 2);
-                Uebernimm(editor);
-            }
-            finally { Thread.CurrentThread.CurrentCulture = kultur; }
+            Oeffne();
+            Waehle("Betriebskilometer:K1");
+            Datumfeld editor = Editiere<Datumfeld>("Baudatum");
+            Feld<DateTimePicker>(editor, "dateTimePicker1").Value = new DateTime(2021, 3, 2);
+            Uebernimm(editor);
             Assert.Equal("2021-03-02", Objekt(Ausgegeben(), "K1").Gib("Baudatum").GibText());
         }
 

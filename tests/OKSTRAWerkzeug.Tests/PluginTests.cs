@@ -211,9 +211,15 @@ namespace OKSTRAWerkzeug.Tests
                     .Antwort(DialogResult.Yes))
                     Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
                 Form resultat = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "Vergleichsresultat");
-                List<string> zeilen = resultat.Controls.Find("listViewVergleich", true).OfType<ListView>().Single().Items.Cast<ListViewItem>()
+                ListView liste = resultat.Controls.Find("listViewVergleich", true).OfType<ListView>().Single();
+                List<string> zeilen = liste.Items.Cast<ListViewItem>()
                     .Select(i => string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToList();
+                Button weiter = resultat.Controls.Find("buttonWeiter", true).OfType<Button>().Single();
+                List<int> gewaehlt = new List<int> { liste.SelectedIndices.Cast<int>().Single() };
+                for (int i = 0; i < 2; i++) { weiter.PerformClick(); gewaehlt.Add(liste.SelectedIndices.Cast<int>().Single()); }
                 resultat.Close();
+                // the first differing row alone is selected, and "Nächster Unterschied" goes on to the next ones
+                Assert.Equal(new[] { 1, 3, 4 }, gewaehlt);
                 Assert.Equal(new[] { "Objektart Abschnitt;;;", "712300100;1;1;(verschieden)" }, zeilen.Take(2));
                 Assert.Contains(zeilen, z => z.Contains("|SH-0815|") && z.EndsWith(";1;1;(gleich)"));
                 Assert.Contains(zeilen, z => z.Contains("|SH-0999|") && z.EndsWith(";0;1;"));
@@ -252,14 +258,16 @@ namespace OKSTRAWerkzeug.Tests
             string datei = Path.Combine(Path.GetTempPath(), "okstra-test-" + Guid.NewGuid().ToString("N") + ".txt");
             using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
             {
-                Standardprofil(w, "OKSTRA-2.017");
+                Hilfen.Menue(w, "Einstellungen", "Profile...", "Profildatei strassennetz.xml ...", "Strassennetz").PerformClick();
                 using (Dialoge d = new Dialoge().Datei(datei))
                     Plugin(w, d, "Ausgabe", "Profil ausgeben", "Text (Text)");
             }
             string text = File.ReadAllText(datei);
-            Assert.StartsWith("Profil: Standardprofil OKSTRA-2.017 Version: OKSTRA-2.017", text.TrimStart('\uFEFF'));
+            Assert.StartsWith("Profil: Strassennetz Version: OKSTRA-2.017", text.TrimStart('\uFEFF'));
             Assert.Contains("Objektart:     Betriebskilometer", text);
             Assert.Contains("Schlüsseltabelle: Strassenklasse", text);
+            Assert.Contains("\"B\" \"Bundesstraße\"", text);
+            Assert.Contains("Kilometer  (1 : 1) Datentyp Zahl", text);
         }
 
         /// <summary>The grid-file dialog: the given pair of systems, a file added through "Datei wählen...", then Schließen.</summary>

@@ -265,8 +265,10 @@ namespace OKSTRAWerkzeug.Tests
         {
             Oeffne();
             Hilfen.Menue(nav, "Ansicht", "Herkunft anzeigen").PerformClick();
-            Hilfen.Menue(nav, "Ansicht", "Nicht erlaubte Elemente im Baum anzeigen").PerformClick();
-            Assert.Equal(new[] { "Profil Strassennetz", "Fachbedeutungen", "Koordinatenreferenzsystem", "Schema Strassennetz" }, Baum.Nodes.Cast<TreeNode>().Select(n => n.Text));
+            // while a profile is edited, the program hides the entries for not admitted elements
+            Assert.False(Hilfen.Menue(nav, "Ansicht", "Nicht erlaubte Elemente im Baum anzeigen").Available);
+            Assert.Equal(new[] { "Profil Strassennetz", "Fachbedeutungen", "Koordinatenreferenzsystem", "Schema Allgemeine_Geometrieobjekte", "Schema Allgemeine_Objekte",
+                "Schema Geometrieschema", "Schema Strassennetz" }, Baum.Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Equal("Strassennummer", Waehle("Schema Strassennetz", "Strasse", "Strassennummer").Text);
         }
     }

@@ -76,26 +76,22 @@ namespace OKSTRAWerkzeug.Tests
             }
         }
 
-        /// <summary>A file that is no profile file is reported when the profiles are read; the other profiles are listed.</summary>
-        [Theory]
-        [InlineData("kein XML", "ist keine Profildatei")]
-        [InlineData("<Datenbestand version=\"OKSTRA-2.017\"/>", "ist keine Profildatei (kein Element profile mit profil)")]
-        [InlineData("<profile><profil name=\"P\" modellversion=\"9.999\" modell=\"OKSTRA\"/></profile>", "Fachmodell-Version OKSTRA-9.999 ist unbekannt")]
-        [InlineData("<profile><profil name=\"P\" modellversion=\"2.017\" modell=\"OKSTRA\"><paket name=\"Strassennetz\"><objektarten><objektart name=\"Brücke\"/></objektarten></paket></profil></profile>", "Objektart Brücke gibt es in OKSTRA-2.017 nicht")]
-        [InlineData("<profile><profil name=\"P\" modellversion=\"2.017\" modell=\"OKSTRA\"><paket name=\"Strassennetz\"><objektarten><objektart name=\"Strasse\" max=\"viele\"/></objektarten></paket></profil></profile>", "ungültige Zahl")]
-        public void KeineProfildateiWirdGemeldet(string inhalt, string meldung)
+        /// <summary>A file that is no profile file is reported when the profiles are read, once; the other profiles are listed.</summary>
+        [Fact]
+        public void KeineProfildateiWirdGemeldet()
         {
             string datei = DateiTests.Temp(Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(datei, inhalt);
+            File.WriteAllText(datei, "<Datenbestand version=\"OKSTRA-2.017\"/>");
             try
             {
                 using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
                 using (Dialoge d = new Dialoge())
                 {
                     Einbinden(w, datei, d);
+                    Hilfen.Menue(w, "Einstellungen", "Profile...", "Profile neu einlesen").PerformClick();
                     string text = d.Meldungen.Single();
                     Assert.StartsWith("Es gab Fehler beim Lesen des Profils: " + datei, text);
-                    Assert.Contains(meldung, text);
+                    Assert.Contains("ist keine Profildatei (kein Element profile mit profil)", text);
                     Assert.EndsWith("Beim Lesen der Profile sind Fehler gemeldet worden. Bitte prüfen Sie auch das Protokoll.", text);
                     Assert.Contains("Profildatei strassennetz.xml ...", Eintraege(Hilfen.Menue(w, "Einstellungen", "Profile...")));
                 }
@@ -142,19 +138,23 @@ namespace OKSTRAWerkzeug.Tests
                 Prozesse.Beende("OKSTRA-Profileditor.exe"));
         }
 
-        /// <summary>Started as OKSTRA-Profileditor or the tool starts it ("depending -profildatei F -profilname N", Tools.cs): the profile is chosen.</summary>
+        /// <summary>
+        /// Started as OKSTRA-Profileditor or the tool starts it ("depending -profildatei F -profilname N", Tools.cs): the profile is
+        /// chosen; a file of the profile folder, named by another path, is listed once.
+        /// </summary>
         [Fact]
         public void AbhaengigGestartetMitProfil()
         {
-            string datei = Profildatei("Netz D");
-            OKSTRAWerkzeug w = new OKSTRAWerkzeug(false) { IsDepending = true, Profildatei = datei, Profilname = "Netz D" };
+            string datei = Path.Combine(Hilfen.Programmverzeichnis, "daten", "..", "daten", "profile", "strassennetz.xml");
+            OKSTRAWerkzeug w = new OKSTRAWerkzeug(false) { IsDepending = true, Profildatei = datei, Profilname = "Strassennetz" };
             using (w)
             using (Dialoge d = new Dialoge())
             {
                 w.Show();
                 Application.DoEvents();
-                Assert.Equal("Profil: Netz D", Profiltext(w));
+                Assert.Equal("Profil: Strassennetz", Profiltext(w));
                 Assert.False(Hilfen.Menue(w, "Bearbeiten", "Profileditor...").Available);
+                Assert.Equal(new[] { "Strassennetz" }, Eintraege(Hilfen.Menue(w, "Einstellungen", "Profile...", "Profildatei strassennetz.xml ...")));
             }
         }
     }

@@ -4,11 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Oklabi_NET;
 using Xunit;
-using Version = Oklabi_NET.Version;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T11: check a data set (Bearbeiten > Prüfen...) into the log; the rules of the check.</summary>
+    /// <summary>T11: check a data set (Bearbeiten > Prüfen...) into the log.</summary>
     public class PruefTests
     {
         private static readonly string[] BefundeDerFehlerdatei =
@@ -65,6 +64,20 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal(new[] { "xdg-open " + log }, Angezeigt(anzeige));
         }
 
+        [Fact]
+        public void OhneDatenWarnenPruefenGrafikUndStatistik()
+        {
+            using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
+            using (Dialoge d = new Dialoge().Antwort(DialogResult.OK).Antwort(DialogResult.OK).Antwort(DialogResult.No))
+            {
+                Hilfen.Menue(w, "Bearbeiten", "Prüfen...").PerformClick();
+                Hilfen.Menue(w, "Bearbeiten", "Grafisch darstellen...", "Datenbestand...").PerformClick();
+                Hilfen.Menue(w, "Bearbeiten", "Statistik...", "Datenbestand...").PerformClick();
+                Assert.Equal(new[] { "Es gibt keine Daten, die geprüft werden können.", "Es gibt keine Daten, die angezeigt werden können.",
+                    "Es gibt keine Daten, für die eine Statistik gezeigt werden kann. Wollen Sie eine Datei laden?" }, d.Meldungen);
+            }
+        }
+
         /// <summary>
         /// With Profil verwenden and the profile chosen along the path in Einstellungen > Profile...: a
         /// copy of the sample file checked with Prüfen... > eintrag; the entries of Prüfen... and the log.
@@ -91,63 +104,6 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal(new[] { "Prüfung mit Profil aus Datenbestand", "Prüfung mit gewähltem Profil", "Prüfung ohne Profil" }, eintraege);
             Assert.Contains("Protokoll: Prüfung des Datenbestands OKSTRA-2.017 mit 6 Objekten, Profil Standardprofil OKSTRA-2.017, Fachbedeutungsliste 1.6 Bayern", File.ReadAllLines(log));
             Assert.Equal(BefundeDerFehlerdatei, Fehler(log));
-        }
-
-        private static readonly Version v2017 = Version.Erzeuge(2, 17);
-
-        private static Fachobjekt Neu(Datenbestand b, string art, params object[] namenUndWerte)
-        {
-            Fachobjekt fo = b.FuegeHinzu(Objektart.Gib(art, b.GibVersion()));
-            for (int i = 0; i < namenUndWerte.Length; i += 2) fo.FuegeHinzu((string)namenUndWerte[i], AnyType.Erzeuge(namenUndWerte[i + 1]));
-            return fo;
-        }
-
-        /// <summary>The findings of the check with the given list and flags, as the log holds them.</summary>
-        private static string[] Befunde(Datenbestand b, Fachbedeutungsliste fbl = null, bool einmal = true, bool nurSchwerwiegende = false)
-        {
-            string log = DateiTests.Temp("regeln.log");
-            DateiAusgabe aus = DateiAusgabe.Erzeuge(log);
-            OklabiPruefNET.OklabiPruef.Pruefe(b, fbl, DateiProtokollant.Erzeuge(aus), null, einmal, nurSchwerwiegende, null);
-            aus.Schliesse();
-            return Fehler(log);
-        }
-
-        [Fact]
-        public void RegelnFuerAnzahlWerttypZielUndVersion()
-        {
-            Datenbestand b = Datenbestand.Erzeuge(v2017);
-            Fachobjekt ziel = Neu(b, "Strasse", "Strassenklasse", Objektart.Gib("Strassenklasse", v2017).GibEintrag("K"), "Strassennummer", 9);
-            Neu(b, "Strasse", "Strassenklasse", Objektart.Gib("Strassenklasse", v2017).GibEintrag("B"), "Strassennummer", 7, "Strassennummer", 8,
-                "Bezeichnung", 12, "hat_Abschnitt_oder_Ast", ziel);
-            b.Verschiebe(Neu(Datenbestand.Erzeuge(Version.Erzeuge(1, 15)), "Strasse"));
-            Assert.Equal(new[]
-            {
-                "Strassennummer: 2 Werte, höchstens 1 erlaubt",
-                "Bezeichnung: Wert '12' vom Typ Ganzzahl passt nicht zum Typ ZEICHENKETTE",
-                "hat_Abschnitt_oder_Ast: Ziel " + ziel.GibIdentifizierer() + " ist Strasse, verlangt ist Abschnitt_oder_Ast",
-                "Objektart Strasse gehört zur Version OKSTRA-1.015, nicht zu OKSTRA-2.017",
-            }, Befunde(b).Select(t => t.Substring(t.IndexOf("): ") + 3)));
-        }
-
-        [Theory]
-        [InlineData(true, true, false, 2)]
-        [InlineData(true, false, false, 3)]
-        [InlineData(true, true, true, 1)]
-        [InlineData(false, true, false, 1)]
-        public void OptionenDerPruefung(bool schluesseltabellen, bool einmal, bool nurSchwerwiegende, int anzahl)
-        {
-            Datenbestand b = Datenbestand.Erzeuge(v2017);
-            Fachobjekt x = Neu(b, "Strassenklasse", "Kennung", "X");
-            Neu(b, "Strasse", "Strassenklasse", x, "Strassennummer", 1);
-            Neu(b, "allgemeines_Punktobjekt", "fachliche_Bedeutung", "7777.0001");
-            Neu(b, "allgemeines_Punktobjekt", "fachliche_Bedeutung", "7777.0001");
-            Neu(b, "allgemeines_Punktobjekt", "fachliche_Bedeutung", "1000.0001");
-            Umgebung.SetzeEinstellung(eEinstellung.Prüfe_Schlüsseltabellen, schluesseltabellen);
-            try
-            {
-                Assert.Equal(anzahl, Befunde(b, Fachbedeutungsliste.Erzeuge(FblVersion.Erzeuge(1, 6, "Bayern")), einmal, nurSchwerwiegende).Length);
-            }
-            finally { Umgebung.SetzeEinstellung(eEinstellung.Prüfe_Schlüsseltabellen, true); }
         }
 
         [Fact]

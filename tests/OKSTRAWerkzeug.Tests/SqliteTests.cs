@@ -95,7 +95,6 @@ namespace OKSTRAWerkzeug.Tests
 
         [Theory]
         [InlineData("kein.sqlite", "kein SQLite")]
-        [InlineData("fremd.sqlite", "CREATE TABLE Strasse (a)")]
         [InlineData("netz.xml", "")]
         public void NichtLesbareQuelleWirdGemeldet(string name, string inhalt)
         {

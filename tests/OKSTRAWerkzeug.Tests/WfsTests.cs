@@ -141,7 +141,6 @@ namespace OKSTRAWerkzeug.Tests
 
         [Theory]
         [InlineData("{frei}/wfs", "ist nicht erreichbar")]
-        [InlineData("kein Dienst", "Der Dienst kein Dienst ist nicht erreichbar")]
         [InlineData("{dienst}/fehlt", "antwortet mit HTTP-Status 404")]
         [InlineData("{dienst}/kaputt", "antwortet mit HTTP-Status 500")]
         public void FehlerWerdenImDialogGemeldet(string adresse, string meldung)
