@@ -268,6 +268,8 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Contains("Schlüsseltabelle: Strassenklasse", text);
             Assert.Contains("\"B\" \"Bundesstraße\"", text);
             Assert.Contains("Kilometer  (1 : 1) Datentyp Zahl", text);
+            Assert.Contains("Strassennummer  (1 : 1) Datentyp Ganzzahl", text);
+            Assert.Contains("Baudatum  (0 : 1) Datentyp DATUM", text);
         }
 
         /// <summary>The grid-file dialog: the given pair of systems, a file added through "Datei wählen...", then Schließen.</summary>
