@@ -385,7 +385,7 @@ namespace OKSTRAPlugin
                 case eTyp.xVergleichswert:
                     datatype = "real";
                     break;
-                case eTyp.Text:
+                case eTyp.ZEICHENKETTE:
                     datatype = "string";
                     break;
                 case eTyp.Datetime:
@@ -449,7 +449,7 @@ namespace OKSTRAPlugin
                     }
                 }
                 // Values are written only when the lead list has entries and holds text.
-                if(at != null && !at.IstUnbelegt() && at.GibTyp() == eTyp.Text) {
+                if(at != null && !at.IstUnbelegt() && at.GibTyp() == eTyp.ZEICHENKETTE) {
                     string lg;
                     string trenn = "";
                     bool hasTexts = langs.Count > 1;
@@ -816,7 +816,7 @@ namespace OKSTRAPlugin
                                     ddl.AppendLine("");
                                 }
 
-                                // One GeoIndex is written per explicit Zeiger property of a type
+                                // One GeoIndex is written per explicit geometry (Zeiger) property of a type
                                 // with geometry, with id gidx_<OID>_<property>. The schema comment
                                 // is written only when the schema differs from the last one that
                                 // produced an index.
@@ -996,7 +996,7 @@ namespace OKSTRAPlugin
 
                 switch(type)
                 {
-                    case eTyp.Text:
+                    case eTyp.ZEICHENKETTE:
                     case eTyp.Schluessel:
                     case eTyp.Bool:
                     case eTyp.Datetime:
@@ -1014,7 +1014,7 @@ namespace OKSTRAPlugin
                             writeProperty(map_buffer, oArt, ep, indent, silent);
                         }
                         break;
-                    // Blob properties get no server mapping.
+                    // Binary (Blob) properties get no server mapping.
                     case eTyp.Blob:
                         if (okstra2merkmale) {
                             writeProperty(map_buffer, oArt, ep, indent, silent);
@@ -1444,7 +1444,7 @@ namespace OKSTRAPlugin
                         sw.WriteLine(indent2 + "<Table table_name=\"" + oaFName + "\" target=\"" + ttarget + "okstra:" + prop2.GibName() + "\" value=\"" + prop2.GibName().ToLower() + "\"/>");
                     }
 
-                    // A Zeiger property gets a GeoIndex on the feature oArt, with the property
+                    // A geometry (Zeiger) property gets a GeoIndex on the feature oArt, with the property
                     // path under it; the id uses oa's OID.
                     if(eTyp.Zeiger.Equals(type) && !okstra2merkmale) {
                         sw_gi.WriteLine(indent + "<!-- Objektart: " + oArt.GibName() + " -->");

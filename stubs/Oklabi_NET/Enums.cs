@@ -361,7 +361,6 @@ namespace Oklabi_NET
         AUFZAEHLUNG,
         Assoziation,
         BINAERDATEN,
-        Blob,
         DATEI,
         DATUM,
         DATUM_ZEIT_INTERVALL,
@@ -386,7 +385,6 @@ namespace Oklabi_NET
         Muss,
         REFERENZ,
         STYP_Liste,
-        Schluessel,
         Standard,
         TBINARY,
         TDOUBLE,
@@ -405,7 +403,6 @@ namespace Oklabi_NET
         Wahrheitswert,
         ZEICHENKETTE,
         Zahl,
-        Zeiger,
         koord,
         logischerWert,
         oKann,
@@ -414,10 +411,8 @@ namespace Oklabi_NET
         vorzeichen,
         xInstanz,
         xKann,
-        xKey,
         xMuss,
         xText,
-        xVergleichswert,
         xxText,
         // a number of double precision that the database plug-ins tell from FLIESSKOMMAZAHL
         REELLZAHL,
@@ -444,7 +439,13 @@ namespace Oklabi_NET
         // names of the same types in the database plug-ins
         LOGISCH = Wahrheitswert,
         Reell = Zahl,
-        ZEIT = DATUM
+        ZEIT = DATUM,
+        // names of the same types in the profile output's server configuration (ProfilAusgabe)
+        Schluessel = Ganzzahl,
+        xKey = LangeGanzzahl,
+        xVergleichswert = Zahl,
+        Zeiger = GEOMETRIE,
+        Blob = BINAERDATEN
     }
 }
 namespace Oklabi_NET_Forms

@@ -272,6 +272,31 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Contains("Baudatum  (0 : 1) Datentyp DATUM", text);
         }
 
+        /// <summary>P12 with Ctrl+Shift held: FuehreAus then calls the plug-in's own exportiere, which writes the server configuration beside the profile file.</summary>
+        [Fact]
+        public void ProfilAusgabeSchreibtDieServerkonfiguration()
+        {
+            string datei = ProfilTests.Profildatei("Netz S");
+            using (OKSTRAWerkzeug w = Hilfen.Werkzeug())
+            using (Dialoge d = new Dialoge())
+            {
+                Hilfen.Menue(w, "Einstellungen", "Profile...", ProfilTests.Einbinden(w, datei, d), "Netz S").PerformClick();
+                object plugin = ((OKSTRAPlugin.PluginDescription)Hilfen.Menue(w, "Bearbeiten", "Plugins...", "Ausgabe", "Profil ausgeben", "Text (Text)").Tag).Objekt;
+                plugin.GetType().GetMethod("exportiere", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(plugin, new object[] { "", w.GewähltesProfil, false, true, new ArrayList() });
+                Assert.Empty(d.Meldungen);
+            }
+            string ordner = Path.GetDirectoryName(datei);
+            string mapping = File.ReadAllText(Path.Combine(ordner, "XtraSrvConfig_Mapping-gen.inc.xml"));
+            foreach (string spalte in new[] { "strasse\" target=\"okstra:Strassennummer\" value=\"strassennummer", "strasse\" target=\"okstra:OKSTRA_ID\" value=\"okstra_id",
+                "strassenpunkt\" target=\"okstra:Station\" value=\"station", "strassenpunkt\" target=\"okstra:Punktgeometrie\" value=\"punktgeometrie",
+                "betriebskilometer\" target=\"okstra:gesperrt\" value=\"gesperrt", "betriebskilometer\" target=\"okstra:Baudatum\" value=\"baudatum" })
+                Assert.Contains("<Table table_name=\"" + spalte + "\"/>", mapping);
+            string geoindizes = File.ReadAllText(Path.Combine(ordner, "XtraSrvConfig_Geoindexes-gen.inc.xml"));
+            foreach (string art in new[] { "Strassenpunkt", "Nullpunkt", "Abschnitt" })
+                Assert.Contains("<PGISFeatureType>okstra:" + art + "</PGISFeatureType>", geoindizes);
+        }
+
         /// <summary>The grid-file dialog: the given pair of systems, a file added through "Datei wählen...", then Schließen.</summary>
         private static void Gitterdatei(OKSTRAWerkzeug w, string quelle, string ziel, string datei, List<string> vorhanden)
         {
