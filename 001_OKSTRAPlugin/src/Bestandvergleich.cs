@@ -706,6 +706,8 @@ namespace OKSTRAPlugin
       catch (Exception ex)
       {
         string msg = ex.Message;
+        Umgebung.Melde(-1, "Der Vergleich wurde wegen eines Fehlers beendet: " + msg, eMeldTyp.Meldung, eProtokollTyp.Protokoll);
+        OKSTRAWerkzeug.OKSTRAWerkzeug.MessageBoxShow("Der Vergleich wurde wegen eines Fehlers beendet:\n" + msg, "Fehler", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.DialogResult.OK);
       }
       finally
       {
