@@ -553,11 +553,11 @@ namespace OKSTRAPlugin
             {
                if (bSuffix) 
                {
-                  // The pattern is not anchored, so a 4- or 5-digit run after any underscore
-                  // matches. The text after the last underscore is then decoded as a version. For
+                  // The pattern is anchored at the end, so only a run of four or more digits after
+                  // the last underscore matches. The text after the last underscore is then decoded as a version. For
                   // example, strasse_10150 splits into strasse and 10150, which DekodiereVersion
                   // reads as x=1, y=015, z=0.
-                  Regex rx = new Regex(@".*_\d{4,5}");
+                  Regex rx = new Regex(@".*_\d{4,}$");
                   if (rx.Match(tname).Success)
                   {
                      int last = tname.LastIndexOf("_"); 
@@ -677,7 +677,7 @@ namespace OKSTRAPlugin
                      // the type's own name, not the table name.
                      tname = tname.Substring(0, tname.Length - postfix.Length);
                      Objektart bs = Objektart.Gib(tname, vers);
-                     if (bs.IstKonfiguriert())
+                     if (bs != null && bs.IstKonfiguriert())
                      {
                         if (bs.IstInstanzierbar() && (bKeyTable || !bs.IstSchluesseltabelle()))
                         {
@@ -785,7 +785,9 @@ namespace OKSTRAPlugin
             // Order matters here. The schema must exist before the table scan, and the scan
             // decides whether the metadata table must be created.
             ErzeugeSchemaDefinition(verb, null);
+            bool gelesenesFormat = legacyFormat;
             SucheDienstTabellen(enc);
+            if (!lookup) legacyFormat = gelesenesFormat;
             string sql;
             int iret;
             if (create)
@@ -1071,6 +1073,7 @@ namespace OKSTRAPlugin
       public bool Schreibe(string enc)
       {
          string en = enc;
+         if (connection == null) return false;
          // Calling Verbinde first loads any stored rows that have not been read yet and makes sure
          // the table exists. Without it, the DELETE below would drop rows never read into the
          // maps.
@@ -1121,7 +1124,8 @@ namespace OKSTRAPlugin
       {
          // Writes while the connection is still set, then clears it. Setting Verbindung to null
          // forces the next Verbinde to reread the metadata, and clearing tabellen forces a fresh
-         // table scan. The view and schema caches and the maps keep their contents.
+         // table scan. The view and schema caches and the reserved and user maps keep their
+         // contents, while the free pairs are cleared so the next Verbinde reads them again.
          Schreibe(enc);
          Verbindung = null;
          OkstraVersion = null;
@@ -1130,6 +1134,7 @@ namespace OKSTRAPlugin
          lookup = true;
          create = true;
          tabellen = null;
+         mapMeta = null;
       }
       /// <summary>
       /// Wenn ein neues Schema gewünscht wurde, wird geprüft, ob es bereits existiert. Existiert es bisher nicht, wird es angelegt.
