@@ -1000,6 +1000,13 @@ namespace OKSTRAPlugin
                 // Before keyMap is read, the queue is polled once a second for at most five
                 // seconds so workers can take the rows that may still add keys; rows left over
                 // produce a warning.
+                // With threads, every semaphore slot is taken once and given back, which returns
+                // only after all queued rows have been processed, so keyMap is complete.
+                if (m_bUseThreads)
+                {
+                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
+                    _threadPool.Release(_maxList);
+                }
                 if (m_bUseThreads && this.keyMap.Count > 0)
                 {
                     this._ressourceGuard.WaitOne();
@@ -1057,9 +1064,11 @@ namespace OKSTRAPlugin
                     }
                 }
 
-                // A second wait of at most five seconds on the queue before Verflechte.
+                // A second wait before Verflechte, until all queued rows have been processed.
                 if (m_bUseThreads)
                 {
+                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
+                    _threadPool.Release(_maxList);
                     this._ressourceGuard.WaitOne();
                     var size = this.listInfo.Count;
                     this._ressourceGuard.ReleaseMutex();
@@ -1094,9 +1103,11 @@ namespace OKSTRAPlugin
             finally
             {
                 // The last wait also runs after a cancel or error, before the importer is
-                // destroyed, so queued rows get a chance to reach it first.
+                // destroyed, until all queued rows have reached it.
                 if (m_bUseThreads)
                 {
+                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
+                    _threadPool.Release(_maxList);
                     this._ressourceGuard.WaitOne();
                     var size = this.listInfo.Count;
                     this._ressourceGuard.ReleaseMutex();
@@ -1348,7 +1359,7 @@ namespace OKSTRAPlugin
                 if(eig == null)
                 {
                     // Fachobjekt erzeugen (zunächst ohne Attribute)
-                    if (val.GetType().Equals(typeof(String)))
+                    if (id == null && val.GetType().Equals(typeof(String)))
                     {
                         oid = (string)val;
                         id = AnyType.Erzeuge(intOid + "." + oid);                        
@@ -2240,6 +2251,7 @@ namespace OKSTRAPlugin
             // first key and adds each new key once; duplicates are ignored and logged only in
             // VERBOSE mode.
             if (_keytableGuard != null) {_keytableGuard.WaitOne();}
+            try {
             if (keyMap.ContainsKey(assozName))
             {
                 Hashtable set = (Hashtable)keyMap[assozName];
@@ -2258,7 +2270,9 @@ namespace OKSTRAPlugin
                 set.Add(schluessel, true);
                 keyMap.Add(assozName, set);
             }
-            if (_keytableGuard != null) { _keytableGuard.ReleaseMutex(); }
+            } finally {
+                if (_keytableGuard != null) { _keytableGuard.ReleaseMutex(); }
+            }
         }
 
         /// <summary>
