@@ -101,6 +101,7 @@ namespace OKSTRAPlugin
                             Oklabi_NET.Enumerator en=Nullort.GibEnumerator();
                             Oklabi_NET.Fachobjekt Straat=null;
                             suheinhieb="";
+                            passtis=false;
                             while(en.MoveNext()){
                                 Straat=en.GibObjekt<Oklabi_NET.Fachobjekt>();
                                 if (Straat.GibObjektartname()=="Abschnitt_oder_Ast_Symbol"){
