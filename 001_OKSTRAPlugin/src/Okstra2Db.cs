@@ -605,6 +605,7 @@ namespace OKSTRAPlugin {
 					
 					foreach (Thread thr in listThreads) {
 						try {
+							thr.Join();
 							DBVerbindung mcgtid = mapConnection[thr.ManagedThreadId];
 							if (mcgtid != null) {
 								mcgtid.SchließePG();
@@ -909,8 +910,11 @@ namespace OKSTRAPlugin {
 					return ergebnisListe;
 				if (!UebertrageDatenbestand(ref verb, wahl, bestand, version, progress, cancel))
 					return ergebnisListe;
-				if (m_bUseThreads)
+				if (m_bUseThreads) {
 					UseThreads = false;
+					if (!m_bSuccess)
+						return ergebnisListe;
+				}
 				if (!ErstelleIndizes(ref verb, progress, cancel))
 					return ergebnisListe;
 				if (!BearbeiteSkripte(ref verb, true))
@@ -1608,7 +1612,7 @@ namespace OKSTRAPlugin {
 		private void Worker() {
 			while (true) {
 				_ressourceGuard.WaitOne();	// block until object available
-				if (m_bStopThread) {
+				if (m_bStopThread && listInfo.Count == 0) {
 					DBVerbindung pg = mapConnection[Thread.CurrentThread.ManagedThreadId];
 					if (pg != null) {
 						pg.SchließePG();
@@ -1636,7 +1640,11 @@ namespace OKSTRAPlugin {
 							setActive.Add(iThread);
 						_threadGuard.ReleaseMutex();
 
-						processNext(info);
+						if (!processNext(info)) {
+							_threadGuard.WaitOne();
+							m_bSuccess = false;
+							_threadGuard.ReleaseMutex();
+						}
 						
 						_threadGuard.WaitOne();
 						setActive.Remove(iThread);
@@ -2001,9 +2009,9 @@ namespace OKSTRAPlugin {
 					if (skip) {
 						term = GibSpaltenname(prop);
 						sql += ",";
-						sql += term;
+						sql += EscapeName(term, true);
 						if (use_prep)
-							sqlIns += "," + term;
+							sqlIns += "," + EscapeName(term, true);
 						if (use_para)
 							parameters.Add(term, new NpgsqlParameter(term, ndbt));
 					}
@@ -2135,6 +2143,7 @@ namespace OKSTRAPlugin {
 									if (_keytableGuard != null)
 										_keytableGuard.WaitOne();
 	
+									try {
 									string osName = oat.GibName();
 									
 									bool zu_mehrereintr = prop.IstMehrwertig();
@@ -2172,8 +2181,10 @@ namespace OKSTRAPlugin {
 									if (zu_mehrereintr && unique > 0)
 										val += "]";
 									
-									if (_keytableGuard != null)
-										_keytableGuard.ReleaseMutex();
+									} finally {
+										if (_keytableGuard != null)
+											_keytableGuard.ReleaseMutex();
+									}
 								} else {
 									if ((use_mda || !prop.IstInvers()) && !prop.IstKuenstlich()) {
 										if (!(oat.GibSchemaname().IndexOf("Geometrieschema") >= 0) || EXPRESSGEOM) {
@@ -2326,7 +2337,7 @@ namespace OKSTRAPlugin {
 						}
 					}
 					if (zuweisung) {
-						sql += bNew ? "," + val : n + "=" + val + ",";
+						sql += bNew ? "," + val : EscapeName(prefix, true) + "=" + val + ",";
 						if (prepare) {
 							if (et != eTyp.GEOMETRIE) {
 								if (bNew)
@@ -3085,7 +3096,7 @@ namespace OKSTRAPlugin {
 			if (pgdr.HasRows) {
 				zul = 0;
 				while (pgdr.Read()) {
-					zul++;
+					zul = Convert.ToInt32(pgdr.GetValue(0));
 				}
 			}
 			pgdr.Close();
