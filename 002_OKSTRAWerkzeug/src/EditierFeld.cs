@@ -805,7 +805,7 @@ namespace OKSTRAWerkzeug
 
                                         if (accepted)
                                         {
-                                            grenzen.Add(editierterEintrag.Besitzer.Minimum[1]);
+                                            grenzen.Add(editierterEintrag.Besitzer.Maximum != null ? editierterEintrag.Besitzer.Maximum[1] : (Object)false);
                                             accepted = VergleicheGrenzen(wertTyp, grenzen, editierterEintrag.Besitzer.Minimum);
                                             if (!accepted)
                                                 Fehlermeldung.Information("Unter- und Obergrenze passen nicht zusammen");
@@ -874,7 +874,7 @@ namespace OKSTRAWerkzeug
 
                                         if (accepted)
                                         {
-                                            grenzen.Add(editierterEintrag.Besitzer.Minimum[1]);
+                                            grenzen.Add(editierterEintrag.Besitzer.Minimum != null ? editierterEintrag.Besitzer.Minimum[1] : (Object)false);
                                             accepted = VergleicheGrenzen(wertTyp, editierterEintrag.Besitzer.Maximum, grenzen);
                                             if (!accepted)
                                                 Fehlermeldung.Information("Unter- und Obergrenze passen nicht zusammen");
