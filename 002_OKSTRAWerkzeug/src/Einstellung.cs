@@ -641,8 +641,8 @@ namespace OKSTRAWerkzeug
             {
                 // Object.Equals gives true when both values are null or when the boxed values are
                 // equal and of the same type. A boxed int 3 against a long 3 gives false. The
-                // result is true when the value still equals the one read at construction.
-                return Object.Equals(m_Wert, m_Vorgabe);
+                // result is true when the value differs from the one read at construction.
+                return !Object.Equals(m_Wert, m_Vorgabe);
             }
         }
 
