@@ -561,14 +561,15 @@ namespace OKSTRAWerkzeug {
     protected bool PrüfeRegisterSelektionsTyp() {
       ListView.SelectedListViewItemCollection reihen = explorerDialogRegister.SelectedItems;
       int anzahl = reihen.Count;
-      // With two or more items, every later tag must be non-null and of exactly the first tag's
-      // runtime type; an instance of a subclass counts as different.
+      // With two or more items, every later tag must be null exactly when the first tag is null,
+      // and otherwise of exactly the first tag's runtime type; an instance of a subclass counts as
+      // different.
       if (anzahl > 1) {
-        Type typ = reihen[0].Tag.GetType();
+        Type typ = reihen[0].Tag == null ? null : reihen[0].Tag.GetType();
         int i = 1;
         while (i < anzahl) {
           object o = reihen[i++].Tag;
-          if (o == null || typ != o.GetType()) {
+          if (typ != (o == null ? null : o.GetType())) {
             return false;
           }
         }
