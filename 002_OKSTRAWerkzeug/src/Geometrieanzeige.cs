@@ -154,7 +154,7 @@ namespace OKSTRAWerkzeug
 
 		private void RäumeAuf(object sender, FormClosedEventArgs e)
 		{
-			RäumeAuf();
+			if (cleanup) RäumeAuf();
 		}
 
 		public bool DateiHalten 
@@ -202,9 +202,9 @@ namespace OKSTRAWerkzeug
 		{
 			get 
 			{
-				FileInfo fi = new FileInfo(filename);
 				try
 				{
+					FileInfo fi = new FileInfo(filename);
 					return fi.Name;
 				}
 				catch 
