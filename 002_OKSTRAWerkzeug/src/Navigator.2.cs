@@ -143,16 +143,18 @@ namespace OKSTRAWerkzeug
                                 {
                                     if (profilEintrag.MaxLaenge == 0)
                                     {
-                                        if (profilEintrag.Besitzer.MinLaenge == 0)
+                                        if ((profilEintrag.Besitzer != null ? profilEintrag.Besitzer.MinLaenge : profilEintrag.MinLaenge) == 0)
                                         {
                                             profilEintrag.MinLaenge = 1;
-                                            profilEintrag.Besitzer.MinLaenge = 1;
+                                            if (profilEintrag.Besitzer != null)
+                                                profilEintrag.Besitzer.MinLaenge = 1;
                                         }
                                     }
-                                    else if (profilEintrag.Besitzer.MinLaenge == 1)
+                                    else if ((profilEintrag.Besitzer != null ? profilEintrag.Besitzer.MinLaenge : profilEintrag.MinLaenge) == 1)
                                     {
                                         profilEintrag.MinLaenge = 0;
-                                        profilEintrag.Besitzer.MinLaenge = 0;
+                                        if (profilEintrag.Besitzer != null)
+                                            profilEintrag.Besitzer.MinLaenge = 0;
                                     }
                                 }
                                 FrischeRegisterAuf(explorerDialogBaum.SelectedNode);
