@@ -116,7 +116,7 @@ namespace OKSTRAWerkzeug
                 EntferneFachobjekt(tn.Nodes, fid);
             }
             foreach (TreeNode tn in entfernt)
-                tn.Parent.Nodes.Remove(tn);
+                tn.Remove();
         }
 
         /// <summary>

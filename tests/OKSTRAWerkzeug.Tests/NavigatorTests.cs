@@ -144,11 +144,14 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Empty(Partner(Objekt(b, "P2"), "auf_Abschnitt_oder_Ast"));
         }
 
-        [Fact]
-        public void ObjektLoeschen()
+        /// <summary>The object is deleted at its root node, or at a node below another object while it also stands at the root.</summary>
+        [Theory]
+        [InlineData("Strassenpunkt:P2")]
+        [InlineData("Abschnitt:A1/Abschnitt_oder_Ast:hat_Strassenpunkt/Strassenpunkt:P2")]
+        public void ObjektLoeschen(string pfad)
         {
             Oeffne();
-            Waehle("Strassenpunkt:P2");
+            Waehle(pfad.Split('/'));
             Kontext(Baum, "Lösche Objekt");
             Assert.DoesNotContain(Baum.Nodes.Cast<TreeNode>(), n => n.Text == "Strassenpunkt:P2");
             Waehle("Betriebskilometer:K1");
