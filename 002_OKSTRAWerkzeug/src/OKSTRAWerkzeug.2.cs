@@ -579,7 +579,7 @@ namespace OKSTRAWerkzeug
                                     }
                                     else
                                     {
-                                        vis = haupteintrag.Visible;
+                                        vis = haupteintrag.Available;
                                     }
 
                                     // Eintrag im Menu Plugins/ECT-Export, OKSTRA-Import etc.
