@@ -441,7 +441,7 @@ namespace OKSTRAWerkzeug
                         // ..... wenn die ProgressBar umgedeutet wird (z.B. bei SQL-Ausgabe mit Tabellenzahl auf der Bar).
                         if (bSqlite)
                         {
-                            (akonv as SQLAusgabeKonverter).SetzeFortschrittswaechter(fortschritt);
+                            (akonv as SQLAusgabeKonverter).SetzeFortschrittswaechter(BatchFortschritt);
                         }
                     }
 

@@ -145,7 +145,7 @@ namespace Oklabi_NET
         private Abbruchsignal signal;
 
         public void SetzeAbbruchsignal(CancelButton signal) { this.signal = signal; }
-        public void SetzeFortschrittswaechter(ProgressBar waechter) { this.waechter = waechter; }
+        public void SetzeFortschrittswaechter(Fortschrittswaechter waechter) { this.waechter = waechter; }
         public void SetzeProtokoll(DateiAusgabe protokoll) { this.protokoll = protokoll; }
 
         private void SchreibeKopf(SqlDatenbank db, Version v, string fbl, int krs, int hs, string profil)
