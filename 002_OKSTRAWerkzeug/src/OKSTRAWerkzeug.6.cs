@@ -955,7 +955,7 @@ namespace OKSTRAWerkzeug
 			}
 			else if (pdf.StartsWith("~\\"))
 			{
-				path = pdf.Trim().Replace("~\\", Application.StartupPath);
+				path = pdf.Trim().Replace("~\\", Application.StartupPath.TrimEnd('\\') + "\\");
 				if (!path.EndsWith("\\")) { path += "\\"; }
 			}
 			else 
