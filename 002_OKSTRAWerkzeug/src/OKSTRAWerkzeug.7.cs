@@ -194,7 +194,8 @@ namespace OKSTRAWerkzeug
                 }
                 // The choice goes through the GewählteFBListe setter, which sets the check marks
                 // and the bold region headers across all submenus.
-                this.GewählteFBListe = (item != null &&  item.Tag != null) ? (item.Tag as Oklabi_NET.Fachbedeutungsliste) : null;
+                if (item.Tag is Oklabi_NET.Fachbedeutungsliste)
+                    this.GewählteFBListe = (item != null &&  item.Tag != null) ? (item.Tag as Oklabi_NET.Fachbedeutungsliste) : null;
             }
         }
 
@@ -436,6 +437,8 @@ namespace OKSTRAWerkzeug
                             // appended.
                             if (q != null)
                             {
+                                if (bestandListe == null)
+                                    bestandListe = new System.Collections.ArrayList();
                                 int ix = Datenquelle.IndexOf(bestandListe, erg);
                                 if (0 <= ix && ix < bestandListe.Count)
                                 {
@@ -455,7 +458,7 @@ namespace OKSTRAWerkzeug
                 // das Ergebnis je nach Gefallen des Plugins anzeigen
                 // ein Ergebnis, welches separat angezeigt wird, wird an der Rückgabe true erkannt
                 if (item.Objekt.Anzeige)
-                    befülleNavigator(sender, e, ((dateien == null) ? 0 : dateien.Count), dateien.GetEnumerator());
+                    befülleNavigator(sender, e, ((dateien == null) ? 0 : dateien.Count), ((dateien == null) ? new System.Collections.ArrayList().GetEnumerator() : dateien.GetEnumerator()));
             }
             finally
             {
