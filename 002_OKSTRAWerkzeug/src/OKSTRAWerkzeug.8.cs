@@ -798,7 +798,7 @@ namespace OKSTRAWerkzeug
         {
           try
           {
-            foreach (Object obj in bestandListe)
+            foreach (Object obj in bestandListe.ToArray())
             {
               Oklabi_NET.Datenbestand best = null;
               if (NavigatorObjekt.PrüfeTyp(obj, typeof(Datenquelle)))
