@@ -256,7 +256,7 @@ namespace OKSTRAWerkzeug
                     {
                         eMetadaten met = (eMetadaten)mDef.GetValue(ii++);
                         String zzz = Umgebung.GibTextZuWert(eAufzaehlungen.EMetadata, (int)met);
-                        ArrayList wMeta = dq.Bestand.GibMetadaten(met);
+                        ArrayList wMeta = dq.Bestand != null ? dq.Bestand.GibMetadaten(met) : new ArrayList();
                         if (wMeta.Count == 0)
                             wMeta.Add("<nicht belegt>");
                         foreach (string s in wMeta)
