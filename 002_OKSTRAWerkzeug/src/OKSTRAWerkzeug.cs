@@ -298,7 +298,7 @@ namespace OKSTRAWerkzeug
 					// Each row holds the name and the instance count as text; the Objektart goes
 					// into Tag so that Filter and Liste can hand it back later.
 					int anz = bestand.GibAnzahlObjekte( oaname );
-					listViewObjektarten.Items.Add( new ListViewItem( new string[]{oaname,anz.ToString()} ) );
+					ListViewItem item = listViewObjektarten.Items.Add( new ListViewItem( new string[]{oaname,anz.ToString()} ) );
 					string schema = oa.GibSchemaname(); // Schemanamen nicht angeben, falls Schema das Wort
 					// 'Allgemeine_Geometrieobjekte' oder 'Geometrieschema' enthält, oder falls der Objektartname 'direct_position' enthält!
 					// Auch die Schlüsseltabellen und Objektarten mit der Eigenschaft 'konzeptionell = true' sind default deaktiviert
@@ -311,8 +311,8 @@ namespace OKSTRAWerkzeug
 										);
 					// With bFachID every row that passed the mode filter starts checked, so the
 					// preselection rule only matters for the normal listing.
-					listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Checked = präselektion;
-					listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Tag = oa;
+					item.Checked = präselektion;
+					item.Tag = oa;
 				}
 			}
 			// Abgebrochen stays true after filling, so Filter returns null and Liste and Typen
@@ -337,9 +337,9 @@ namespace OKSTRAWerkzeug
 				{
 					Objektart oa = Objektart.Gib(oaname,vsn);
 					int anz = konverter.GibAnzahlObjekte( oaname );
-					listViewObjektarten.Items.Add( new ListViewItem( new string[]{oaname,anz.ToString()} ) );
-					listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Checked = true;
-					listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Tag = oa;
+					ListViewItem item = listViewObjektarten.Items.Add( new ListViewItem( new string[]{oaname,anz.ToString()} ) );
+					item.Checked = true;
+					item.Tag = oa;
 				}
 			}
 			// Same flag as in the dataset overload: results stay unavailable until the dialog is
@@ -388,9 +388,9 @@ namespace OKSTRAWerkzeug
 											Objektart oa = Objektart.Gib(name,vsn);
 											// The file carries no instance counts, so the count
 											// column holds a blank.
-											listViewObjektarten.Items.Add( new ListViewItem( new string[]{name," "} ) );
-											listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Checked = true;
-											listViewObjektarten.Items[listViewObjektarten.Items.Count-1].Tag = oa;
+											ListViewItem item = listViewObjektarten.Items.Add( new ListViewItem( new string[]{name," "} ) );
+											item.Checked = true;
+											item.Tag = oa;
 											zeigeSie[name] = oa;
 										}
 									}
@@ -695,6 +695,7 @@ namespace OKSTRAWerkzeug
 		{
 			// Only entries whose runtime type is Assembly or derived from it are kept, so other
 			// objects in the list are skipped without notice.
+			assemblies = new ArrayList();
 			if( liste != null && liste.Count > 0 )
 			{
 				assemblies = new ArrayList();
