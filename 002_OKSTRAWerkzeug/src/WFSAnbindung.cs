@@ -139,6 +139,9 @@ namespace OKSTRAWerkzeug
               param += "&";
             this.eingabe.SetzeRequest(param);
             this.meldung = "";
+            this.textBoxURL.Enabled = false;
+            this.numericUpDown1.Enabled = false;
+            this.comboBoxVersion.Enabled = false;
             this.backgroundWorker1.RunWorkerAsync();
             this.cancelled = false;
             while (this.backgroundWorker1.IsBusy)
@@ -438,6 +441,9 @@ namespace OKSTRAWerkzeug
       this.buttonReset.Enabled = true;
       this.buttonLesen.Enabled = true;
       this.buttonShowCaps.Enabled = true;
+      this.textBoxURL.Enabled = true;
+      this.numericUpDown1.Enabled = true;
+      this.comboBoxVersion.Enabled = true;
       this.buttonClose.Text = "Schließen";
       this.navigatorFormTip.SetToolTip(this.buttonClose, "Dialog schließen, keine weiteren Aktionen");
       ZeigeWarteCursor(this, false);
