@@ -59,9 +59,9 @@ namespace OKSTRAWerkzeug
                 Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(RundownExceptionCatcher);
                 Exception ex2 = ex.Exception;
                 Type type = ex2.GetType();
-                // No is the default button. A Yes answer leads to the KritischerFehler branches,
+                // No is the default button. A No answer leads to the KritischerFehler branches,
                 // and any other answer only logs the error.
-                if (OKSTRAWerkzeug.MessageBoxShow("Es ist ein interner Fehler aufgetreten, so dass die Anwendung beendet werden muss.\nSie können zuvor die Fehlermeldung anzeigen lassen. Bitte wählen Sie:\n\nJa:\t\tSofort beenden\nNein:\t\tDetails anzeigen", "Fehler", MessageBoxButtons.YesNo, MessageBoxIcon.Hand, DialogResult.No) == DialogResult.Yes)
+                if (OKSTRAWerkzeug.MessageBoxShow("Es ist ein interner Fehler aufgetreten, so dass die Anwendung beendet werden muss.\nSie können zuvor die Fehlermeldung anzeigen lassen. Bitte wählen Sie:\n\nJa:\t\tSofort beenden\nNein:\t\tDetails anzeigen", "Fehler", MessageBoxButtons.YesNo, MessageBoxIcon.Hand, DialogResult.No) == DialogResult.No)
                 {
                     // NavigatorException and its subclasses are logged and show only their
                     // message. Other types show their full ToString text without logging.
