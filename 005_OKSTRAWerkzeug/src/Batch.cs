@@ -776,7 +776,7 @@ namespace OKSTRAWerkzeug
                             // exists yet.
                             if (oper != null)
                             {
-                                oper.Generisch = par.Equals("generisch");
+                                oper.Generisch = "generisch".StartsWith(par);
                             }
                             else
                             {
@@ -788,7 +788,7 @@ namespace OKSTRAWerkzeug
                         {
                             if (oper != null)
                             {
-                                oper.Reduzieren = par.Equals("reduzieren");
+                                oper.Reduzieren = "reduzieren".StartsWith(par);
                             }
                             else
                             {
@@ -800,7 +800,7 @@ namespace OKSTRAWerkzeug
                         {
                             if (oper != null)
                             {
-                                oper.ExpressGeo = par.Equals("expressgeo");
+                                oper.ExpressGeo = "expressgeo".StartsWith(par);
                             }
                             else
                             {

@@ -139,6 +139,16 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Contains("Export in die Datei " + aus + " als CTE", File.ReadAllText(log));
         }
 
+        /// <summary>An abbreviated -generisch asks for generic geometry columns as the whole option does.</summary>
+        [Fact]
+        public void GeometrieoptionGiltAbgekuerzt()
+        {
+            string schema = DatenbankTests.Schema();
+            Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export", "-host", DatenbankTests.Server, "-datenbank", DatenbankTests.Datenbank,
+                "-schema", schema, "-username", DatenbankTests.Benutzer, "-passwort", DatenbankTests.Passwort, "-dimension", "2", "-dbsrs", "UTM32N", "-gen");
+            Assert.Equal("GEOMETRY", DatenbankTests.Sql("SELECT type FROM geometry_columns WHERE f_table_schema = '" + schema + "' AND f_table_name = 'allgemeines_punktobjekt'"));
+        }
+
         /// <summary>Errors of the command line and of the jobs' checks are reported and nothing runs.</summary>
         [Theory]
         [InlineData("-import -datei IN -falsch", "Operation \"-falsch\" unbekannt")]
