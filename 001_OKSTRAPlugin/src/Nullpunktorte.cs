@@ -2,7 +2,7 @@
  * Searches the zero-point location objects of a data set and returns those whose placement matches
  * the chosen subgroup. FuehreAus picks the object type name by data set version and enumerates
  * only objects of that type. For each one it follows the street point to its section or branch and
- * then to its zero point. Along the way it records in passtis whether the section's identifier or
+ * then to its zero point. Along the way it records in kennungPasst whether the section's identifier or
  * type has the expected form. It then assigns the object to "nicht verortet", "ohne Nullpunkt",
  * "nur bei Nullpunkt" or "Korrekt verortet", while "alle" returns every object.
  */
@@ -60,10 +60,10 @@ namespace OKSTRAPlugin
             // the zero point follows the same choice, for example "hat_Nullpunktort".
             string otnm1=(ver.GibHauptversion()==1&&ver.GibUnterversion()<14)?"Nullpunktsort":"Nullpunktort";
             string nohf="hat_"+otnm1;
-            string suheinhieb="";
-            string sunheinhiebe="";
+            string abschnittKennung="";
+            string nullpunktKennung="";
             int lfd=0;
-            bool passtis=false;
+            bool kennungPasst=false;
 
 			// The type filter makes the enumerator yield only location objects, so the loop needs
 			// no type check.
@@ -77,55 +77,55 @@ namespace OKSTRAPlugin
                     result.Add(npo);
                 }else{
                     // A location without a street point counts as not placed.
-                    Oklabi_NET.AnyType Nullort=npo.Gib("bei_Strassenpunkt");
-                    if (Nullort.IstUnbelegt()){
+                    Oklabi_NET.AnyType wert=npo.Gib("bei_Strassenpunkt");
+                    if (wert.IstUnbelegt()){
                         if (unter=="nicht verortet"){
                             result.Add(npo);
                         }
                     }else{
-                        Oklabi_NET.Fachobjekt Strort=Nullort.Gib<Oklabi_NET.Fachobjekt>();
+                        Oklabi_NET.Fachobjekt strassenpunkt=wert.Gib<Oklabi_NET.Fachobjekt>();
                         // A street point without section or branch also counts as not placed, and
                         // the zero point is then not examined, so such objects never fall into the
                         // other categories.
-                        Nullort=Strort.Gib("auf_Abschnitt_oder_Ast");
-                        if (Nullort.IstUnbelegt()){
+                        wert=strassenpunkt.Gib("auf_Abschnitt_oder_Ast");
+                        if (wert.IstUnbelegt()){
                             if (unter=="nicht verortet"){
                                 result.Add(npo);
                             }
-                            Nullort=Strort.Gib("Oklabinummer");
-                            lfd=Nullort.Gib<int>();
+                            wert=strassenpunkt.Gib("Oklabinummer");
+                            lfd=wert.Gib<int>();
                         }else{
                             // The section references are walked until a symbol object or an object
                             // without a historic successor is found; if every entry has a
-                            // successor, Straat keeps the last one visited.
-                            Oklabi_NET.Enumerator en=Nullort.GibEnumerator();
-                            Oklabi_NET.Fachobjekt Straat=null;
-                            suheinhieb="";
-                            passtis=false;
+                            // successor, abschnitt keeps the last one visited.
+                            Oklabi_NET.Enumerator en=wert.GibEnumerator();
+                            Oklabi_NET.Fachobjekt abschnitt=null;
+                            abschnittKennung="";
+                            kennungPasst=false;
                             while(en.MoveNext()){
-                                Straat=en.GibObjekt<Oklabi_NET.Fachobjekt>();
-                                if (Straat.GibObjektartname()=="Abschnitt_oder_Ast_Symbol"){
-                                    Nullort=Straat.Gib("Kennung");
-                                    if (Nullort.IstUnbelegt()){break;}
-                                    suheinhieb=Nullort.Gib<string>();
+                                abschnitt=en.GibObjekt<Oklabi_NET.Fachobjekt>();
+                                if (abschnitt.GibObjektartname()=="Abschnitt_oder_Ast_Symbol"){
+                                    wert=abschnitt.Gib("Kennung");
+                                    if (wert.IstUnbelegt()){break;}
+                                    abschnittKennung=wert.Gib<string>();
                                     // The identifier shape alone decides here: length 9, or length
                                     // 16 with characters 0–6 equal to characters 9–15. For
                                     // example, "1234567AB1234567" passes and "1234567AB7654321"
                                     // does not.
-                                    passtis=suheinhieb.Length==9 || (suheinhieb.Length==16 && suheinhieb.Substring(0,7)==suheinhieb.Substring(9,7));
+                                    kennungPasst=abschnittKennung.Length==9 || (abschnittKennung.Length==16 && abschnittKennung.Substring(0,7)==abschnittKennung.Substring(9,7));
                                     break;
                                 }
-                                // For entries that are not symbols, passtis is true only for type
+                                // For entries that are not symbols, kennungPasst is true only for type
                                 // "Ast". The walk stops at the first entry without a historic
                                 // successor, reading its Fachkennung if present.
-                                passtis=Straat.GibObjektartname()=="Ast";
-                                Nullort=Straat.Gib("hat_Nachfolger_hist_Objekt");
-                                if (Nullort.IstUnbelegt()){
-                                    Nullort=Straat.Gib("Fachkennung");
-                                    if (Nullort.IstUnbelegt()){
+                                kennungPasst=abschnitt.GibObjektartname()=="Ast";
+                                wert=abschnitt.Gib("hat_Nachfolger_hist_Objekt");
+                                if (wert.IstUnbelegt()){
+                                    wert=abschnitt.Gib("Fachkennung");
+                                    if (wert.IstUnbelegt()){
                                         break;
                                     }
-                                    suheinhieb=Nullort.Gib<string>();
+                                    abschnittKennung=wert.Gib<string>();
                                     break;
                                 }
                             }
@@ -134,8 +134,8 @@ namespace OKSTRAPlugin
                             en.Vernichte();
                             // Only locations with a placed section reach the zero-point check; a
                             // missing zero-point reference gives "ohne Nullpunkt".
-                            Nullort=npo.Gib("bei_Nullpunkt");
-                            if (Nullort.IstUnbelegt()){
+                            wert=npo.Gib("bei_Nullpunkt");
+                            if (wert.IstUnbelegt()){
                                 if (unter=="ohne Nullpunkt"){
                                     result.Add(npo);
                                 }
@@ -143,47 +143,47 @@ namespace OKSTRAPlugin
                                 // The zero-point references are walked the same way, stopping at a
                                 // symbol object or at the first entry without a historic
                                 // successor.
-                                en=Nullort.GibEnumerator();
-                                Oklabi_NET.Fachobjekt Nupunkt=null;
-                                sunheinhiebe="";
+                                en=wert.GibEnumerator();
+                                Oklabi_NET.Fachobjekt nullpunkt=null;
+                                nullpunktKennung="";
                                 while(en.MoveNext()){
-                                    Nupunkt=en.GibObjekt<Oklabi_NET.Fachobjekt>();
-                                    if (Nupunkt.GibObjektartname()=="Nullpunkt_Symbol"){
-                                        Nullort=Nupunkt.Gib("Kennung");
-                                        if (Nullort.IstUnbelegt()){break;}
-                                        sunheinhiebe=Nullort.Gib<string>();
+                                    nullpunkt=en.GibObjekt<Oklabi_NET.Fachobjekt>();
+                                    if (nullpunkt.GibObjektartname()=="Nullpunkt_Symbol"){
+                                        wert=nullpunkt.Gib("Kennung");
+                                        if (wert.IstUnbelegt()){break;}
+                                        nullpunktKennung=wert.Gib<string>();
                                         break;
                                     }
-                                    Nullort=Nupunkt.Gib("hat_Nachfolger_hist_Objekt");
-                                    if (Nullort.IstUnbelegt()){
-                                        Nullort=Nupunkt.Gib("Fachkennung");
-                                        if (Nullort.IstUnbelegt()){
+                                    wert=nullpunkt.Gib("hat_Nachfolger_hist_Objekt");
+                                    if (wert.IstUnbelegt()){
+                                        wert=nullpunkt.Gib("Fachkennung");
+                                        if (wert.IstUnbelegt()){
                                             break;
                                         }
-                                        sunheinhiebe=Nullort.Gib<string>();
+                                        nullpunktKennung=wert.Gib<string>();
                                         break;
                                     }
                                 }
                                 en.Vernichte();
-                                // Nupunkt stays null only when the reference list has no entries,
+                                // nullpunkt stays null only when the reference list has no entries,
                                 // which is treated like a missing zero point.
-                                if (Nupunkt==null){
+                                if (nullpunkt==null){
                                     if (unter=="ohne Nullpunkt"){
                                         result.Add(npo);
                                     }
                                 }else{
                                     // The zero point's "hat_" back-reference decides the rest.
                                     // Exactly one value gives "nur bei Nullpunkt", and more than
-                                    // one gives "Korrekt verortet" only when passtis is set; an
+                                    // one gives "Korrekt verortet" only when kennungPasst is set; an
                                     // unset back-reference puts the object in no category.
-                                    Nullort=Nupunkt.Gib(nohf);
-                                    if (!Nullort.IstUnbelegt()){
-                                        if (Nullort.GibAnzahl()==1){
+                                    wert=nullpunkt.Gib(nohf);
+                                    if (!wert.IstUnbelegt()){
+                                        if (wert.GibAnzahl()==1){
                                             if (unter=="nur bei Nullpunkt"){
                                                 result.Add(npo);
                                             }
                                         }else{
-                                            if (passtis && unter=="Korrekt verortet"){
+                                            if (kennungPasst && unter=="Korrekt verortet"){
                                                 result.Add(npo);
                                             }
                                         }
