@@ -606,9 +606,9 @@ namespace OKSTRAPlugin {
 					foreach (Thread thr in listThreads) {
 						try {
 							thr.Join();
-							DBVerbindung mcgtid = mapConnection[thr.ManagedThreadId];
-							if (mcgtid != null) {
-								mcgtid.SchließePG();
+							DBVerbindung threadVerbindung = mapConnection[thr.ManagedThreadId];
+							if (threadVerbindung != null) {
+								threadVerbindung.SchließePG();
 								mapConnection[thr.ManagedThreadId] = null;
 							}
 							thr.Abort();
@@ -3146,17 +3146,17 @@ namespace OKSTRAPlugin {
 			foreach (Eigenschaft eig in host.GibSpalten(oa, oa.GibEigenschaften(true))) {
 				eTyp ptypel = eig.GibTyp();
 				if (ptypel == eTyp.OBJEKT && !eig.IstInvers()) {
-					Objektart sytl = eig.GibAssoziation();
-					if (sytl != null) {
-						if (sytl.IstInstanzierbar()) {
-							if (sytl.IstKonzeptionell() || sytl.IstSchluesseltabelle() || sytl.IstAufzaehlung()) {
-								string cName = sytl.GibName();
+					Objektart zielObjektart = eig.GibAssoziation();
+					if (zielObjektart != null) {
+						if (zielObjektart.IstInstanzierbar()) {
+							if (zielObjektart.IstKonzeptionell() || zielObjektart.IstSchluesseltabelle() || zielObjektart.IstAufzaehlung()) {
+								string cName = zielObjektart.GibName();
 								if (!recurs.Contains(cName)) {
 									/* 
 									 * Tabelle erstellen
 									 */
 									recurs.Add(cName,0);
-									if (!PrüfeObjektartTabelle(host,verb,sytl,recurs,postp))
+									if (!PrüfeObjektartTabelle(host,verb,zielObjektart,recurs,postp))
 										return false;
 								} else {
 									if (!postp.Contains(cName))
@@ -3468,8 +3468,8 @@ for each row execute procedure {0}{4}trigger();",
 					 * declare a FK on the row OID
 					 */
 					tmp = "";
-					Objektart osytl = eig.GibAssoziation();
-					if (osytl.IstSchluesseltabelle() || osytl.IstAufzaehlung()) {
+					Objektart zielObjektart = eig.GibAssoziation();
+					if (zielObjektart.IstSchluesseltabelle() || zielObjektart.IstAufzaehlung()) {
 						tmp = " text";
 						if (eig.IstMehrwertig())
 							tmp += "[]";
@@ -3478,13 +3478,13 @@ for each row execute procedure {0}{4}trigger();",
 								sto += String.Format("{0},{1}    CONSTRAINT \"{2}_{3}_fk\" FOREIGN KEY ({4}){1}       REFERENCES {5} (oid){6}",
 									STRICT ? "/*" : "", "\n", oaname.ToLower(),
 									Math.Abs(eig.GibOID()), ncol.ToLower(),
-									GibTabellenname(metadata, osytl), STRICT ? "*/" : "");
+									GibTabellenname(metadata, zielObjektart), STRICT ? "*/" : "");
 							} else {
 								collectConstraints.Append(
 									String.Format("{0}ALTER TABLE {7} ADD CONSTRAINT \"{2}_{3}_fk\" FOREIGN KEY ({4}){1} REFERENCES {5} (oid);{1}{6}",
 										STRICT ? "/*" : "", "\n", oaname.ToLower(),
 										Math.Abs(eig.GibOID()), ncol.ToLower(),
-										GibTabellenname(metadata, osytl), STRICT ? "*/" : "",
+										GibTabellenname(metadata, zielObjektart), STRICT ? "*/" : "",
 										tabname));
 							}
 							if (MAKE_KEY_INDEX) {

@@ -1108,13 +1108,13 @@ namespace OKSTRAPlugin
             List<Objektart> validOArts = new List<Objektart>();
             ArrayList SubTypes = new ArrayList();
 
-            List<string> subklassenForcedInjectSeeking = new List<string>();
-            subklassenForcedInjectSeeking.Add("hat_Vorgaenger_hist_Objekt");
-            subklassenForcedInjectSeeking.Add("hat_Nachfolger_hist_Objekt");
+            List<string> historienVerweise = new List<string>();
+            historienVerweise.Add("hat_Vorgaenger_hist_Objekt");
+            historienVerweise.Add("hat_Nachfolger_hist_Objekt");
 
             // For the two history links only the owning type is taken as target. Other properties
             // take the target type, first in the list when allowed, plus all of its subclasses.
-            if (subklassenForcedInjectSeeking.Contains(propName)) { // Ausnahmen
+            if (historienVerweise.Contains(propName)) { // Ausnahmen
                 SubTypes.Add(prop.GibObjektart());
             }
             else
@@ -1147,11 +1147,11 @@ namespace OKSTRAPlugin
                 else if (toa.IstKonzeptionell()) {
                     // Each datatype walk starts with a fresh recursion map at level 0.
                     SortedDictionary<String, int> recursion_level = new SortedDictionary<String, int>();
-                    SchreibeDatentyp(profil, oArt, toa, prop, 0, "", subklassenForcedInjectSeeking, abstract_refs, sw, true, sw_gi, am, vt, indent, indent2, recursion_level);
+                    SchreibeDatentyp(profil, oArt, toa, prop, 0, "", historienVerweise, abstract_refs, sw, true, sw_gi, am, vt, indent, indent2, recursion_level);
                 }
                 else
                 {
-                    SchreibeRelation(toa, prop, "", subklassenForcedInjectSeeking, abstract_refs, sw, am, indent, indent2);
+                    SchreibeRelation(toa, prop, "", historienVerweise, abstract_refs, sw, am, indent, indent2);
                 }
             }
 

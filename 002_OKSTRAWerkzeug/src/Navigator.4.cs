@@ -404,7 +404,7 @@ namespace OKSTRAWerkzeug
               }
               int mxln = -1;
               int miln = -1;
-              string knoopt = "";
+              string längenBezeichnung = "";
               bool withBounds = false;
               bool withLength = false;
               bool withMinLength = false;
@@ -430,7 +430,7 @@ namespace OKSTRAWerkzeug
                   else if (mxln > 0 && mxln < Int32.MaxValue)
                     attr += " (Länge begrenzt)";
                   miln = knEinTag.MinLaenge == -1 ? eig.GibLaengeMin() : knEinTag.MinLaenge;
-                  knoopt = "Länge";
+                  längenBezeichnung = "Länge";
                   withLength = true;
                   withMinLength = true;
                 }
@@ -442,7 +442,7 @@ namespace OKSTRAWerkzeug
                   // bounds rows are shown too.
                   mxln = knEinTag.MaxLaenge == -1 ? eig.GibLaenge() : knEinTag.MaxLaenge;
                   miln = knEinTag.MinLaenge == -1 ? eig.GibLaengeMin() : knEinTag.MinLaenge;
-                  knoopt = "Anzahl Dezimalstellen";
+                  längenBezeichnung = "Anzahl Dezimalstellen";
                 }
                 else if (value == eTyp.logischerWert || value == eTyp.vorzeichen)
                   withBounds = true;
@@ -480,7 +480,7 @@ namespace OKSTRAWerkzeug
                 if (bModified)
                   attr = attr + " (statt " + eig.GibLaengeMin().ToString() + ")";
                 ErzeugeItem(rootColor, items, new ProfilEintrag(eig, EintragArt.Eigenschaft, EigenschaftProperty.minLaenge, knEinTag),
-                  "minimale " + knoopt, attr, false,
+                  "minimale " + längenBezeichnung, attr, false,
                   readOnly, bModified, bObjektart);
               }
               if (withLength)
@@ -496,7 +496,7 @@ namespace OKSTRAWerkzeug
                 if (bModified)
                   attr += " (statt " + (eilen == Int32.MaxValue || eilen == 0 && eig.GibLaengeMin() == 0 ? "*" : eilen.ToString()) + ")";
                 ErzeugeItem(rootColor, items, new ProfilEintrag(eig, EintragArt.Eigenschaft, EigenschaftProperty.maxLaenge, knEinTag),
-                  "maximale " + knoopt, attr, false,
+                  "maximale " + längenBezeichnung, attr, false,
                   readOnly, bModified, bObjektart);
               }
               // The reference kind row is editable and is marked whenever the kind is not

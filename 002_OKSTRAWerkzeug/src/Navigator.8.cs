@@ -270,15 +270,15 @@ namespace OKSTRAWerkzeug
                 eintragOa = peintragOa.Eintrag;
             }
             // Only the first selected list item is considered.
-            int nanze = explorerDialogRegister.SelectedItems.Count;
-            Object eintragSl = nanze > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
+            int anzahlGewählt = explorerDialogRegister.SelectedItems.Count;
+            Object eintragSl = anzahlGewählt > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
             if (NavigatorObjekt.PrüfeTyp(eintragSl, typeof(ProfilEintrag)))
                 eintragSl = (eintragSl as ProfilEintrag).Eintrag;
             if (explorerDialogRegister.Focused)
             {
                 // List mode: the schema node stands for both tnOa and tnSchema, and the type comes
                 // from the item's StatusListe.
-                if (nanze > 0 && NavigatorObjekt.PrüfeTyp(eintragOa, typeof(SortedList)) && NavigatorObjekt.PrüfeTyp(eintragSl, typeof(StatusListe)))
+                if (anzahlGewählt > 0 && NavigatorObjekt.PrüfeTyp(eintragOa, typeof(SortedList)) && NavigatorObjekt.PrüfeTyp(eintragSl, typeof(StatusListe)))
                 {
                     wirkBerReferenz = true;
                     oa = (eintragSl as StatusListe).Objektart;
@@ -416,25 +416,25 @@ namespace OKSTRAWerkzeug
                                 else if (pEin2.Typ == EintragArt.Schema)
                                 {
                                     // Wirkung von Schlössern si geht auf *alle* Objektarten
-                                    foreach (TreeNode tngennant in tn.Nodes)
-                                        if (NavigatorObjekt.PrüfeTyp(tngennant.Tag, typeof(ProfilEintrag)))
+                                    foreach (TreeNode eigenschaftKnoten in tn.Nodes)
+                                        if (NavigatorObjekt.PrüfeTyp(eigenschaftKnoten.Tag, typeof(ProfilEintrag)))
                                         {
-                                            ProfilEintrag peintr = tngennant.Tag as ProfilEintrag;
+                                            ProfilEintrag peintr = eigenschaftKnoten.Tag as ProfilEintrag;
                                             // Only reference-typed properties are followed. The
                                             // object-type nodes under them are recolored, but
                                             // their values are not changed.
                                             if (peintr.Typ == EintragArt.Eigenschaft && (peintr.Eintrag as Eigenschaft).GibTyp() == eTyp.Assoziation)
                                             {
-                                                foreach (TreeNode tngennant2 in tngennant.Nodes)
-                                                    if (NavigatorObjekt.PrüfeTyp(tngennant2.Tag, typeof(ProfilEintrag)))
+                                                foreach (TreeNode objektartKnoten in eigenschaftKnoten.Nodes)
+                                                    if (NavigatorObjekt.PrüfeTyp(objektartKnoten.Tag, typeof(ProfilEintrag)))
                                                     {
-                                                        ProfilEintrag peintr2 = tngennant2.Tag as ProfilEintrag;
+                                                        ProfilEintrag peintr2 = objektartKnoten.Tag as ProfilEintrag;
                                                         if (peintr2.Typ == EintragArt.Objektart)
                                                         {
                                                             bool zeigFobj = object.Equals(peintr2.Wert, 1);
                                                             if (!wirkBerReferenz & zeigFobj) // Bei interaktiver Ausführung mit Profil-Baum auslesen
                                                                 zeigFobj &= object.Equals(peintragOa.Wert, 1);
-                                                            tngennant2.ForeColor = !zeigFobj ? inactiveColor : this.explorerDialogBaum.ForeColor;
+                                                            objektartKnoten.ForeColor = !zeigFobj ? inactiveColor : this.explorerDialogBaum.ForeColor;
                                                         }
                                                     }
                                             }
@@ -489,8 +489,8 @@ namespace OKSTRAWerkzeug
                 pNode = (ProfilEintrag)eintragNode;
                 eintragNode = pNode.Eintrag;
             }
-            int nanze = explorerDialogRegister.SelectedItems.Count;
-            Object eintragSl = nanze > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
+            int anzahlGewählt = explorerDialogRegister.SelectedItems.Count;
+            Object eintragSl = anzahlGewählt > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
             if (NavigatorObjekt.PrüfeTyp(eintragSl, typeof(ProfilEintrag)))
                 eintragSl = (eintragSl as ProfilEintrag).Eintrag;
             if (explorerDialogBaum.Focused)
@@ -594,8 +594,8 @@ namespace OKSTRAWerkzeug
             Object eintragNode = tn == null ? null : tn.Tag;
             if (tn != null && NavigatorObjekt.PrüfeTyp(eintragNode, typeof(ProfilEintrag)))
                 eintragNode = (eintragNode as ProfilEintrag).Eintrag;
-            int nanze = explorerDialogRegister.SelectedItems.Count;
-            Object eintragSl = nanze > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
+            int anzahlGewählt = explorerDialogRegister.SelectedItems.Count;
+            Object eintragSl = anzahlGewählt > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
             if (NavigatorObjekt.PrüfeTyp(eintragSl, typeof(ProfilEintrag)))
                 eintragSl = (eintragSl as ProfilEintrag).Eintrag;
             if (explorerDialogBaum.Focused)
@@ -664,8 +664,8 @@ namespace OKSTRAWerkzeug
                 pNode = (ProfilEintrag)eintragNode;
                 eintragNode = pNode.Eintrag;
             }
-            int nanze = explorerDialogRegister.SelectedItems.Count;
-            Object eintragSl = nanze > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
+            int anzahlGewählt = explorerDialogRegister.SelectedItems.Count;
+            Object eintragSl = anzahlGewählt > 0 ? explorerDialogRegister.SelectedItems[0].Tag : null;
             if (NavigatorObjekt.PrüfeTyp(eintragSl, typeof(ProfilEintrag)))
                 eintragSl = (eintragSl as ProfilEintrag).Eintrag;
             if (explorerDialogBaum.Focused)

@@ -280,7 +280,7 @@ namespace OKSTRAWerkzeug
                 // Ends up holding the "alle Bundesländer" list of version 1.6, which becomes the
                 // preselected list. If no entry starts with "Version 1.6", the preselection is set
                 // to null.
-                Fachbedeutungsliste gitli = null;
+                Fachbedeutungsliste vorauswahl = null;
 
                 // Each entry whose caption starts with "Version 1.x" receives one item per state
                 // value 1 to 16 and a final "alle Bundesländer" item. Unlike the per-state version
@@ -313,7 +313,7 @@ namespace OKSTRAWerkzeug
                         item.Click += new System.EventHandler(WähleFBL);
                         // Only the 1.6 branch records its list for preselection; the 1.5, 1.4 and
                         // 1.3 branches build the same items without it.
-                        gitli = (Fachbedeutungsliste)item.Tag;
+                        vorauswahl = (Fachbedeutungsliste)item.Tag;
                     }
                     else if (tt.Text.StartsWith("Version 1.5"))
                     {
@@ -382,7 +382,7 @@ namespace OKSTRAWerkzeug
                         item.Click += new System.EventHandler(WähleFBL);
                     }
                 }
-                GewählteFBListe = gitli;
+                GewählteFBListe = vorauswahl;
             }
 
             // Ende der Ermittlung der bereitstehenden Fachbedeutungslisten
@@ -481,60 +481,60 @@ namespace OKSTRAWerkzeug
                         ToolStripMenuItem haupteintrag = null;
                         String gruppe = (string)pten.Key;
                         // vis is reset per group and, once true, stays true for the rest of that
-                        // group; caz, pls and pat are reset for each plug-in.
-                        bool vis = false, caz = false, pls = false, pat = false;
+                        // group; batchDb, stationierung and gitterdatei are reset for each plug-in.
+                        bool vis = false, batchDb = false, stationierung = false, gitterdatei = false;
 
                         IEnumerator ite = ((ArrayList)pten.Value).GetEnumerator();
 
                         while (ite.MoveNext())
                         {
-                            PluginDescription ces = (PluginDescription)ite.Current;
+                            PluginDescription plugin = (PluginDescription)ite.Current;
 
-                            if (allowT == null || ces == null || ces.Objekt == null ||
-                                allowT.Contains(ces.Objekt.GetType().FullName))
+                            if (allowT == null || plugin == null || plugin.Objekt == null ||
+                                allowT.Contains(plugin.Objekt.GetType().FullName))
                             {
-                                caz = false;
-                                pls = false;
-                                pat = false;
+                                batchDb = false;
+                                stationierung = false;
+                                gitterdatei = false;
 
                                 // Database plug-ins described as "laden" or "entladen" go to the
                                 // load or unload menu and may become the batch import or export
                                 // entry. Other database plug-ins and all uncategorised ones go to
                                 // the plugin menu.
-                                if (ces.Objekt.Kategorie == "Datenbank")
+                                if (plugin.Objekt.Kategorie == "Datenbank")
                                 {
                                     // haupteintrag wird
                                     // im "Datenbanken" menu angezeigt
-                                    if (ces.Objekt.Beschreibung == "laden")
+                                    if (plugin.Objekt.Beschreibung == "laden")
                                     {
                                         kategorie = ladenToolStripMenuItem;
-                                        caz = IstBatch;
+                                        batchDb = IstBatch;
                                     }
-                                    else if (ces.Objekt.Beschreibung == "entladen")
+                                    else if (plugin.Objekt.Beschreibung == "entladen")
                                     {
                                         kategorie = ausgebenToolStripMenuItem;
-                                        caz = IstBatch;
+                                        batchDb = IstBatch;
                                     }
                                     else
                                     {
                                         kategorie = pluginsToolStripMenuItem;
                                     }
                                 }
-                                else if (ces.Objekt.Kategorie == "Gitterdatei")
+                                else if (plugin.Objekt.Kategorie == "Gitterdatei")
                                 {
                                     // A grid-file plug-in is bound to the existing grid-file entry
                                     // itself: that entry takes the plug-in as Tag, its visibility
-                                    // and the click handler. pat then skips the group and entry
+                                    // and the click handler. gitterdatei then skips the group and entry
                                     // creation below. With several such plug-ins, each adds
                                     // another click handler, while Tag and visibility follow the
                                     // last one.
                                     kategorie = this.gitterdateiToolStripMenuItem;
 
-                                    kategorie.Tag = ces;
-                                    kategorie.Visible = (ces.Objekt.Sichtbarkeit);
+                                    kategorie.Tag = plugin;
+                                    kategorie.Visible = (plugin.Objekt.Sichtbarkeit);
                                     kategorie.Click += new System.EventHandler(WählePlugin);
 
-                                    pat = true;
+                                    gitterdatei = true;
                                 }
                                 else
                                 {
@@ -548,12 +548,12 @@ namespace OKSTRAWerkzeug
                                     // Only the station-correction plug-in of the "Korrekturen"
                                     // group has its sub-entries captured for the m -> km and km ->
                                     // m shortcuts.
-                                    pls = ces.Objekt.Beschreibung == "Stationierung korrigieren";
+                                    stationierung = plugin.Objekt.Beschreibung == "Stationierung korrigieren";
                                 }
 
                                 // wenn der Pfad zur Datei gegeben ist, ist kein Eintrag erforderlich
 
-                                if (!pat)
+                                if (!gitterdatei)
                                 {
                                     haupteintrag = null;
 
@@ -585,18 +585,18 @@ namespace OKSTRAWerkzeug
                                     // Eintrag im Menu Plugins/ECT-Export, OKSTRA-Import etc.
                                     // Erzeugung des plugin-spezifischen Hauptmenüeintrags
 
-                                    ToolStripMenuItem eigenerEintrag = new ToolStripMenuItem(ces.Objekt.Beschreibung);
+                                    ToolStripMenuItem eigenerEintrag = new ToolStripMenuItem(plugin.Objekt.Beschreibung);
                                     // The description travels in Tag so the shared WählePlugin
                                     // handler can tell which plug-in was clicked.
-                                    eigenerEintrag.Tag = ces;
-                                    eigenerEintrag.Visible = ces.Objekt.Sichtbarkeit;
-                                    if (ces.Objekt.Sichtbarkeit)
+                                    eigenerEintrag.Tag = plugin;
+                                    eigenerEintrag.Visible = plugin.Objekt.Sichtbarkeit;
+                                    if (plugin.Objekt.Sichtbarkeit)
                                     {
                                         vis = true;
                                     }
                                     haupteintrag.DropDownItems.Add(eigenerEintrag);
 
-                                    string[] subgruppen = ces.Objekt.Untergruppen;
+                                    string[] subgruppen = plugin.Objekt.Untergruppen;
                                     // Without subgroups the plug-in's own entry is clickable. With
                                     // subgroups only the child entries are, each carrying the same
                                     // description in Tag.
@@ -605,13 +605,13 @@ namespace OKSTRAWerkzeug
                                     {
                                         eigenerEintrag.Click += new System.EventHandler(this.WählePlugin);
                                         //dbimport/dbexport ermitteln
-                                        if (caz)
+                                        if (batchDb)
                                         {
-                                            if (ces.Objekt.Beschreibung == "laden")
+                                            if (plugin.Objekt.Beschreibung == "laden")
                                             {
                                                 this.dbimport = eigenerEintrag;
                                             }
-                                            else if (ces.Objekt.Beschreibung == "entladen" &&
+                                            else if (plugin.Objekt.Beschreibung == "entladen" &&
                                                 eigenerEintrag.Text.ToLower().IndexOf("steuerdatei") >= 0)
                                             {
                                                 this.dbexport = eigenerEintrag;
@@ -624,28 +624,28 @@ namespace OKSTRAWerkzeug
                                         while (index < subgruppen.Length)
                                         {
                                             kind = new ToolStripMenuItem(subgruppen[index++]);
-                                            kind.Visible = (ces.Objekt.Sichtbarkeit);
-                                            if (ces.Objekt.Sichtbarkeit)
+                                            kind.Visible = (plugin.Objekt.Sichtbarkeit);
+                                            if (plugin.Objekt.Sichtbarkeit)
                                             {
                                                 vis = true;
                                             }
                                             eigenerEintrag.DropDownItems.Add(kind);
-                                            kind.Tag = ces;
+                                            kind.Tag = plugin;
                                             kind.Click += new System.EventHandler(this.WählePlugin);
                                             //dbimport/dbexport ermitteln
-                                            if (caz)
+                                            if (batchDb)
                                             {
-                                                if (ces.Objekt.Beschreibung == "laden")
+                                                if (plugin.Objekt.Beschreibung == "laden")
                                                 {
                                                     this.dbimport = kind;
                                                 }
-                                                else if (ces.Objekt.Beschreibung == "entladen" &&
+                                                else if (plugin.Objekt.Beschreibung == "entladen" &&
                                                     kind.Text.ToLower().IndexOf("steuerdatei") >= 0)
                                                 {
                                                     this.dbexport = kind;
                                                 }
                                             }
-                                            if (pls)
+                                            if (stationierung)
                                             {
                                                 // Matched by substring: a caption containing "m ->
                                                 // km" goes to statKorrekturM and one containing "km
@@ -664,7 +664,7 @@ namespace OKSTRAWerkzeug
                                     }
                                     // A visible plug-in of group "Suche" enables and shows the
                                     // pattern text box.
-                                    if (ces.Objekt.Gruppe == "Suche" && ces.Objekt.Sichtbarkeit)
+                                    if (plugin.Objekt.Gruppe == "Suche" && plugin.Objekt.Sichtbarkeit)
                                     {
                                         patternToolStripTextBox.Enabled = true;
                                         patternToolStripTextBox.Visible = true;
@@ -792,12 +792,12 @@ namespace OKSTRAWerkzeug
 
                 while (ite.MoveNext())
                 {
-                    PluginDescription ces = (PluginDescription)ite.Current;
-                    if (ces != null && ces.Objekt != null)
+                    PluginDescription plugin = (PluginDescription)ite.Current;
+                    if (plugin != null && plugin.Objekt != null)
                     {
                         // Names are compared as full type name strings, so the same class name
                         // loaded from two assemblies counts once.
-                        string fname = ces.Objekt.GetType().FullName;
+                        string fname = plugin.Objekt.GetType().FullName;
                         if (fullnames == null)
                         {
                             fullnames = new ArrayList();

@@ -810,12 +810,12 @@ namespace OKSTRAWerkzeug
 				return;
 			// Any system other than Gauß-Krüger zones 2 to 5 leaves this at -1. Because every
 			// computed zone number is 0 or more, no zone system is then added.
-			int bUsrEpsgZoneNr = -1;
+			int gkZoneNr = -1;
 			switch (srs) {
-				case eKoordRefSys.Gauss_Krueger_Zone_2: bUsrEpsgZoneNr = 2; break;
-				case eKoordRefSys.Gauss_Krueger_Zone_3: bUsrEpsgZoneNr = 3; break;
-				case eKoordRefSys.Gauss_Krueger_Zone_4: bUsrEpsgZoneNr = 4; break;
-				case eKoordRefSys.Gauss_Krueger_Zone_5: bUsrEpsgZoneNr = 5; break;
+				case eKoordRefSys.Gauss_Krueger_Zone_2: gkZoneNr = 2; break;
+				case eKoordRefSys.Gauss_Krueger_Zone_3: gkZoneNr = 3; break;
+				case eKoordRefSys.Gauss_Krueger_Zone_4: gkZoneNr = 4; break;
+				case eKoordRefSys.Gauss_Krueger_Zone_5: gkZoneNr = 5; break;
 			}
 			// The submenu is filled only while empty, so repeated openings do not add the zone
 			// systems again.
@@ -831,7 +831,7 @@ namespace OKSTRAWerkzeug
 					int ordEpsgZone = (int)usrEpsgZone - BenutzerEpsgBeginn;
 					if (ordEpsgZone >= 0) {
 						int usrZoneNr = ordEpsgZone / 100;
-						if (usrZoneNr != bUsrEpsgZoneNr)
+						if (usrZoneNr != gkZoneNr)
 							continue;
 						string usrEpsgZoneName = Umgebung.GibTextZuWert(eAufzaehlungen.KoordRefSys, (int)usrEpsgZone);
 						if (Umgebung.GibEinstellung<bool>(eEinstellung.SRS_bMitEpsgSchluessel)) {

@@ -48,7 +48,7 @@ namespace OKSTRAWerkzeug
             // The SQL log is requested by holding exactly Shift+Ctrl, because the modifiers are
             // compared for equality and any extra key such as Alt disables it. It is also
             // requested by either of the two "mit Protokoll" menu entries.
-            bool omniDetails = (Control.ModifierKeys == (Keys.Shift | Keys.Control))
+            bool mitSqlProtokoll = (Control.ModifierKeys == (Keys.Shift | Keys.Control))
                 || object.Equals(sender, unloadSpatiaLiteDBMitProtokoll)
                 || object.Equals(sender, tabellenFürProfilAnlegenMitProtokoll);
             // The SQLite log branch may overwrite the basename field. The outer finally restores
@@ -236,7 +236,7 @@ namespace OKSTRAWerkzeug
                     bSqlite = true;
                     akonv = SpatialiteAusgabeKonverter.Erzeuge(fExport);
                     // Zusatzargument, um die Sorte an SQL-Protokoll auszuführen.
-                    if (!IstBatch & omniDetails)
+                    if (!IstBatch & mitSqlProtokoll)
                     {
                         // Basename kann auch null sein.
                         string local = "";
@@ -917,7 +917,7 @@ namespace OKSTRAWerkzeug
         private void sQLiteToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Strg+Umschalt schaltet das Protokoll ein:
-            bool omniDetails = (Control.ModifierKeys == (Keys.Shift | Keys.Control))
+            bool mitSqlProtokoll = (Control.ModifierKeys == (Keys.Shift | Keys.Control))
                 || object.Equals(sender, loadSpatiaLiteDBMitProtokoll);
             // Besides Shift+Ctrl, only loadSpatiaLiteDBMitProtokoll requests the log. The insert
             // flag comes from the same menu item as for file loads.
@@ -932,8 +932,8 @@ namespace OKSTRAWerkzeug
                 return;
             }
 
-            // LadeDatei receives true for SQLite and omniDetails as the log request.
-            LadeDatei(sender, e, bEinfuege, fLesen, false, true, omniDetails);
+            // LadeDatei receives true for SQLite and mitSqlProtokoll as the log request.
+            LadeDatei(sender, e, bEinfuege, fLesen, false, true, mitSqlProtokoll);
         }
     }
 }

@@ -255,12 +255,12 @@ namespace OKSTRAWerkzeug
                     for (int ii = 0; ii < mDef.Length; )
                     {
                         eMetadaten met = (eMetadaten)mDef.GetValue(ii++);
-                        String zzz = Umgebung.GibTextZuWert(eAufzaehlungen.EMetadata, (int)met);
+                        String metadatenName = Umgebung.GibTextZuWert(eAufzaehlungen.EMetadata, (int)met);
                         ArrayList wMeta = dq.Bestand != null ? dq.Bestand.GibMetadaten(met) : new ArrayList();
                         if (wMeta.Count == 0)
                             wMeta.Add("<nicht belegt>");
                         foreach (string s in wMeta)
-                            addListViewItem(listViewInfoBox, zz + " " + zzz, s, back, true);
+                            addListViewItem(listViewInfoBox, zz + " " + metadatenName, s, back, true);
                     }
                 }
             }

@@ -1201,12 +1201,12 @@ namespace OKSTRAWerkzeug
                 Application.ThreadException -= new System.Threading.ThreadExceptionEventHandler(UnhandledExceptionCatcher);
                 Application.ThreadException += new System.Threading.ThreadExceptionEventHandler(RundownExceptionCatcher);
 
-                Exception ertg = ex.Exception;
-                Type extyp = ertg.GetType();
+                Exception ausnahme = ex.Exception;
+                Type extyp = ausnahme.GetType();
 
                 // The message goes to the console directly and through the protocol as FATAL.
-                MeldeKonsole(internal_error + ertg.Message);
-                Melde(internal_error + ertg.Message, eMeldTyp.FATAL);
+                MeldeKonsole(internal_error + ausnahme.Message);
+                Melde(internal_error + ausnahme.Message, eMeldTyp.FATAL);
             } finally { 
                 // Cleanup runs in finally, so it also happens if reporting fails. Each field is
                 // cleared even when its Vernichte throws.
