@@ -139,7 +139,7 @@ namespace OKSTRAPlugin
 								Oklabi_NET.Enumerator hkvEnu=hkv.GibEnumerator();
 								ArrayList vfo=new ArrayList();
 								while (hkvEnu.MoveNext()){
-									string vk=(string)hkvEnu.GibObjekt<string>(); //Verknüpfungsschlüssel
+									string vk=hkvEnu.GibObjekt<string>(); //Verknüpfungsschlüssel
 									// Only the value is lower-cased, and NaDatName already is, so
 									// the prefix test ignores case; the prefix must start at
 									// position 0. Trace: "*Netz.xml*S1*02" matches, cutting the

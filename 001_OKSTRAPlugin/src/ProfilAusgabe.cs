@@ -856,7 +856,7 @@ namespace OKSTRAPlugin
                         }
                     }
 
-                    ((Enumerator)objektarten).Vernichte();
+                    objektarten.Vernichte();
 
                     // Property mode output order: header, then all propertyGroups that Verarbeite
                     // wrote directly, then every buffered property, then the Container close.

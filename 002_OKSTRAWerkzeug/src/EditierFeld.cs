@@ -499,11 +499,11 @@ namespace OKSTRAWerkzeug
                             Navigator.SendeProfilEreignis(editierterEintrag, neuerWert);
                         else if (editierterTyp == EintragArt.KardMin || editierterTyp == EintragArt.KardMax)
                         {
-                            // The starting value 2147483647 stands for "*". Because ||
+                            // The starting value Int32.MaxValue stands for "*". Because ||
                             // short-circuits, TryParse is not called for "*" and the value
                             // survives. Non-numeric text fails TryParse and leads to the restore
                             // in the else branch.
-                            long neueKard = 2147483647;
+                            long neueKard = Int32.MaxValue;
 
                             if (neuerWert.Trim() == "*" || Int64.TryParse(neuerWert, out neueKard))
                             {
@@ -535,7 +535,7 @@ namespace OKSTRAWerkzeug
                                     }
                                     else if (editierterTyp == EintragArt.KardMax)
                                     {
-                                        // Typing "*" as maximum yields 2147483647, which is
+                                        // Typing "*" as maximum yields Int32.MaxValue, which is
                                         // rejected unless the schema maximum is at least that
                                         // value.
                                         if ((int)neueKard > (int)kard[1])

@@ -495,7 +495,7 @@ namespace OKSTRAWerkzeug
                     if (knoten.Parent != null && NavigatorObjekt.PrüfeTyp(knoten.Parent.Tag, typeof(ProfilEintrag)) && NavigatorObjekt.PrüfeTyp((knoten.Parent.Tag as ProfilEintrag).Eintrag, typeof(Eigenschaft)))
                     {
                         bZeigeKuenstlich = oa.IstKonzeptionell();
-                        if ((bool)bZeigeKuenstlich)
+                        if (bZeigeKuenstlich)
                         {
                             // Nsativbaum oder künstliche Eigenschafen werden nur direkt unter der Wurzel (Schema-Ebene) gezeigt
                             TreeNode knotenSchema;
@@ -518,11 +518,11 @@ namespace OKSTRAWerkzeug
                         // property down to this node are fetched. Object types not below an
                         // Eigenschaft leave enumer, rootProperty and eigList null, so their
                         // children are read from the profile by property alone.
-                        if ((bool)bZeigeKuenstlich)
+                        if (bZeigeKuenstlich)
                             enumer = GibEigenschaftsEnumerator(knoten, profil, out rootProperty, out eigList);
                     }
                 }
-                if ((bool)bZeigeKuenstlich)
+                if (bZeigeKuenstlich)
                 {
                     if (!isSchluesseltabelle)
                     {

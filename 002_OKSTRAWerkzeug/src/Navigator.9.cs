@@ -543,8 +543,7 @@ namespace OKSTRAWerkzeug
             {
                 // This branch requires the first root node's Tag to be a Fachobjekt; any other tag
                 // makes the cast throw InvalidCastException.
-                Datenbestand datenbestand = ((Fachobjekt)this.explorerDialogBaum.Nodes[0].Tag).GibDatenbestand();
-                return datenbestand;
+                return ((Fachobjekt)this.explorerDialogBaum.Nodes[0].Tag).GibDatenbestand();
             }
 
             // an sonsten benutzen wir einen Standartbestand

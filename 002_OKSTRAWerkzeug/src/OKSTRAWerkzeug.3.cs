@@ -753,7 +753,7 @@ namespace OKSTRAWerkzeug
 					if (ord >= BenutzerEpsgBeginn)
 						continue;
 
-					string srsName = Umgebung.GibTextZuWert(eAufzaehlungen.KoordRefSys, (int)ord);
+					string srsName = Umgebung.GibTextZuWert(eAufzaehlungen.KoordRefSys, ord);
 					if (Umgebung.GibEinstellung<bool>(eEinstellung.SRS_bMitEpsgSchluessel)) {
 						int srsEpsg = OklabiObjekt.GibEpsgCode(srs);
 						if (srsEpsg > 0)
