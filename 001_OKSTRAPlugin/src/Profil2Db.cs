@@ -628,7 +628,7 @@ namespace OKSTRAPlugin
         /// <param name="verb">Datenbankverbindung</param>
         /// <param name="profil">Zu prüfendes Profil</param>
         /// <param name="zwTab">Zwischentabelle</param>
-        /// <param name="column">Spalte SOURCE_CLASS, TARGET_CLASS</param>
+        /// <param name="column">Spalte SOURCE, TARGET</param>
         /// <param name="indent">Eingezoogener Text für das Protokoll</param>
         /// <param name="verboten">Bereits gefundene, verbotene Objektarten</param>
         /// <returns>Verlaus</returns>
