@@ -8,7 +8,7 @@ using Xunit;
 namespace OKSTRAWerkzeug.Tests
 {
     /// <summary>
-    /// B1-B8: OKSTRA-Batch run as a user runs it, as a process under Mono (Batch keeps its jobs in
+    /// OKSTRA-Batch run as a user runs it, as a process under Mono (Batch keeps its jobs in
     /// static fields, so one run per process).
     /// </summary>
     public class BatchTests
@@ -172,7 +172,7 @@ namespace OKSTRAWerkzeug.Tests
             Assert.False(File.Exists(aus));
         }
 
-        /// <summary>B4, then B3: a data set written to PostgreSQL by one run is read back by the next.</summary>
+        /// <summary>A data set written to PostgreSQL by one run is read back by the next.</summary>
         [Fact]
         public void ExportInDieDatenbankUndImportDaraus()
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T2, T5, T6, T8, T9, T16, T22: load and export files, checksum, statistics, several data sets, stop.</summary>
+    /// <summary>Load and export files, checksum, statistics, several data sets, stop.</summary>
     public class DateiTests
     {
         internal static string Feld(Form f, string name) { return f.Controls.Find(name, true).Single().Text; }

@@ -10,7 +10,7 @@ using Xunit;
 namespace OKSTRAWerkzeug.Tests
 {
     /// <summary>
-    /// P13-P15: the database plug-ins against the PostgreSQL server that .ci/run starts (127.0.0.1:5432,
+    /// The database plug-ins against the PostgreSQL server that .ci/run starts (127.0.0.1:5432,
     /// role okstra, password okstra, database okstra with PostGIS); each test works in a schema of its own.
     /// </summary>
     public class DatenbankTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T20: Einstellungen > Umgebung... (EinstellungenDialog) and the settings the Einstellungen menu keeps.</summary>
+    /// <summary>Einstellungen > Umgebung... (EinstellungenDialog) and the settings the Einstellungen menu keeps.</summary>
     public class EinstellungTests
     {
         private const BindingFlags Alle = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T12: Bearbeiten > Grafisch darstellen... (SVG of the data set, SVG and PNG files) in the viewer chosen.</summary>
+    /// <summary>Bearbeiten > Grafisch darstellen... (SVG of the data set, SVG and PNG files) in the viewer chosen.</summary>
     public class GrafikTests
     {
         private static readonly XNamespace svg = "http://www.w3.org/2000/svg";

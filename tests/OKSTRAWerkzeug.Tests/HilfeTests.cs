@@ -10,7 +10,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T21: the ? menu (help, log, web, info) and the "i" info panel.</summary>
+    /// <summary>The ? menu (help, log, web, info) and the "i" info panel.</summary>
     public class HilfeTests
     {
         private static readonly string viewerLog = Path.Combine(Path.GetTempPath(), "okstra-viewer-" + Guid.NewGuid().ToString("N") + ".log");

@@ -7,7 +7,7 @@ using Xunit;
 namespace OKSTRAWerkzeug.Tests
 {
     /// <summary>
-    /// T14: Bearbeiten > Koordinatensystem... / Höhensystem.... The reference values
+    /// Bearbeiten > Koordinatensystem... / Höhensystem.... The reference values
     /// are PROJ's (cs2cs 9.1.1) with the same published parameters, e.g. for DHDN
     /// "+ellps=bessel +towgs84=598.1,73.7,418.2,0.202,0.045,-2.455,6.7"; they agree to a millimetre.
     /// </summary>

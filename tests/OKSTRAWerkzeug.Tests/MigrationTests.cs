@@ -6,7 +6,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T13: Bearbeiten > Migrieren... > version.</summary>
+    /// <summary>Bearbeiten > Migrieren... > version.</summary>
     public class MigrationTests
     {
         private static string[] Objekte(Datenbestand b)

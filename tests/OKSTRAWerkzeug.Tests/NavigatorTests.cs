@@ -9,7 +9,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T10: the Navigator on a loaded data set (Bearbeiten > Navigieren...).</summary>
+    /// <summary>The Navigator on a loaded data set (Bearbeiten > Navigieren...).</summary>
     public class NavigatorTests : IDisposable
     {
         /// <summary>Answers the dialogs of the whole test: those queued, and any other one (cancelled), so a broken job fails instead of waiting.</summary>

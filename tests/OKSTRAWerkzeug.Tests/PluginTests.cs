@@ -9,7 +9,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T15, P1-P12: the plug-ins from their entries in the main window's menus.</summary>
+    /// <summary>The plug-ins from their entries in the main window's menus.</summary>
     public class PluginTests
     {
         /// <summary>Bearbeiten > Plugins... > Gruppe > Beschreibung [> Untergruppe].</summary>
@@ -272,7 +272,7 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Contains("Baudatum  (0 : 1) Datentyp DATUM", text);
         }
 
-        /// <summary>P12 with Ctrl+Shift held: FuehreAus then calls the plug-in's own exportiere, which writes the server configuration beside the profile file.</summary>
+        /// <summary>The profile output with Ctrl+Shift held: FuehreAus then calls the plug-in's own exportiere, which writes the server configuration beside the profile file.</summary>
         [Fact]
         public void ProfilAusgabeSchreibtDieServerkonfiguration()
         {

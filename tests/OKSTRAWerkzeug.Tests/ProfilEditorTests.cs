@@ -12,7 +12,7 @@ using Xunit;
 namespace OKSTRAWerkzeug.Tests
 {
     /// <summary>
-    /// E1-E5: OKSTRA-Profileditor. Its main window opens the Navigator as profile editor when it
+    /// OKSTRA-Profileditor. Its main window opens the Navigator as profile editor when it
     /// becomes the active window, which a window manager does on start; the tests do that part of
     /// the window manager (X11.Aktiviere).
     /// </summary>
@@ -137,7 +137,7 @@ namespace OKSTRAWerkzeug.Tests
             Assert.Equal("Profil Netz E (OKSTRA Version 2.017)", nav.Text);
         }
 
-        /// <summary>E2 and E4: switched on and off in the editor, saved, and the profile read by OKSTRA-Werkzeug admits what was switched on.</summary>
+        /// <summary>Switched on and off in the editor, saved, and the profile read by OKSTRA-Werkzeug admits what was switched on.</summary>
         [Fact]
         public void SchemaObjektartUndSchluesselwertUmschaltenSpeichernUndImWerkzeugLesen()
         {

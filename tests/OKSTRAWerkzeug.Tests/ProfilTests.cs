@@ -7,7 +7,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T18, T19: profiles in OKSTRA-Werkzeug (Einstellungen > Profildatei einbinden..., Profile...; Bearbeiten > Profil editieren..., Profileditor...).</summary>
+    /// <summary>Profiles in OKSTRA-Werkzeug (Einstellungen > Profildatei einbinden..., Profile...; Bearbeiten > Profil editieren..., Profileditor...).</summary>
     public class ProfilTests
     {
         /// <summary>The sample profile of the stand-in's data (daten/profile), under a new file name and profile name.</summary>

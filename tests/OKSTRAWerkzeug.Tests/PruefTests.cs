@@ -7,7 +7,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T11: check a data set (Bearbeiten > Prüfen...) into the log.</summary>
+    /// <summary>Check a data set (Bearbeiten > Prüfen...) into the log.</summary>
     public class PruefTests
     {
         private static readonly string[] BefundeDerFehlerdatei =

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T3, T7, T17: load and export SQLite/SpatiaLite, tables for a profile.</summary>
+    /// <summary>Load and export SQLite/SpatiaLite, tables for a profile.</summary>
     public class SqliteTests
     {
         /// <summary>What the sqlite3 shell prints for the statement, line by line.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T1: the main window starts and fills its menus from the library's data.</summary>
+    /// <summary>The main window starts and fills its menus from the library's data.</summary>
     public class StartTests
     {
         [Fact]

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace OKSTRAWerkzeug.Tests
 {
-    /// <summary>T4: load a data set from a WFS; a local server on 127.0.0.1 stands in for the service.</summary>
+    /// <summary>Load a data set from a WFS; a local server on 127.0.0.1 stands in for the service.</summary>
     public class WfsTests
     {
         /// <summary>
