@@ -291,7 +291,7 @@ namespace OKSTRAWerkzeug
         /// Both events are static, so a subscribed instance method stays referenced until
         /// SchließeNavigator removes it; the constructor subscribes RegistriereÄnderung to both.
         /// </summary>
-#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.Profilpruefung.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public delegate void AttributGeändert(object sender, AttributGeändertEventArgs e);
 #endif
         public static event AttributGeändert OnAttributGeändert;
@@ -299,7 +299,7 @@ namespace OKSTRAWerkzeug
         /// Carries the changed attribute schema and its new value; the sender of the event is the
         /// data object that owns the attribute.
         /// </summary>
-#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.Profilpruefung.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public class AttributGeändertEventArgs : EventArgs
         {
             public AttributGeändertEventArgs(Eigenschaft att, AnyType wert)
@@ -340,7 +340,7 @@ namespace OKSTRAWerkzeug
                 OnAttributGeändert(obj, new AttributGeändertEventArgs(att, wert));
             }
         }
-#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.Profilpruefung.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public delegate void WertGeändert(object sender, WertGeändertEventArgs e);
 #endif
         public static event WertGeändert OnWertGeändert;
@@ -349,7 +349,7 @@ namespace OKSTRAWerkzeug
         /// one-argument and role constructors set the old value to an empty string, and the
         /// two-value constructor leaves the role at Unbekannt.
         /// </summary>
-#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.11.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
+#if DOPPELTE_EREIGNISTYPEN // Doppelt in Navigator.Profilpruefung.cs; gebaut wird jene Fassung, die die Aufrufer verwenden.
         public class WertGeändertEventArgs : EventArgs
         {
             public WertGeändertEventArgs(Object wert, Object alt)
