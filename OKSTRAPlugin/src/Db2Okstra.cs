@@ -742,6 +742,16 @@ namespace OKSTRAPlugin
         public Object[] Ergebnis { get { return ergebnis; } set { ergebnis = value; } }
 
         /// <summary>
+        /// Takes every semaphore slot once and gives them all back. Worker returns a slot only
+        /// after its row has been processed, so this returns when every queued row is done.
+        /// </summary>
+        private void WarteAufAlleZeilen()
+        {
+            for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
+            _threadPool.Release(_maxList);
+        }
+
+        /// <summary>
         /// Blocks on the semaphore while _maxList rows are outstanding, then appends under the
         /// queue mutex. A slot is returned only by Worker after the row has been processed.
         /// </summary>
@@ -1000,12 +1010,11 @@ namespace OKSTRAPlugin
                 // Before keyMap is read, the queue is polled once a second for at most five
                 // seconds so workers can take the rows that may still add keys; rows left over
                 // produce a warning.
-                // With threads, every semaphore slot is taken once and given back, which returns
-                // only after all queued rows have been processed, so keyMap is complete.
+                // With threads, WarteAufAlleZeilen returns only after all queued rows have been
+                // processed, so keyMap is complete.
                 if (m_bUseThreads)
                 {
-                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
-                    _threadPool.Release(_maxList);
+                    WarteAufAlleZeilen();
                 }
                 if (m_bUseThreads && this.keyMap.Count > 0)
                 {
@@ -1067,8 +1076,7 @@ namespace OKSTRAPlugin
                 // A second wait before Verflechte, until all queued rows have been processed.
                 if (m_bUseThreads)
                 {
-                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
-                    _threadPool.Release(_maxList);
+                    WarteAufAlleZeilen();
                     this._ressourceGuard.WaitOne();
                     var size = this.listInfo.Count;
                     this._ressourceGuard.ReleaseMutex();
@@ -1106,8 +1114,7 @@ namespace OKSTRAPlugin
                 // destroyed, until all queued rows have reached it.
                 if (m_bUseThreads)
                 {
-                    for (int i = 0; i < _maxList; i++) { _threadPool.WaitOne(); }
-                    _threadPool.Release(_maxList);
+                    WarteAufAlleZeilen();
                     this._ressourceGuard.WaitOne();
                     var size = this.listInfo.Count;
                     this._ressourceGuard.ReleaseMutex();

@@ -195,7 +195,7 @@ namespace OKSTRAWerkzeug
                 // The choice goes through the GewählteFBListe setter, which sets the check marks
                 // and the bold region headers across all submenus.
                 if (item.Tag is Oklabi_NET.Fachbedeutungsliste)
-                    this.GewählteFBListe = (item != null &&  item.Tag != null) ? (item.Tag as Oklabi_NET.Fachbedeutungsliste) : null;
+                    this.GewählteFBListe = (Oklabi_NET.Fachbedeutungsliste)item.Tag;
             }
         }
 

@@ -698,7 +698,6 @@ namespace OKSTRAWerkzeug
 			assemblies = new ArrayList();
 			if( liste != null && liste.Count > 0 )
 			{
-				assemblies = new ArrayList();
 				foreach( object assy in liste )
 					if( NavigatorObjekt.PrüfeTyp(assy,typeof(Assembly)) )
 						assemblies.Add(assy);
