@@ -39,6 +39,13 @@ namespace OKSTRAWerkzeug.Tests
             return ordner;
         }
 
+        /// <summary>The connection options for the test server's schema.</summary>
+        private static string[] Datenbank(string schema)
+        {
+            return new[] { "-host", DatenbankTests.Server, "-datenbank", DatenbankTests.Datenbank, "-schema", schema,
+                "-username", DatenbankTests.Benutzer, "-passwort", DatenbankTests.Passwort };
+        }
+
         private static List<string> Inhalt(string datei)
         {
             using (OKSTRAWerkzeug w = DateiTests.Geladen(datei))
@@ -144,8 +151,7 @@ namespace OKSTRAWerkzeug.Tests
         public void GeometrieoptionGiltAbgekuerzt()
         {
             string schema = DatenbankTests.Schema();
-            Lauf("-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export", "-host", DatenbankTests.Server, "-datenbank", DatenbankTests.Datenbank,
-                "-schema", schema, "-username", DatenbankTests.Benutzer, "-passwort", DatenbankTests.Passwort, "-dimension", "2", "-dbsrs", "UTM32N", "-gen");
+            Lauf(new[] { "-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export" }.Concat(Datenbank(schema)).Concat(new[] { "-dimension", "2", "-dbsrs", "UTM32N", "-gen" }).ToArray());
             Assert.Equal("GEOMETRY", DatenbankTests.Sql("SELECT type FROM geometry_columns WHERE f_table_schema = '" + schema + "' AND f_table_name = 'allgemeines_punktobjekt'"));
         }
 
@@ -177,8 +183,7 @@ namespace OKSTRAWerkzeug.Tests
         public void ExportInDieDatenbankUndImportDaraus()
         {
             string schema = DatenbankTests.Schema(), aus = Path.Combine(Ordner(), "aus.xml");
-            string[] db = { "-host", DatenbankTests.Server, "-datenbank", DatenbankTests.Datenbank, "-schema", schema,
-                "-username", DatenbankTests.Benutzer, "-passwort", DatenbankTests.Passwort };
+            string[] db = Datenbank(schema);
             string text = Lauf(new[] { "-import", "-datei", Hilfen.Testdatei("okstra-2.017.xml"), "-export" }.Concat(db).Concat(new[] { "-dimension", "2", "-dbsrs", "UTM32N" }).ToArray());
             Assert.Contains("Export in die Datenbank okstra auf 127.0.0.1:5432, Schema " + schema, text);
             Assert.Equal("SRID=25832;MULTIPOINT(692510 5335390)", DatenbankTests.Sql("SELECT st_asewkt(punktgeometrie) FROM " + schema + ".allgemeines_punktobjekt"));
