@@ -162,9 +162,9 @@ namespace OKSTRAPlugin
 			}
 
 			// The loop stops at the first row whose Tag is the bool true; if none comes first,
-			// nIndex ends at Count - 2 and that row is selected. Example: with 5 rows, row 1
+			// nIndex ends at the last row and that row is selected. Example: with 5 rows, row 1
 			// selected and only rows 1 and 2 flagged, row 2 is checked and selected.
-			for( ; nIndex < this.listViewVergleich.Items.Count - 2; nIndex++ )
+			for( ; nIndex < this.listViewVergleich.Items.Count - 1; nIndex++ )
 			{
 				// falls als Unterschiedsmerker gefüllt
 				if( NavigatorObjekt.PrüfeTyp( this.listViewVergleich.Items[nIndex].Tag, typeof( System.Boolean ) ) && 

@@ -206,11 +206,7 @@ namespace OKSTRAWerkzeug.Tests
         {
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
             {
-                using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("plugins-2.017-b.xml")))
-                    .Formular<Objektartliste>(f => f.Controls.Find("buttonWeiter", true).OfType<Button>().Single().PerformClick())
-                    .Antwort(DialogResult.Yes))
-                    Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
-                Form resultat = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "Vergleichsresultat");
+                Form resultat = Vergleichsresultat(w, "plugins-2.017-b.xml");
                 ListView liste = resultat.Controls.Find("listViewVergleich", true).OfType<ListView>().Single();
                 List<string> zeilen = liste.Items.Cast<ListViewItem>()
                     .Select(i => string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))).ToList();
@@ -225,11 +221,32 @@ namespace OKSTRAWerkzeug.Tests
                 Assert.Contains(zeilen, z => z.Contains("|SH-0999|") && z.EndsWith(";0;1;"));
             }
             using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
+            {
+                Form resultat = Vergleichsresultat(w, "plugins-2.017.xml");
+                ListView liste = resultat.Controls.Find("listViewVergleich", true).OfType<ListView>().Single();
+                resultat.Controls.Find("buttonWeiter", true).OfType<Button>().Single().PerformClick();
+                int gewaehlt = liste.SelectedIndices.Cast<int>().Single();
+                int letzte = liste.Items.Count - 1;
+                resultat.Close();
+                // with no difference after the selected row, "Nächster Unterschied" ends on the last row
+                Assert.Equal(letzte, gewaehlt);
+            }
+            using (OKSTRAWerkzeug w = DateiTests.Geladen(Hilfen.Testdatei("plugins-2.017.xml")))
             using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei("okstra-1.015.cte"))))
             {
                 Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
                 Assert.Contains(d.Meldungen, m => m.StartsWith("Die gewählten Datenbestände besitzen verschiedene Versionen"));
             }
+        }
+
+        /// <summary>Vergleiche > Datenbestände vergleichen with the loaded data set and zweiteDatei, every object type; the result window it opens.</summary>
+        private static Form Vergleichsresultat(OKSTRAWerkzeug w, string zweiteDatei)
+        {
+            using (Dialoge d = AlleBestaende(new Dialoge().Antwort(DialogResult.Yes).Datei(Hilfen.Testdatei(zweiteDatei)))
+                .Formular<Objektartliste>(f => f.Controls.Find("buttonWeiter", true).OfType<Button>().Single().PerformClick())
+                .Antwort(DialogResult.Yes))
+                Plugin(w, d, "Vergleiche", "Datenbestände vergleichen");
+            return Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "Vergleichsresultat");
         }
 
         /// <summary>Einstellungen > Profile... > Standardprofil > version.</summary>
