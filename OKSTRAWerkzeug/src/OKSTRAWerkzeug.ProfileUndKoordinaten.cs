@@ -635,24 +635,26 @@ namespace OKSTRAWerkzeug
 		/// Ermitteln, was im Menüpunkt "Koordinatensystem" gerade angewählt ist.
 		/// </summary>
 		public eKoordRefSys GewähltesKoordinatensystem {
-			// The first checked entry wins, whether it is a first-level item or one of its direct
-			// children. Nothing checked yields Unbekannt.
+			// The first checked entry wins, whether it is a first-level item, one of its children
+			// or a zone system under a Gauß-Krüger child. Nothing checked yields Unbekannt.
 			get {  // ermittle, ob aktiviert
 				foreach (System.Windows.Forms.ToolStripMenuItem mnu in this.koordinatensystemToolStripMenuItem.DropDownItems) {
-					// Zone systems sit one level deeper, under a Gauß-Krüger entry, and are not
-					// searched by this loop.
 					if (mnu.Checked)
 						return (eKoordRefSys)mnu.Tag;  // ist der ----no selection---- Eintrag
-					foreach (System.Windows.Forms.ToolStripMenuItem mnu2 in mnu.DropDownItems)
+					foreach (System.Windows.Forms.ToolStripMenuItem mnu2 in mnu.DropDownItems) {
 						if (mnu2.Checked)
 							return (eKoordRefSys)mnu2.Tag;  // ist einer der Einträge
+						foreach (System.Windows.Forms.ToolStripMenuItem mnu3 in mnu2.DropDownItems)
+							if (mnu3.Checked)
+								return (eKoordRefSys)mnu3.Tag;  // ist eines der Zonensysteme
+					}
 				}
 				return eKoordRefSys.Unbekannt;
 			}
 			set {  // setze den entsprechenden Haken
 				foreach (System.Windows.Forms.ToolStripMenuItem mnu in this.koordinatensystemToolStripMenuItem.DropDownItems) {
 					bool bLevel1ToSet = false;
-					// Every first-level and second-level item is rechecked, so at most the
+					// Every item on the first three levels is rechecked, so at most the
 					// matching entries remain checked, in bold.
 					if (Object.Equals(value, mnu.Tag)) {  // ist der ----no selection---- Eintrag
 						mnu.Checked = true;
@@ -662,7 +664,7 @@ namespace OKSTRAWerkzeug
 						mnu.Checked = false;
 						mnu.Font = new Font(mnu.Font, System.Drawing.FontStyle.Regular);						
 					}
-					foreach (System.Windows.Forms.ToolStripMenuItem mnu2 in mnu.DropDownItems) 
+					foreach (System.Windows.Forms.ToolStripMenuItem mnu2 in mnu.DropDownItems) {
 						if (Object.Equals(value, mnu2.Tag)) {  // ist einer der Einträge
 							mnu2.Checked = true;
 							mnu2.Font = new Font(mnu2.Font, System.Drawing.FontStyle.Bold);
@@ -671,6 +673,17 @@ namespace OKSTRAWerkzeug
 							mnu2.Checked = false;
 							mnu2.Font = new Font(mnu2.Font, System.Drawing.FontStyle.Regular);
 						}
+						foreach (System.Windows.Forms.ToolStripMenuItem mnu3 in mnu2.DropDownItems)
+							if (Object.Equals(value, mnu3.Tag)) {  // ist eines der Zonensysteme
+								mnu3.Checked = true;
+								mnu3.Font = new Font(mnu3.Font, System.Drawing.FontStyle.Bold);
+								mnu2.Font = new Font(mnu2.Font, System.Drawing.FontStyle.Bold);
+								bLevel1ToSet = true;
+							} else {
+								mnu3.Checked = false;
+								mnu3.Font = new Font(mnu3.Font, System.Drawing.FontStyle.Regular);
+							}
+					}
 					// A parent is made bold again when one of its children is selected; its own
 					// Checked state stays as set above.
 					if (bLevel1ToSet)
