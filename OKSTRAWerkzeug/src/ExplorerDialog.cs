@@ -70,10 +70,10 @@ namespace OKSTRAWerkzeug {
     public int auffrischung;
 
     /// <summary>
-    /// Upper bound for the clicked column index that ExplorerDialogRegisterColumnClick acts on, and
-    /// the number of old sort entries it copies.
+    /// Number of register columns (name and value): the upper bound for the clicked column index
+    /// that ExplorerDialogRegisterColumnClick acts on, and the number of old sort entries it copies.
     /// </summary>
-    protected readonly int explorerDialogRegisterSpaltenzahl = 0 - 1;
+    protected readonly int explorerDialogRegisterSpaltenzahl = 2;
 
     #region Eigenschaften
 
